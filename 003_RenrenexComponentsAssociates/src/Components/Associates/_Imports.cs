@@ -1,0 +1,8 @@
+global using Renrenex.Shared;
+global using Microsoft.AspNetCore.Components;
+global using Renrenex.Shared.Extensions;
+
+global using Renrenex.Components.MSGraph;
+global using Microsoft.AspNetCore.Authorization;
+
+#nullable enable

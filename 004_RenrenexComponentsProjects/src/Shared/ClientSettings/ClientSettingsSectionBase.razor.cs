@@ -1,0 +1,19 @@
+using Renrenex.Components.Projects.Services;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Forms;
+using Microsoft.AspNetCore.Components.Web;
+using Renrenex.Shared;
+
+namespace Renrenex.Components.Projects.Shared.ClientSettings
+{
+    public abstract class ClientSettingsSectionBase : LayoutComponentBase
+    {
+        public virtual string? Name { get; }
+        public virtual string? IconPath { get; }    // use path for simple icons
+        public virtual Type? IconType { get; }      // use type for complex icons
+
+        public virtual string? ClientCode { get; set; }
+        public virtual string? ConceptCode { get; set; }
+        public virtual string? ProjectCode { get; set; }
+    }
+}

@@ -1,0 +1,33 @@
+using System.ComponentModel;
+using Renrenex.Components.ScanMapViewer.Client.Services;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Components;
+
+namespace Renrenex.Components.ScanMapViewer.Client.Shared;
+
+[Authorize(Policy = "authenticated")]
+public partial class FPSDisplay : ComponentBase
+{
+
+    [Inject]
+    ScanMapViewerClientService ScanMapViewerSrv { get; set; }
+
+    protected override void OnAfterRender(bool firstRender)
+    {
+        if (firstRender)
+        {
+            ScanMapViewerSrv.PropertyChanged += OnPropertyChanged;
+        }
+
+        base.OnAfterRender(firstRender);
+    }
+
+    private void OnPropertyChanged(object sender, PropertyChangedEventArgs args)
+    {
+        if (args.PropertyName == nameof(ScanMapViewerSrv.FPS))
+        {
+            StateHasChanged();
+        }
+    }
+
+}

@@ -1,0 +1,24 @@
+using System.Numerics;
+using Microsoft.AspNetCore.Components;
+using Renrenex.Components.Icons;
+using Renrenex.Components.PointCloudViewer.Client.Services;
+
+namespace Renrenex.Components.PointCloudViewer.Client.Shared.ToolBars
+{
+    public partial class SystemSettings : ComponentBase
+    {
+        protected override void OnAfterRender(bool firstRender)
+        {
+            if (firstRender)
+            {
+                PointCloudViewerSrv.PropertyChanged += OnPropertyChanged;
+            }
+
+            base.OnAfterRender(firstRender);
+        }
+
+        void OnPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs args)
+        {
+        }
+    }
+}

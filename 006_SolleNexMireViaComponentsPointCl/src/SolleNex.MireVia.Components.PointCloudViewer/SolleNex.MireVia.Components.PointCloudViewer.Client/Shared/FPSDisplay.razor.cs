@@ -1,0 +1,30 @@
+using Microsoft.AspNetCore.Components;
+using System.ComponentModel;
+using Renrenex.Components.PointCloudViewer.Client.Services;
+using Microsoft.JSInterop;
+
+namespace Renrenex.Components.PointCloudViewer.Client.Shared
+{
+    public partial class FPSDisplay
+    {
+        [Inject]private PointCloudViewerClientService PointCloudViewerSrv { get; set; }
+
+        protected override void OnAfterRender(bool firstRender)
+        {
+            if (firstRender)
+            {
+                PointCloudViewerSrv.PropertyChanged += OnPropertyChanged;
+            }
+
+            base.OnAfterRender(firstRender);
+        }
+
+        private void OnPropertyChanged(object sender, PropertyChangedEventArgs args)
+        {
+            if (args.PropertyName == "FPS")
+            {
+                StateHasChanged();
+            }
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Renrenex.Components.Channels.Shared
+{
+    public enum EmailNotificationType
+    {
+        Instant,
+        Delayed,
+        Scheduled,
+        None
+    }
+}

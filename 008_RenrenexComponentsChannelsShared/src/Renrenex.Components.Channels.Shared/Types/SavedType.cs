@@ -1,0 +1,4 @@
+namespace Renrenex.Components.Channels.Shared
+{
+    public enum SavedType { InProgress, Completed, Archived }
+}

@@ -1,0 +1,9 @@
+using Microsoft.AspNetCore.Authorization;
+
+namespace Renrenex.Components.Dashboards.Tiles;
+
+[Authorize("authenticated")]
+public partial class PhoneListTile_GalleryIcon
+{
+
+}

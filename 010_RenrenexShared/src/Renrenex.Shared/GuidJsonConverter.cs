@@ -1,0 +1,21 @@
+using System;
+using System.Text;
+using System.Text.Json.Serialization;
+using System.Text.Json;
+using System.Runtime.CompilerServices;
+
+namespace Renrenex.Shared
+{
+    public class GuidJsonConverter : JsonConverter<Guid>
+    {
+        public override Guid Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options)
+        {
+            return Guid.Parse(reader.GetString());
+        }
+
+        public override void Write(Utf8JsonWriter writer, Guid value, JsonSerializerOptions options)
+        {
+            writer.WriteStringValue(value.ToString());
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Renrenex.Components.Icons;
+
+public partial class Airplane
+{
+
+}

@@ -1,0 +1,5 @@
+namespace Renrenex.Components.Icons;
+
+public partial class AppIndicator
+{
+}
