@@ -17,7 +17,7 @@ namespace Renrenex.Shared
 
 
     // actual filled out form referecne the FormTemplate
-    public class Form : DbDocument
+    public class Form : DbDocument, ISortable
         , IApprovalQuestionnaire
     {
         

@@ -1,0 +1,3 @@
+namespace Renrenex.Shared;
+
+public record AuthPolicy(string Name, string[] Roles);

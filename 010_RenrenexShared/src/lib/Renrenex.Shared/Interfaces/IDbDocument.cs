@@ -1,0 +1,6 @@
+namespace Renrenex.Shared;
+
+public interface IDbDocument
+{
+    int Id { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace Renrenex.Shared;
+
+public interface IObservable
+{
+    int GetPropertiesHashCode();
+}

@@ -1,0 +1,13 @@
+namespace Renrenex.Shared;
+
+public interface IOrganization
+{
+}
+
+public interface IAddress
+{
+}
+
+public interface IAddressee
+{
+}

@@ -1,0 +1,9 @@
+namespace Renrenex.Shared;
+
+public interface IQuestion
+{
+}
+
+public interface IDraggable
+{
+}

@@ -1,0 +1,9 @@
+namespace Renrenex.Shared;
+
+public interface IQuestionnaire
+{
+}
+
+public interface IApprovalQuestionnaire : IQuestionnaire
+{
+}

@@ -1,0 +1,25 @@
+using ClientStubs.SignIn;
+using Microsoft.AspNetCore.Components.Web;
+using Microsoft.AspNetCore.Components.WebAssembly.Authentication;
+using Microsoft.AspNetCore.Components.WebAssembly.Hosting;
+using Renrenex.Client;
+using Renrenex.Client.Helpers;
+using Renrenex.Client.Models;
+using Renrenex.Shared;
+
+var builder = WebAssemblyHostBuilder.CreateDefault(args);
+builder.RootComponents.Add<App>("#app");
+builder.RootComponents.Add<HeadOutlet>("head::after");
+
+// the server API: the app's own base address, with the signed-in user's token
+builder.Services.AddTransient<BaseAddressAuthorizationMessageHandler>();
+builder.Services.AddHttpClient("Renrenex.ServerAPI", fun => fun.BaseAddress = new Uri(builder.HostEnvironment.BaseAddress))
+    .AddHttpMessageHandler<BaseAddressAuthorizationMessageHandler>();
+builder.Services.AddScoped(fun => fun.GetRequiredService<IHttpClientFactory>().CreateClient("Renrenex.ServerAPI"));
+
+// sign-in (stand-in for MSAL, see README) and the hub's policies
+builder.Services.AddSignInStandIn<WDUserAccount, AccountFactory>();
+builder.Services.AddAuthorizationCore(fun => fun.AddHubAuthorization());
+builder.Services.AddCascadingAuthenticationState();
+
+await builder.Build().RunAsync();

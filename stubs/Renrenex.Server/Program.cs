@@ -1,0 +1,27 @@
+// Stand-in backend of the Renrenex hub (the real one is not part of this program, see README):
+// it serves the built client and the routes the client's services call, on 127.0.0.1 only.
+using Microsoft.AspNetCore.Authentication;
+using Renrenex.Server;
+
+var builder = WebApplication.CreateBuilder(args);
+builder.WebHost.UseStaticWebAssets();
+
+builder.Services.AddAuthentication(StandInTokenHandler.c_Scheme)
+    .AddScheme<AuthenticationSchemeOptions, StandInTokenHandler>(StandInTokenHandler.c_Scheme, null);
+builder.Services.AddAuthorization();
+
+var app = builder.Build();
+
+app.UseBlazorFrameworkFiles();
+app.UseStaticFiles();
+app.UseRouting();
+app.UseAuthentication();
+app.UseAuthorization();
+
+app.MapFallbackToFile("index.html");
+
+app.Run();
+
+public partial class Program
+{
+}
