@@ -1,5 +1,6 @@
 using Renrenex.Shared;
 using Microsoft.JSInterop;
+using Renrenex.Components.StorageDocuments.Client;
 
 namespace Renrenex.Components
 {

@@ -670,6 +670,41 @@ namespace Renrenex.Components
             StateHasChanged();
         }
 
+        // Arrow keys move the highlighted item, Enter selects it and raises EnterKeyPressed, Escape dismisses the drop-down.
+        private async Task OnKeyPress(KeyboardEventArgs args)
+        {
+            if (args.Key == "ArrowDown" || args.Key == "ArrowUp")
+            {
+                if (!ShowResults)
+                {
+                    ShowResults = true;
+                    await Task.Yield();
+                }
+                int l_Index = ActiveItem == null ? -1 : Array.FindIndex(m_SearchResults, fun => fun.Equal(ActiveItem.Item));
+                l_Index = Math.Clamp(l_Index + (args.Key == "ArrowDown" ? 1 : -1), 0, m_SearchResults.Length - 1);
+                if (l_Index >= 0)
+                {
+                    ActiveItem = m_DropDownItems.FirstOrDefault(fun => fun.Item.Equal(m_SearchResults[l_Index]));
+                    if (ActiveItem != null)
+                    {
+                        ScrollItemIntoView(ActiveItem);
+                    }
+                }
+            }
+            else if (args.Key == "Enter" || args.Key == "NumpadEnter")
+            {
+                if (ShowResults && ActiveItem != null)
+                {
+                    await OnItemSelected(ActiveItem.Item);
+                }
+                await EnterKeyPressed.InvokeAsync();
+            }
+            else if (args.Key == "Escape")
+            {
+                DismissDropDown();
+            }
+        }
+
         private RenderFragment ItemBodyTemplate(TItem client) => builder =>
         {
             if(ItemTemplate != null)

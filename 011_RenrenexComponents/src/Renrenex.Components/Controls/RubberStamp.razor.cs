@@ -8,7 +8,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.JSInterop;
 
 using Renrenex.Components;
-using Renrenex.Shared.Models;
 using Renrenex.Shared;
 
 namespace Renrenex.Components;

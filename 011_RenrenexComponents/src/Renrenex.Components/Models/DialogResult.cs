@@ -6,7 +6,8 @@ namespace Renrenex.Components
         YesNo,
         Ok,
         YesNoCancel,
-        OkCancel
+        OkCancel,
+        Unknown = Cancel
     }
 
     public enum DialogResults

@@ -15,6 +15,7 @@ using Renrenex.Shared;
 using Microsoft.AspNetCore.Components.Web;
 
 using Timer = System.Timers.Timer;
+using TinyEditor = TinyMCE.Blazor.Editor;
 
 namespace Renrenex.Components
 {
