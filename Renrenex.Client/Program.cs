@@ -22,4 +22,7 @@ builder.Services.AddSignInStandIn<WDUserAccount, AccountFactory>();
 builder.Services.AddAuthorizationCore(fun => fun.AddHubAuthorization());
 builder.Services.AddCascadingAuthenticationState();
 
+// 011 Renrenex.Components: the shared controls' services
+builder.Services.AddRenrenexComponents();
+
 await builder.Build().RunAsync();
