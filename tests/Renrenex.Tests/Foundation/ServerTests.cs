@@ -15,9 +15,11 @@ public class ServerTests : IClassFixture<WebApplicationFactory<Program>>
 
         string l_Html = await l_Client.GetStringAsync("/");
         var l_Script = await l_Client.GetAsync("/_framework/blazor.webassembly.js");
+        var l_Bootstrap = await l_Client.GetAsync("/lib/bootstrap/bootstrap.min.css");
 
         Assert.Contains("<div id=\"app\">", l_Html);
         Assert.Contains("_framework/blazor.webassembly.js", l_Html);
         Assert.True(l_Script.IsSuccessStatusCode);
+        Assert.True(l_Bootstrap.IsSuccessStatusCode);
     }
 }
