@@ -103,7 +103,7 @@
     window.blazorPdfJS = {
         loadPDF: async (pdfId, pathOrBytes) => {
             const l_PdfJS = await pdfJS();
-            const l_Document = await l_PdfJS.getDocument(typeof pathOrBytes === 'string' ? pathOrBytes : { data: pathOrBytes }).promise;
+            const l_Document = await l_PdfJS.getDocument(typeof pathOrBytes === 'string' ? { url: pathOrBytes } : { data: pathOrBytes }).promise;
             m_Pdfs.set(pdfId, l_Document);
             await DotNet.invokeMethodAsync(c_Assembly, 'OnFileLoaded', pdfId, l_Document.numPages);
         },

@@ -7,7 +7,7 @@ const c_Assembly = 'Renrenex.Components';
 const m_Documents = new Map();
 
 export async function loadPDF(pdfId, url) {
-    const l_Task = pdfjsLib.getDocument(url);
+    const l_Task = pdfjsLib.getDocument({ url: url });
     l_Task.onProgress = fun => DotNet.invokeMethodAsync(c_Assembly, 'OnPdfFileLoadProgress', pdfId, fun.total ? fun.loaded / fun.total : 0);
     const l_Document = await l_Task.promise;
     m_Documents.set(pdfId, l_Document);

@@ -23,7 +23,7 @@ public class DialogBox : ComponentBase, IDisposable
     public string Title { get; set; } = "modal title";
 
     [Parameter]
-    public string ButtonYesOkTitle { get; set; } = "Ok";
+    public string ButtonYesOkTitle { get; set; }
 
     [Parameter]
     public string ButtonNoTitle { get; set; } = "No";

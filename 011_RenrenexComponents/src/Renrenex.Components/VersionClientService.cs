@@ -52,10 +52,10 @@ namespace Renrenex.Components
                 //split the version into numbers
                 //major minor build revision
                 var minVersions = m_MinimumVersion.Split('.', StringSplitOptions.RemoveEmptyEntries).Select(fun => int.Parse(fun)).ToArray();
-                var curVersions = CurrentVersion.Split('.', StringSplitOptions.RemoveEmptyEntries).Select(fun => int.Parse(fun)).ToArray();
+                var curVersions = CurrentVersion.Split('+')[0].Split('.', StringSplitOptions.RemoveEmptyEntries).Select(fun => int.Parse(fun)).ToArray();
 
-                DateTime cur = new DateTime(curVersions[0], curVersions[1], curVersions[2], curVersions.Length == 4 ? curVersions[3] : 0, 0, 0);
-                DateTime min = new DateTime(minVersions[0], minVersions[1], minVersions[2], minVersions.Length == 4 ? minVersions[3] : 0, 0, 0);
+                Version cur = new Version(curVersions[0], curVersions[1], curVersions[2], curVersions.Length == 4 ? curVersions[3] : 0);
+                Version min = new Version(minVersions[0], minVersions[1], minVersions[2], minVersions.Length == 4 ? minVersions[3] : 0);
 
                 return cur >= min;
             }
