@@ -8,7 +8,7 @@ namespace Renrenex.Components.Channels.Shared
     {
         [Key]
         [DatabaseGenerated(DatabaseGeneratedOption.Identity)]
-        [JsonConverter(typeof(Renrenex.Components.SignalSync.Shared.GuidJsonConverter))]
+        [JsonConverter(typeof(Renrenex.Shared.GuidJsonConverter))]
         public Guid Id { get; set; }
 
         [Required]

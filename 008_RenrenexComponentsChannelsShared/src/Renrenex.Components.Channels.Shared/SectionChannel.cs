@@ -8,10 +8,10 @@ namespace Renrenex.Components.Channels.Shared
     {
         public SectionChannel() { }
         public SectionChannel(string userId, string emailAddress) : base(userId, emailAddress) { }
-        [JsonConverter(typeof(Renrenex.Components.SignalSync.Shared.GuidJsonConverter))]
+        [JsonConverter(typeof(Renrenex.Shared.GuidJsonConverter))]
         public Guid SectionId { get; set; }
         public string SessionName { get; set; }
-        [JsonConverter(typeof(Renrenex.Components.SignalSync.Shared.GuidJsonConverter))]
+        [JsonConverter(typeof(Renrenex.Shared.GuidJsonConverter))]
         public Guid ChannelId { get; set; }
         public string ChannelName
         {
