@@ -404,7 +404,7 @@ namespace Renrenex.Components
         private async void SearchTimer_Elapsed(Object? p_Sender, ElapsedEventArgs p_Args)
         {
             m_SearchTimer!.Stop();
-            await ProcessValidation();
+            await InvokeAsync(ProcessValidation);
         }
 
         private async Task ProcessValidation()
