@@ -5,6 +5,8 @@ using Microsoft.AspNetCore.Components.WebAssembly.Hosting;
 using Renrenex.Client;
 using Renrenex.Client.Helpers;
 using Renrenex.Client.Models;
+using Renrenex.Components;
+using Renrenex.Components.SignalSync.Shared;
 using Renrenex.Shared;
 
 var builder = WebAssemblyHostBuilder.CreateDefault(args);
@@ -24,5 +26,9 @@ builder.Services.AddCascadingAuthenticationState();
 
 // 011 Renrenex.Components: the shared controls' services
 builder.Services.AddRenrenexComponents();
+
+// 001 help documents, on SignalSync, whose failed calls go to the error trap
+builder.Services.AddHelp();
+builder.Services.AddScoped<IErrorTrap, LoggingErrorTrap>();
 
 await builder.Build().RunAsync();

@@ -28,7 +28,7 @@ namespace Renrenex.Components.Help.Client.Shared.HelpDocs
         {
             builder.OpenComponent<DialogBox>(0);
             builder.AddAttribute(1, "Title", "adding media");
-            builder.AddAttribute(2, "DialogType", DialogTypes.okonly);
+            builder.AddAttribute(2, "DialogType", DialogTypes.Cancel);
             builder.AddAttribute(3, "ButtonCancelTitle", "please wait");
             builder.AddAttribute(4, "ChildContent", (RenderFragment)(SpinnerBuilder =>
             {
@@ -43,11 +43,11 @@ namespace Renrenex.Components.Help.Client.Shared.HelpDocs
             builder.OpenComponent<DialogBox>(10);
             builder.AddAttribute(11, "Title", "add media");
             builder.AddAttribute(12, "ButtonYesOkTitle", "add");
-            builder.AddAttribute(13, "DialogType", DialogTypes.yesnocancel);
+            builder.AddAttribute(13, "DialogType", DialogTypes.YesNoCancel);
             builder.AddAttribute(14, "YesOkButtonDisabled", m_SelectedFiles.Count == 0);
             builder.AddAttribute(15, "DialogResponce", EventCallback.Factory.Create<DialogResults>(this, async (DialogResults responce) =>
             {
-                if (responce == DialogResults.ok)
+                if (responce == DialogResults.YesOk)
                 {
                     await m_AddingDialogBox.ShowDialogAsync();
                     await HelpDocumentSrv.CreateMedia(DocumentId, m_SelectedFiles);

@@ -44,6 +44,9 @@ public static class SignalSyncRoutes
 {
     public static IServiceCollection AddSignalSync(this IServiceCollection services)
     {
+        services.AddKeyedTransient<SignalSyncHubService, HelpDocumentHubService>("HelpDocument");
+        // a help section's body under HelpDocumentHubService.c_MaxMessageBody characters comes in one call, HTML-escaped in JSON
+        services.Configure<HubOptions>(fun => fun.MaximumReceiveMessageSize = 8 * HelpDocumentHubService.c_MaxMessageBody);
         services.AddSignalR();
         services.AddKeyedTransient<SignalSyncHubService, ChannelHubService>("Channel");
         return services;

@@ -1,6 +1,5 @@
 using Renrenex.Components.Help.Client.Services;
 using Renrenex.Components.Help.Shared;
-using Renrenex.Shared.Extensions;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;

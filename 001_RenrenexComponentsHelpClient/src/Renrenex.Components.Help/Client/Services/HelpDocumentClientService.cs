@@ -285,7 +285,7 @@ namespace Renrenex.Components.Help.Client.Services
         }
 
         [SignalSyncRemoteMethod]
-        public async Task<List<HelpDocument>?> PageDocuments(int page, int pageSize, string search)
+        public async Task<List<HelpDocument>?> PageDocuments(int page, int pageSize, string search = "")
         {
             SemaphoreSlim l_MyTurn = await SemaphoreNextInLine.WaitMyTurn(m_SessionId, 1, 10000);
 

@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using Renrenex.Shared.SortableListService.Client;
 using Renrenex.Components.Help.Client.Services;
 using Renrenex.Components.Help.Shared;
 using Microsoft.AspNetCore.Authorization;

@@ -120,7 +120,7 @@ namespace Renrenex.Components.Help.Client.Shared.HelpDocs
                     __builder.AddComponentParameter(56, "CloseOnClick", RazorComponents.TypeCheck<System.Boolean>(true));
                     __builder.AddComponentParameter(57, "MoveToEndOfDOM", RazorComponents.TypeCheck<System.Boolean>(true));
                     __builder.AddComponentParameter(58, "AdditionalClasses", "h-100 w-100");
-                    __builder.AddComponentParameter(59, "Position", RazorComponents.TypeCheck<DropDown.DropDownPosition>(DropDown.DropDownPosition.BottomRight));
+                    __builder.AddComponentParameter(59, "Position", RazorComponents.TypeCheck<DropDown.DropDownPosition>(DropDown.DropDownPosition.Bottom | DropDown.DropDownPosition.Right));
                     __builder.AddAttribute(60, "ControlBody", (RenderFragment)((__builder2) => {
                         __builder2.OpenElement(61, "div");
                         __builder2.AddAttribute(62, "class", "m-auto");
