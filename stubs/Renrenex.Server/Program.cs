@@ -2,6 +2,7 @@
 // it serves the built client and the routes the client's services call, on 127.0.0.1 only.
 using Microsoft.AspNetCore.Authentication;
 using Renrenex.Server;
+using Renrenex.Server.Routes;
 
 var builder = WebApplication.CreateBuilder(args);
 builder.WebHost.UseStaticWebAssets();
@@ -9,6 +10,7 @@ builder.WebHost.UseStaticWebAssets();
 builder.Services.AddAuthentication(StandInTokenHandler.c_Scheme)
     .AddScheme<AuthenticationSchemeOptions, StandInTokenHandler>(StandInTokenHandler.c_Scheme, null);
 builder.Services.AddAuthorization();
+builder.Services.AddSingleton<AssociateDirectory>();
 
 var app = builder.Build();
 
@@ -18,6 +20,8 @@ app.UseRouting();
 app.UseAuthentication();
 app.UseAuthorization();
 
+app.MapGraphRoutes();
+app.MapAssociateRoutes();
 app.MapFallbackToFile("index.html");
 
 app.Run();
