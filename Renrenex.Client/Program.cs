@@ -5,6 +5,9 @@ using Microsoft.AspNetCore.Components.WebAssembly.Hosting;
 using Renrenex.Client;
 using Renrenex.Client.Helpers;
 using Renrenex.Client.Models;
+using Renrenex.Components.Associates;
+using Renrenex.Components.InteractiveTable.Client;
+using Renrenex.Components.MSGraph;
 using Renrenex.Shared;
 
 var builder = WebAssemblyHostBuilder.CreateDefault(args);
@@ -22,4 +25,13 @@ builder.Services.AddSignInStandIn<WDUserAccount, AccountFactory>();
 builder.Services.AddAuthorizationCore(fun => fun.AddHubAuthorization());
 builder.Services.AddCascadingAuthenticationState();
 
-await builder.Build().RunAsync();
+// 013 InteractiveTable; 003 Associates: the firm's staff from Microsoft Graph (the stand-in server's /graph/v1.0)
+builder.Services.AddScoped<InteractiveTableJSClientService>();
+builder.Services.AddGraphClient(builder.HostEnvironment.BaseAddress + "graph/v1.0");
+builder.Services.AddScoped<AssociateClientService>();
+builder.Services.AddScoped<PeopleClientService>();
+
+var l_Host = builder.Build();
+// the associates are cached at start, which sets the current associate to the signed-in user
+l_Host.Services.GetRequiredService<AssociateClientService>().CacheAssociates();
+await l_Host.RunAsync();

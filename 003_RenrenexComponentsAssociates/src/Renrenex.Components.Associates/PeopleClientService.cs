@@ -157,7 +157,7 @@ namespace Renrenex.Components.Associates
 			m_HttpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", GraphClientExtensions.Token?.Value);
 			m_HttpClient.DefaultRequestHeaders.Add("ConsistencyLevel", "eventual");
 
-			var l_RawResponce = await m_HttpClient.GetAsync("https://graph.microsoft.com/v1.0/me/people/?$search=" + search);
+			var l_RawResponce = await m_HttpClient.GetAsync(GraphClientExtensions.BaseUrl + "/me/people/?$search=" + search);
 
 			if (!l_RawResponce.IsSuccessStatusCode)
 			{

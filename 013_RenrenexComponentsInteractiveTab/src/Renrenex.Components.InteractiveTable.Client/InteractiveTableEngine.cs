@@ -154,7 +154,7 @@ namespace Renrenex.Components.InteractiveTable.Client
             }
             FlushPaged();
             HasUserOverrides = false;
-            _ = m_UserSettingsService.Set<T>("InteractiveTable", default, Id);
+            m_UserSettingsService.Set<T>("InteractiveTable", default, Id);
         }
         /// <summary>
         ///  as above but doesnt reset filters
@@ -170,7 +170,7 @@ namespace Renrenex.Components.InteractiveTable.Client
             {
                 return;
             }
-            _ = m_UserSettingsService.Set("InteractiveTable", BuildQuery(includeSort: SaveSortChanges, includeWhere: SaveFilterChanges), Id);
+            m_UserSettingsService.Set("InteractiveTable", BuildQuery(includeSort: SaveSortChanges, includeWhere: SaveFilterChanges), Id);
         }
         internal bool HasUserOverrides { get; private set; }
         /// <summary>

@@ -86,6 +86,10 @@ public class GraphServiceChatsCollectionResponse
 {
 }
 
+public class ChatMessage : Entity
+{
+}
+
 public class ContactFolder : Entity
 {
     public IEnumerable<Contact> Contacts { get; set; }

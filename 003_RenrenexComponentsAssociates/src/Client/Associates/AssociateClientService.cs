@@ -156,17 +156,14 @@ namespace Renrenex.Components.Associates
                     GraphResponse<User> l_UserResponce = await m_GraphClient.Me.Request().Select("id,displayName,givenName,surname,businessPhones,mobilePhone,mail,jobTitle,officeLocation,userPrincipalName,onPremisesSamAccountName,companyName,department,onPremisesExtensionAttributes,LastPasswordChangeDateTime,homePostalAddress").GetResponseAsync();
                     if (l_UserResponce.StatusCode == System.Net.HttpStatusCode.OK)
                     {
-                        l_MyTurn.Release();
                         return BuildAssociate(await l_UserResponce.Content.ReadFromJsonAsync<User>());
                     }
                     else if (l_UserResponce.StatusCode == System.Net.HttpStatusCode.Unauthorized)
                     {
-                        l_MyTurn.Release();
                         throw new Microsoft.AspNetCore.Components.WebAssembly.Authentication.AccessTokenNotAvailableException(m_NavManager,
                             new Microsoft.AspNetCore.Components.WebAssembly.Authentication.AccessTokenResult(Microsoft.AspNetCore.Components.WebAssembly.Authentication.AccessTokenResultStatus.RequiresRedirect, null, "", new Microsoft.AspNetCore.Components.WebAssembly.Authentication.InteractiveRequestOptions { ReturnUrl = "", Interaction = Microsoft.AspNetCore.Components.WebAssembly.Authentication.InteractionType.SignIn })
                             , null);
                     }
-                    l_MyTurn.Release();
                     return new Associate { UserID = userId, Fullname = userId, Email = userId }; // we just need a return
                 }
                 else // backup.  This method shouldn't be needed now that we cache...
@@ -183,7 +180,6 @@ namespace Renrenex.Components.Associates
                         }
                         else if (l_UserResponce.StatusCode == System.Net.HttpStatusCode.Unauthorized)
                         {
-                            l_MyTurn.Release();
                             throw new Microsoft.AspNetCore.Components.WebAssembly.Authentication.AccessTokenNotAvailableException(m_NavManager,
                                 new Microsoft.AspNetCore.Components.WebAssembly.Authentication.AccessTokenResult(Microsoft.AspNetCore.Components.WebAssembly.Authentication.AccessTokenResultStatus.RequiresRedirect, null, "", new Microsoft.AspNetCore.Components.WebAssembly.Authentication.InteractiveRequestOptions { ReturnUrl = "", Interaction = Microsoft.AspNetCore.Components.WebAssembly.Authentication.InteractionType.SignIn })
                                 , null);
@@ -464,7 +460,7 @@ namespace Renrenex.Components.Associates
             IUserContactFoldersCollectionPage l_ContactFolders = await m_GraphClient.Me.ContactFolders.Request().Expand(fun => fun.Contacts).GetAsync();
             foreach (ContactFolder l_folder in l_ContactFolders)
             {
-                foreach (Contact l_Contact in l_folder.Contacts)
+                foreach (Microsoft.Graph.Contact l_Contact in l_folder.Contacts)
                 {
                 }
             }

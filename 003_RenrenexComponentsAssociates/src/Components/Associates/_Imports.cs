@@ -1,6 +1,5 @@
 global using Renrenex.Shared;
 global using Microsoft.AspNetCore.Components;
-global using Renrenex.Shared.Extensions;
 
 global using Renrenex.Components.MSGraph;
 global using Microsoft.AspNetCore.Authorization;

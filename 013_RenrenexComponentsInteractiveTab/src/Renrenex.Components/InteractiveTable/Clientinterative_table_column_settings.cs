@@ -148,7 +148,7 @@ namespace Renrenex.Components.InteractiveTable.Client
         }
         public async Task OnCancelDialogResponce(DialogResults results)
         {
-            if (results == DialogResults.YES)
+            if (results == DialogResults.YesOk)
             {
                 ToggleShown(true);
             }

@@ -123,7 +123,7 @@ namespace Renrenex.Components.InteractiveTable.Client
             };
 
             builder.OpenComponent<DropDown>(13);
-            builder.AddComponentParameter(14, "Position", DropDown.DropDownPosition.BottomLeft);
+            builder.AddComponentParameter(14, "Position", DropDown.DropDownPosition.Bottom | DropDown.DropDownPosition.Left);
             builder.AddComponentParameter(15, "ShownChanged", EventCallback.Factory.Create<bool>(this, (bool shown) =>
             {
                 if (shown)

@@ -83,7 +83,7 @@ namespace Renrenex.Components.InteractiveTable.Client
             };
 
             builder.OpenComponent<DropDown>(6);
-            builder.AddComponentParameter(7, "Position", DropDown.DropDownPosition.BottomLeft);
+            builder.AddComponentParameter(7, "Position", DropDown.DropDownPosition.Bottom | DropDown.DropDownPosition.Left);
             builder.AddComponentParameter(8, "ControlBody", l_ControlBody);
             builder.AddComponentParameter(16, "DropDownBody", l_DropDownBody);
             builder.AddComponentReferenceCapture(28, value => m_DropDown = (DropDown)value);
