@@ -5,6 +5,7 @@ using Microsoft.AspNetCore.Components.WebAssembly.Hosting;
 using Renrenex.Client;
 using Renrenex.Client.Helpers;
 using Renrenex.Client.Models;
+using Renrenex.Components.Associates;
 using Renrenex.Shared;
 
 var builder = WebAssemblyHostBuilder.CreateDefault(args);
@@ -25,4 +26,10 @@ builder.Services.AddCascadingAuthenticationState();
 // 011 Renrenex.Components: the shared controls' services
 builder.Services.AddRenrenexComponents();
 
-await builder.Build().RunAsync();
+// 013 InteractiveTable, 003 Associates: the firm's staff from Microsoft Graph (the stand-in server's /graph/v1.0)
+builder.Services.AddAssociates(builder.HostEnvironment.BaseAddress + "graph/v1.0");
+
+var l_Host = builder.Build();
+// the associates are cached at start, which sets the current associate to the signed-in user
+l_Host.Services.GetRequiredService<AssociateClientService>().CacheAssociates();
+await l_Host.RunAsync();

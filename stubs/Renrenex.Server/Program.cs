@@ -3,6 +3,7 @@
 using Microsoft.AspNetCore.Authentication;
 using Renrenex.Server;
 using Renrenex.Server.SignalSync;
+using Renrenex.Server.Routes;
 
 var builder = WebApplication.CreateBuilder(args);
 builder.WebHost.UseStaticWebAssets();
@@ -11,6 +12,7 @@ builder.Services.AddAuthentication(StandInTokenHandler.c_Scheme)
     .AddScheme<AuthenticationSchemeOptions, StandInTokenHandler>(StandInTokenHandler.c_Scheme, null);
 builder.Services.AddAuthorization();
 builder.Services.AddSignalSync();
+builder.Services.AddSingleton<AssociateDirectory>();
 
 var app = builder.Build();
 
@@ -21,6 +23,8 @@ app.UseAuthentication();
 app.UseAuthorization();
 app.MapSignalSync();
 
+app.MapGraphRoutes();
+app.MapAssociateRoutes();
 app.MapFallbackToFile("index.html");
 
 app.Run();
