@@ -25,6 +25,7 @@ app.MapSignalSync();
 
 app.MapGraphRoutes();
 app.MapAssociateRoutes();
+app.MapComponentsRoutes();
 app.MapFallbackToFile("index.html");
 
 app.Run();
