@@ -5,7 +5,9 @@ using Microsoft.AspNetCore.Components.WebAssembly.Hosting;
 using Renrenex.Client;
 using Renrenex.Client.Helpers;
 using Renrenex.Client.Models;
+using Renrenex.Components;
 using Renrenex.Components.Associates;
+using Renrenex.Components.PageTabs;
 using Renrenex.Shared;
 
 var builder = WebAssemblyHostBuilder.CreateDefault(args);
@@ -28,6 +30,10 @@ builder.Services.AddRenrenexComponents();
 
 // 013 InteractiveTable, 003 Associates: the firm's staff from Microsoft Graph (the stand-in server's /graph/v1.0)
 builder.Services.AddAssociates(builder.HostEnvironment.BaseAddress + "graph/v1.0");
+
+// 012 PageTabs: the tab strip of open pages
+builder.Services.AddScoped<AppEventsClientService>();
+builder.Services.AddScoped<PageTabsClientService>();
 
 var l_Host = builder.Build();
 // the associates are cached at start, which sets the current associate to the signed-in user

@@ -48,7 +48,7 @@ public partial class ContextMenu : ComponentBase
 
     private void OnCloseThisTab()
     {
-        this.PageTabsSrv.RemovePageTab(this.Context!.Url, closeWindow: true);
+        this.PageTabsSrv.RemovePageTab(this.Context!.Url, navigate: true);
         this.CloseMenu();
     }
 

@@ -2,7 +2,6 @@ using Renrenex.Components.Associates;
 using Renrenex.Shared;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Logging;
-using Microsoft.Graph.Models;
 using Microsoft.JSInterop;
 using System;
 using System.Collections.Generic;
@@ -96,8 +95,8 @@ namespace Renrenex.Components.PageTabs
 		private void OnLocationChanged(object sender, Microsoft.AspNetCore.Components.Routing.LocationChangedEventArgs args)
 		{
 			m_PreviousUri = m_LastUri;
-			m_LastUri = ActiveTab?.Url?.ToLower();
-			m_Logger.LogInformation(new EventId(1, "LocationChanged"), "[{0}] -> [{1}]", m_LastUri, args.Location.Replace(m_NavManager.BaseUri, ""));
+			m_LastUri = args.Location.Replace(m_NavManager.BaseUri, "").ToLower();
+			m_Logger.LogInformation(new EventId(1, "LocationChanged"), "[{0}] -> [{1}]", m_PreviousUri, m_LastUri);
 
 			string l_JoinedUri = GetGroupedUri(m_LastUri);
 			var l_FilteredTabs = m_Tabs.Where(fun => fun.Url.ToLower() == m_LastUri || (!string.IsNullOrWhiteSpace(l_JoinedUri) && fun.Url.StartsWith(l_JoinedUri, StringComparison.CurrentCultureIgnoreCase)) || (fun.IncludeSubPaths && m_LastUri.StartsWith(fun.Url.ToLower())));
@@ -113,6 +112,7 @@ namespace Renrenex.Components.PageTabs
 				else
 					ActiveTab = l_FilteredTabs.First();
 			}
+			TabsUpdated?.Invoke(this, null);
 		}
 
 		#endregion

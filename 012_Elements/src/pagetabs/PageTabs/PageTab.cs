@@ -4,7 +4,6 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using System.Linq;
 using Renrenex.Shared;
-using Renrenex.Shared.Interfaces;
 using Renrenex.Shared.Helpers;
 using Microsoft.AspNetCore.Components.Web;
 using System.Drawing;

@@ -12,7 +12,7 @@ public partial class TabsPanel
     {
         builder.OpenElement(0, "div");
         builder.AddAttribute(1, "class", "TabsPanel d-flex flex-row" + (TabsPanelSrv.Count <= 1 ? " collapsed" : "") + " " + (m_IsDragging ? "dragging" : ""));
-        builder.AddAttribute(2, "oncontextmenu", EventCallback.Factory.Create<MouseEventArgs>(this, args => { if (m_ContextMenuPageTab != null && m_ContextMenuPageTab.Url == "") m_ContextMenuPageTab = null; m_ContextMenu.ShowMenu(args.ClientX + 1, args.OffsetY + 1, m_ContextMenuPageTab); m_ContextMenuPageTab = null; }));
+        builder.AddAttribute(2, "oncontextmenu", EventCallback.Factory.Create<MouseEventArgs>(this, args => { if (m_ContextMenuPageTab != null && m_ContextMenuPageTab.Url == "") m_ContextMenuPageTab = null; m_ContextMenu.ShowMenu(args.ClientX + 1, args.ClientY + 1, m_ContextMenuPageTab); m_ContextMenuPageTab = null; }));
         builder.AddEventPreventDefaultAttribute(3, "oncontextmenu", true);
         builder.AddElementReferenceCapture(4, element => m_TabsPanel = element);
 
@@ -38,10 +38,13 @@ public partial class TabsPanel
         builder.OpenElement(16, "div");
         builder.AddAttribute(17, "class", "tabpanel-tabs-overflow" + (m_IsBleedingOut ? " show" : ""));
 
-        builder.OpenComponent<PageTab>(18);
-        builder.AddComponentParameter(19, "Page", TabsPanelSrv.ActiveTab);
-        builder.AddComponentParameter(20, "DisableDragDrop", true);
-        builder.CloseComponent();
+        if (TabsPanelSrv.ActiveTab != null)
+        {
+            builder.OpenComponent<PageTab>(18);
+            builder.AddComponentParameter(19, "Page", TabsPanelSrv.ActiveTab);
+            builder.AddComponentParameter(20, "DisableDragDrop", true);
+            builder.CloseComponent();
+        }
 
         builder.OpenElement(21, "div");
         builder.AddAttribute(22, "class", "tabs-overflow-toggle");
@@ -65,7 +68,7 @@ public partial class TabsPanel
         foreach (UserPageTab l_PageTab in TabsPanelSrv.OrderBy(fun => fun.SortOrder).Skip(1).ToArray())
         {
             builder.OpenElement(36, "tr");
-            builder.AddAttribute(37, "class", l_PageTab.InstanceId == TabsPanelSrv.ActiveTab.InstanceId ? "active" : "");
+            builder.AddAttribute(37, "class", l_PageTab.InstanceId == TabsPanelSrv.ActiveTab?.InstanceId ? "active" : "");
             builder.AddAttribute(38, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => NavManager.NavigateTo(l_PageTab.Url, replace: false, forceLoad: false)));
 
             builder.OpenElement(39, "td");
@@ -96,7 +99,7 @@ public partial class TabsPanel
             builder.AddAttribute(51, "class", "close");
             builder.AddEventStopPropagationAttribute(52, "onpointerdown", true);
             builder.AddEventStopPropagationAttribute(53, "onclick", true);
-            builder.AddAttribute(54, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => TabsPanelSrv.RemovePageTab(l_PageTab.Url, closeWindow: true)));
+            builder.AddAttribute(54, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => TabsPanelSrv.RemovePageTab(l_PageTab.Url, navigate: true)));
             builder.AddMarkupContent(55, "<div class=\"noselect\" title=\"close page tab\">X</div>");
             builder.CloseElement();
 
