@@ -6,6 +6,8 @@ using Renrenex.Client;
 using Renrenex.Client.Helpers;
 using Renrenex.Client.Models;
 using Renrenex.Components;
+using Renrenex.Components.Associates;
+using Renrenex.Components.PageTabs;
 using Renrenex.Components.SignalSync.Shared;
 using Renrenex.Shared;
 
@@ -27,8 +29,18 @@ builder.Services.AddCascadingAuthenticationState();
 // 011 Renrenex.Components: the shared controls' services
 builder.Services.AddRenrenexComponents();
 
+// 013 InteractiveTable, 003 Associates: the firm's staff from Microsoft Graph (the stand-in server's /graph/v1.0)
+builder.Services.AddAssociates(builder.HostEnvironment.BaseAddress + "graph/v1.0");
+
+// 012 PageTabs: the tab strip of open pages
+builder.Services.AddScoped<AppEventsClientService>();
+builder.Services.AddScoped<PageTabsClientService>();
+
 // 001 help documents, on SignalSync, whose failed calls go to the error trap
 builder.Services.AddHelp();
 builder.Services.AddScoped<IErrorTrap, LoggingErrorTrap>();
 
-await builder.Build().RunAsync();
+var l_Host = builder.Build();
+// the associates are cached at start, which sets the current associate to the signed-in user
+l_Host.Services.GetRequiredService<AssociateClientService>().CacheAssociates();
+await l_Host.RunAsync();

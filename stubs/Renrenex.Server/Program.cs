@@ -4,6 +4,7 @@ using Microsoft.AspNetCore.Authentication;
 using Renrenex.Server;
 using Renrenex.Server.Routes;
 using Renrenex.Server.SignalSync;
+using Renrenex.Server.Routes;
 
 var builder = WebApplication.CreateBuilder(args);
 builder.WebHost.UseStaticWebAssets();
@@ -12,6 +13,7 @@ builder.Services.AddAuthentication(StandInTokenHandler.c_Scheme)
     .AddScheme<AuthenticationSchemeOptions, StandInTokenHandler>(StandInTokenHandler.c_Scheme, null);
 builder.Services.AddAuthorization();
 builder.Services.AddSignalSync();
+builder.Services.AddSingleton<AssociateDirectory>();
 
 var app = builder.Build();
 
@@ -23,6 +25,9 @@ app.UseAuthorization();
 app.MapSignalSync();
 app.MapHelpRoutes();
 
+app.MapGraphRoutes();
+app.MapAssociateRoutes();
+app.MapComponentsRoutes();
 app.MapFallbackToFile("index.html");
 
 app.Run();
