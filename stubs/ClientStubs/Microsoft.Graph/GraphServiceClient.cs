@@ -150,6 +150,8 @@ public class EntityRequest<T> : GraphRequest
     public async Task<T> GetAsync() => await Client.ReadAsync<T>(await Client.SendAsync(HttpMethod.Get, RequestUrl, Headers));
 
     public async Task<GraphResponse<T>> GetResponseAsync() => new(await Client.SendAsync(HttpMethod.Get, RequestUrl, Headers));
+
+    public async Task<T> PutAsync(T entity) => await Client.ReadAsync<T>(await Client.SendAsync(HttpMethod.Put, RequestUrl, Headers, entity));
 }
 
 public class CollectionRequest<T, TPage> : GraphRequest where TPage : CollectionPage<T>, new()

@@ -1,5 +1,6 @@
 using System.Net;
 using Bunit;
+using Microsoft.Graph;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.DependencyInjection;
 using Renrenex.Components.Associates;
@@ -28,6 +29,23 @@ public class AssociatesTests : IClassFixture<WebApplicationFactory<Program>>
         Assert.Equal("Blair", (await l_Service.GetAssociate("BLAIR.demo@company.example")).FirstName);
         Assert.Equal("Blair", (await l_Service.GetAssociateByUserName("WDA1003")).FirstName);
         Assert.Equal("Dana", (await l_Service.GetAssociate()).FirstName);
+    }
+
+    [Fact]
+    public async Task AddActivity_IsListedInTheActivities()
+    {
+        using var l_Hub = new HubServices(m_Factory);
+        var l_Service = l_Hub.Services.GetRequiredService<AssociateClientService>();
+
+        l_Service.AddActivity("/project/24-00112", "project/24-00112", "24-00112", "project page");
+        UserActivity[] l_Activities = [];
+        for (int l_Try = 0; l_Try < 50 && l_Activities.Length == 0; l_Try++, await Task.Delay(100))
+            l_Activities = await l_Service.GetActivities();
+
+        var l_Activity = Assert.Single(l_Activities);
+        Assert.Equal("24-00112", l_Activity.VisualElements.DisplayText);
+        Assert.Equal("http://localhost/project/24-00112", l_Activity.ActivationUrl);
+        Assert.NotNull(l_Activity.LastModifiedDateTime);
     }
 
     [Fact]

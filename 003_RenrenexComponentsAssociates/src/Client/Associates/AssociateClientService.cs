@@ -379,6 +379,14 @@ namespace Renrenex.Components.Associates
 
         public async Task AddActivityAsync(UserActivity activity)
         {
+            try
+            {
+                await m_GraphClient.Me.Activities[activity.AppActivityId].Request().PutAsync(activity);
+            }
+            catch (Exception wtf)
+            {
+                Logger.LogError(wtf, "failed to add activity");
+            }
         }
 
         public async Task<DirectoryObject[]> GetGroupMembership(string userPrincipalName = null)
