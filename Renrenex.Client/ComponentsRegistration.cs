@@ -13,6 +13,7 @@ public static class ComponentsRegistration
         services.AddScoped<TG.Blazor.IndexedDB.IndexedDBManager>();
         services.AddScoped<Blazored.SessionStorage.ISessionStorageService, Blazored.SessionStorage.SessionStorageService>();
         services.AddScoped<MouseCaptureClientService>();
+        services.AddScoped<BrowserResizeClientService>();
         services.AddScoped<ClickedOutsideClientService>();
         services.AddScoped<BootstrapClientService>();
         services.AddScoped<NotificationClientService>();

@@ -5,6 +5,9 @@ using Microsoft.AspNetCore.Components.WebAssembly.Hosting;
 using Renrenex.Client;
 using Renrenex.Client.Helpers;
 using Renrenex.Client.Models;
+using Renrenex.Components;
+using Renrenex.Components.ImageViewer.Services;
+using Renrenex.Components.NetworkIO;
 using Renrenex.Shared;
 
 var builder = WebAssemblyHostBuilder.CreateDefault(args);
@@ -24,5 +27,11 @@ builder.Services.AddCascadingAuthenticationState();
 
 // 011 Renrenex.Components: the shared controls' services
 builder.Services.AddRenrenexComponents();
+
+// 002 ImageViewer: photos, 360° panoramas and PDFs, and the services its viewers and 004's photo pages inject
+builder.Services.AddImageView();
+builder.Services.AddScoped<QuestionAttachmentClientService>();
+builder.Services.AddScoped<PrintJSClientService>();
+builder.Services.AddScoped<NetworkIOClientService>();
 
 await builder.Build().RunAsync();

@@ -68,6 +68,9 @@
         exitFullScreen: id => document.fullscreenElement ? document.exitFullscreen() : null
     });
 
+    // BrowserResizeClientService: the window was resized
+    window.addEventListener('resize', () => DotNet.invokeMethodAsync('Renrenex.Components', 'OnBrowserResized'));
+
     // MouseCaptureClientService: pointer capture by element or element id
     Object.assign(window, {
         captureMouse: (elementOrId, pointerId) => { try { elementOf(elementOrId)?.setPointerCapture(pointerId); } catch { /* the pointer is no longer down */ } },
@@ -122,6 +125,9 @@
             l_Canvas.width = l_Viewport.width;
             l_Canvas.height = l_Viewport.height;
             await l_Page.render({ canvas: l_Canvas, viewport: l_Viewport }).promise;
+            // the page's thumbnail (PDFViewer), when it has one
+            const l_Thumb = byId(`${canvasId}-thumb`);
+            if (l_Thumb) l_Thumb.src = l_Canvas.toDataURL('image/png');
             await DotNet.invokeMethodAsync(c_Assembly, 'OnPageRendered', pdfId, page, canvasId);
         },
         canvasToPng: canvasId => byId(canvasId).toDataURL('image/png')

@@ -2,6 +2,7 @@
 // it serves the built client and the routes the client's services call, on 127.0.0.1 only.
 using Microsoft.AspNetCore.Authentication;
 using Renrenex.Server;
+using Renrenex.Server.Routes;
 using Renrenex.Server.SignalSync;
 
 var builder = WebApplication.CreateBuilder(args);
@@ -21,6 +22,7 @@ app.UseAuthentication();
 app.UseAuthorization();
 app.MapSignalSync();
 
+app.MapNetworkIORoutes();
 app.MapFallbackToFile("index.html");
 
 app.Run();

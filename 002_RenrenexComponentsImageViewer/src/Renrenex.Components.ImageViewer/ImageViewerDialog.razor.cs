@@ -17,7 +17,7 @@ namespace Renrenex.Components.ImageViewer
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
             builder.OpenComponent<DialogBox>(0);
-            builder.AddComponentParameter(1, "DialogType", DialogTypes.Close);
+            builder.AddComponentParameter(1, "DialogType", DialogTypes.Cancel);
             builder.AddComponentParameter(2, "Title", "image viewer");
             builder.AddComponentParameter(3, "DialogResponce", EventCallback.Factory.Create<DialogResults>(this, async () =>
             {

@@ -20,7 +20,7 @@ namespace Renrenex.Components.ImageViewer {
 
         protected override void BuildRenderTree(RenderTreeBuilder __builder) {
             __builder.OpenComponent<DialogBox>(0);
-            __builder.AddComponentParameter(1, "DialogType", DialogTypes.Close);
+            __builder.AddComponentParameter(1, "DialogType", DialogTypes.Cancel);
             __builder.AddComponentParameter(2, "Title", "file viewer: " + m_FilePath?.Substring(m_FilePath.LastIndexOf("/") + 1));
             __builder.AddComponentParameter(3, "DialogResponce", EventCallback.Factory.Create<DialogResults>(this, responce => {
                 m_PdfViewerDialog.CloseDialog();

@@ -345,7 +345,7 @@ namespace Renrenex.Components.ImageViewer
             {
                 return;
             }
-            m_TouchHandler.Touched(new TouchHandler.TouchActionEventArgs(e.PointerId, TouchHandler.TouchActionType.Down, new Vector2((float)(e.OffsetX - m_TouchHandler.ViewportSize.X * 0.5), (float)(e.OffsetY - m_TouchHandler.ViewportSize.Y * 0.5))));
+            m_TouchHandler.Touched(new TouchHandler.TouchActionEventArgs(e.PointerId, TouchHandler.TouchActionType.Pressed, new Vector2((float)(e.OffsetX - m_TouchHandler.ViewportSize.X * 0.5), (float)(e.OffsetY - m_TouchHandler.ViewportSize.Y * 0.5)), 0, true));
 
             await MouseCaptureSrv.CaptureMouse("img-dragger", e.PointerId);
         }
@@ -358,7 +358,7 @@ namespace Renrenex.Components.ImageViewer
                 return;
             }
 
-            m_TouchHandler.Touched(new TouchHandler.TouchActionEventArgs(e.PointerId, TouchHandler.TouchActionType.Up, new Vector2((float)(e.OffsetX - m_TouchHandler.ViewportSize.X * 0.5), (float)(e.OffsetY - m_TouchHandler.ViewportSize.Y * 0.5))));
+            m_TouchHandler.Touched(new TouchHandler.TouchActionEventArgs(e.PointerId, TouchHandler.TouchActionType.Released, new Vector2((float)(e.OffsetX - m_TouchHandler.ViewportSize.X * 0.5), (float)(e.OffsetY - m_TouchHandler.ViewportSize.Y * 0.5)), 0, false));
 
             await MouseCaptureSrv.ReleaseMouse("img-dragger", e.PointerId);
 
@@ -369,7 +369,7 @@ namespace Renrenex.Components.ImageViewer
             {
                 return;
             }
-            m_TouchHandler.Touched(new TouchHandler.TouchActionEventArgs(e.PointerId, TouchHandler.TouchActionType.Move, new Vector2((float)(e.OffsetX - m_TouchHandler.ViewportSize.X * 0.5), (float)(e.OffsetY - m_TouchHandler.ViewportSize.Y * 0.5))));
+            m_TouchHandler.Touched(new TouchHandler.TouchActionEventArgs(e.PointerId, TouchHandler.TouchActionType.Moved, new Vector2((float)(e.OffsetX - m_TouchHandler.ViewportSize.X * 0.5), (float)(e.OffsetY - m_TouchHandler.ViewportSize.Y * 0.5)), 0, e.Buttons != 0));
         }
         private void OnMouseWheel(WheelEventArgs e)
         {
@@ -377,7 +377,7 @@ namespace Renrenex.Components.ImageViewer
             {
                 return;
             }
-            m_TouchHandler.Touched(new TouchHandler.TouchActionEventArgs(-1, TouchHandler.TouchActionType.Scroll, new Vector2((float)(e.OffsetX - m_TouchHandler.ViewportSize.X * 0.5), (float)(e.OffsetY - m_TouchHandler.ViewportSize.Y * 0.5)), (int)-e.DeltaY));
+            m_TouchHandler.Touched(new TouchHandler.TouchActionEventArgs(-1, TouchHandler.TouchActionType.Wheel, new Vector2((float)(e.OffsetX - m_TouchHandler.ViewportSize.X * 0.5), (float)(e.OffsetY - m_TouchHandler.ViewportSize.Y * 0.5)), (int)-e.DeltaY, false));
         }
 
         private void OnKeyPress(KeyboardEventArgs args)
