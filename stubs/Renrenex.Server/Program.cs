@@ -22,6 +22,7 @@ app.UseAuthentication();
 app.UseAuthorization();
 app.MapSignalSync();
 
+app.MapComponentsRoutes();
 app.MapNetworkIORoutes();
 app.MapFallbackToFile("index.html");
 
