@@ -7,6 +7,8 @@ using Renrenex.Client.Helpers;
 using Renrenex.Client.Models;
 using Renrenex.Components;
 using Renrenex.Components.Associates;
+using Renrenex.Components.ImageViewer.Services;
+using Renrenex.Components.NetworkIO;
 using Renrenex.Components.PageTabs;
 using Renrenex.Components.SignalSync.Shared;
 using Renrenex.Shared;
@@ -39,6 +41,12 @@ builder.Services.AddScoped<PageTabsClientService>();
 // 001 help documents, on SignalSync, whose failed calls go to the error trap
 builder.Services.AddHelp();
 builder.Services.AddScoped<IErrorTrap, LoggingErrorTrap>();
+
+// 002 ImageViewer: photos, 360° panoramas and PDFs, and the services its viewers and 004's photo pages inject
+builder.Services.AddImageView();
+builder.Services.AddScoped<QuestionAttachmentClientService>();
+builder.Services.AddScoped<PrintJSClientService>();
+builder.Services.AddScoped<NetworkIOClientService>();
 
 var l_Host = builder.Build();
 // the associates are cached at start, which sets the current associate to the signed-in user

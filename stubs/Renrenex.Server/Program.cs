@@ -27,6 +27,7 @@ app.MapHelpRoutes();
 app.MapGraphRoutes();
 app.MapAssociateRoutes();
 app.MapComponentsRoutes();
+app.MapNetworkIORoutes();
 app.MapFallbackToFile("index.html");
 
 app.Run();
