@@ -1,3 +1,5 @@
+using System.ComponentModel.DataAnnotations.Schema;
+
 namespace Renrenex.Shared;
 
 /// <summary>
@@ -6,5 +8,6 @@ namespace Renrenex.Shared;
 public class Transmittal : DbDocument
 {
     public string ProjectNumber { get; set; }
+    [ForeignKey(nameof(ProjectNumber))]
     public Project Project { get; set; }
 }

@@ -24,4 +24,6 @@ public class TransmittalOriginal
     public string CreatedBy { get; set; }
     public DateTime Modified { get; set; }
     public string ModifiedBy { get; set; }
+    public List<TransmittalRecipientOriginal> Recipients { get; set; }
+    public List<TransmittalRemarkOriginal> Remarks { get; set; }
 }

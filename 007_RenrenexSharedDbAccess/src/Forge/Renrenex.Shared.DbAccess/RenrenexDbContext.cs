@@ -432,10 +432,10 @@ public class RenrenexDbContext : DbContext
             {
                 Id = 11, // see _PredefinedTiles.RecordTypeId, start at 11
                 DashboardId = 1, // see _PredefinedTiles.RecordDashboardId
-                Title = "quality control",
+                Name = "quality control",
                 Description = "quality control review packages that are due soon",
-                CoordinateX = 8, // see column on 14X18 grid
-                CoordinateY = 1,
+                Left = 8, // see column on 14X18 grid
+                Top = 1,
                 Width = 4,
                 Height = 4,
                 CanResize = true,
@@ -451,10 +451,10 @@ public class RenrenexDbContext : DbContext
             {
                 Id = 1, // see _PredefinedTiles.RecordTypeId, start at 1
                 DashboardId = 1,
-                Title = "calendar",
+                Name = "calendar",
                 Description = "upcoming events",
-                CoordinateX = 4,
-                CoordinateY = 1,
+                Left = 4,
+                Top = 1,
                 Width = 4,
                 Height = 4,
                 CanResize = true,
@@ -470,9 +470,9 @@ public class RenrenexDbContext : DbContext
             {
                 Id = 2, // see _PredefinedTiles.RecordTypeId, start at 2
                 DashboardId = 1,
-                Title = "phone list",
-                CoordinateX = 1,
-                CoordinateY = 11,
+                Name = "phone list",
+                Left = 1,
+                Top = 11,
                 Width = 7,
                 Height = 6,
                 CanResize = true,
@@ -488,14 +488,14 @@ public class RenrenexDbContext : DbContext
             {
                 Id = 3, // see _PredefinedTiles.RecordTypeId, start at 3
                 DashboardId = 1,
-                Title = "the red thread",
+                Name = "the red thread",
                 Description = "company intranet",
-                CoordinateX = 1,
-                CoordinateY = 5,
+                Left = 1,
+                Top = 5,
                 Width = 1,
                 Height = 2,
                 CanResize = true,
-                URL = "http://intranet.company.example",
+                Href = "http://intranet.company.example",
                 OpenInTab = false,
                 Created = tmstm,
                 CreatedBy = "admin@company.example",
@@ -506,13 +506,13 @@ public class RenrenexDbContext : DbContext
             {
                 Id = 4, // see _PredefinedTiles.RecordTypeId, start at 4
                 DashboardId = 1,
-                Title = "travel request",
+                Name = "travel request",
                 Description = "create a new form",
-                CoordinateX = 1,
-                CoordinateY = 7,
+                Left = 1,
+                Top = 7,
                 Width = 1,
                 Height = 2,
-                URL = "forge/forms/new/2",
+                Href = "forge/forms/new/2",
                 OpenInTab = false,
                 Created = tmstm,
                 CreatedBy = "admin@company.example",
@@ -523,13 +523,13 @@ public class RenrenexDbContext : DbContext
             {
                 Id = 5, // see _PredefinedTiles.RecordTypeId, start at 5
                 DashboardId = 1,
-                Title = "rendering request",
+                Name = "rendering request",
                 Description = "create a new form",
-                CoordinateX = 2,
-                CoordinateY = 7,
+                Left = 2,
+                Top = 7,
                 Width = 1,
                 Height = 2,
-                URL = "forge/forms/new/1",
+                Href = "forge/forms/new/1",
                 OpenInTab = false,
                 Created = tmstm,
                 CreatedBy = "admin@company.example",
@@ -540,12 +540,12 @@ public class RenrenexDbContext : DbContext
             {
                 Id = 6, // see _PredefinedTiles.RecordTypeId, start at 6
                 DashboardId = 1,
-                Title = "client report",
-                CoordinateX = 1,
-                CoordinateY = 9,
+                Name = "client report",
+                Left = 1,
+                Top = 9,
                 Width = 1,
                 Height = 2,
-                URL = "forge/reports/new/1",
+                Href = "forge/reports/new/1",
                 OpenInTab = false,
                 Created = tmstm,
                 CreatedBy = "admin@company.example",
@@ -556,12 +556,12 @@ public class RenrenexDbContext : DbContext
             {
                 Id = 7, // see _PredefinedTiles.RecordTypeId, start at 7
                 DashboardId = 1,
-                Title = "client report",
-                CoordinateX = 2,
-                CoordinateY = 9,
+                Name = "client report",
+                Left = 2,
+                Top = 9,
                 Width = 1,
                 Height = 2,
-                URL = "forge/reports/new/2",
+                Href = "forge/reports/new/2",
                 OpenInTab = false,
                 Created = tmstm,
                 CreatedBy = "admin@company.example",
@@ -575,9 +575,9 @@ public class RenrenexDbContext : DbContext
             {
                 Id = 8, // see _PredefinedTiles.RecordTypeId, start at 8
                 DashboardId = 1,
-                Title = "columbus",
-                CoordinateX = 8,
-                CoordinateY = 11,
+                Name = "columbus",
+                Left = 8,
+                Top = 11,
                 TimeZone = "America/New_York",
                 Military = false,
                 Created = tmstm,
@@ -589,9 +589,9 @@ public class RenrenexDbContext : DbContext
             {
                 Id = 9, // see _PredefinedTiles.RecordTypeId, start at 9
                 DashboardId = 1,
-                Title = "irvine",
-                CoordinateX = 8,
-                CoordinateY = 13,
+                Name = "irvine",
+                Left = 8,
+                Top = 13,
                 TimeZone = "America/Los_Angeles",
                 Military = false,
                 Created = tmstm,
@@ -603,9 +603,9 @@ public class RenrenexDbContext : DbContext
             {
                 Id = 10, // see _PredefinedTiles.RecordTypeId, start at 10
                 DashboardId = 1,
-                Title = "mumbai",
-                CoordinateX = 8,
-                CoordinateY = 15,
+                Name = "mumbai",
+                Left = 8,
+                Top = 15,
                 TimeZone = "Asia/Calcutta",
                 Military = false,
                 Created = tmstm,
@@ -620,10 +620,10 @@ public class RenrenexDbContext : DbContext
             {
                 Id = 12, // see _PredefinedTiles.RecordTypeId, start at 12
                 DashboardId = 1,
-                Title = "my associate",
+                Name = "my associate",
                 Description = "",
-                CoordinateX = 1,
-                CoordinateY = 1,
+                Left = 1,
+                Top = 1,
                 Width = 4,
                 Height = 3,
                 CanResize = true,

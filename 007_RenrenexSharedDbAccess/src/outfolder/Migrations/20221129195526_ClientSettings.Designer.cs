@@ -6,8 +6,6 @@ using Microsoft.EntityFrameworkCore.Migrations;
 
 namespace Renrenex.Shared.DbAccess.Migrations;
 
-[DbContext(typeof(RenrenexDbContext))]
-[Migration("20221129195526_ClientSettings")]
 public partial class ClientSettings : Migration
 {
     protected override void Up(MigrationBuilder migrationBuilder)
@@ -18,22 +16,22 @@ public partial class ClientSettings : Migration
 			{
 				Id = table.Column<int>(type: "int", nullable: false)
 					.Annotation("SqlServer:Identity", "1, 1"),
-				QueryCount = table.Column<string>(type: "nvarchar(3)", maxLength: 3, nullable: true),
-				MaximumDaysBack = table.Column<string>(type: "nvarchar(2)", maxLength: 2, nullable: true),
-				HourSliceSize = table.Column<string>(type: "nvarchar(9)", maxLength: 9, nullable: true),
-				LastUsedPostTypes = table.Column<string>(type: "nvarchar(max)", nullable: false),
-				EnabledProviders = table.Column<string>(type: "nvarchar(max)", nullable: false),
-				ExcludedSources = table.Column<string>(type: "nvarchar(max)", nullable: true),
-				SearchKeywordHistory = table.Column<string>(type: "nvarchar(max)", nullable: false),
-				PitchProKeyId = table.Column<DateTime>(type: "datetime2", nullable: false),
-				PitchProKeyStartDate = table.Column<string>(type: "nvarchar(max)", nullable: false),
-				PitchProKeyEndDate = table.Column<string>(type: "nvarchar(max)", nullable: true),
-				SpeechProKeyId = table.Column<DateTime>(type: "datetime2", nullable: false),
-				SpeechProKeyStartDate = table.Column<string>(type: "nvarchar(max)", nullable: false),
-				SpeechProKeyEndDate = table.Column<string>(type: "nvarchar(max)", nullable: true),
-				SentimentProKeyId = table.Column<DateTime>(type: "datetime2", nullable: true),
-				SentimentProKeyStartDate = table.Column<string>(type: "nvarchar(max)", nullable: true),
-				SentimentProKeyEndDate = table.Column<string>(type: "nvarchar(max)", nullable: true)
+				ClientCode = table.Column<string>(type: "nvarchar(3)", maxLength: 3, nullable: true),
+				ConceptCode = table.Column<string>(type: "nvarchar(2)", maxLength: 2, nullable: true),
+				ProjectCode = table.Column<string>(type: "nvarchar(9)", maxLength: 9, nullable: true),
+				Section = table.Column<string>(type: "nvarchar(max)", nullable: false),
+				Key = table.Column<string>(type: "nvarchar(max)", nullable: false),
+				SubKey = table.Column<string>(type: "nvarchar(max)", nullable: true),
+				Value = table.Column<string>(type: "nvarchar(max)", nullable: false),
+				Created = table.Column<DateTime>(type: "datetime2", nullable: false),
+				CreatedBy = table.Column<string>(type: "nvarchar(max)", nullable: false),
+				CreatedByUid = table.Column<string>(type: "nvarchar(max)", nullable: true),
+				Modified = table.Column<DateTime>(type: "datetime2", nullable: false),
+				ModifiedBy = table.Column<string>(type: "nvarchar(max)", nullable: false),
+				ModifiedByUid = table.Column<string>(type: "nvarchar(max)", nullable: true),
+				Deleted = table.Column<DateTime>(type: "datetime2", nullable: true),
+				DeletedBy = table.Column<string>(type: "nvarchar(max)", nullable: true),
+				DeletedByUid = table.Column<string>(type: "nvarchar(max)", nullable: true)
 			},
 			constraints: table =>
 			{
