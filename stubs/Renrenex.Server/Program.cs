@@ -2,6 +2,8 @@
 // it serves the built client and the routes the client's services call, on 127.0.0.1 only.
 using Microsoft.AspNetCore.Authentication;
 using Renrenex.Server;
+using Renrenex.Server.Routes;
+using Renrenex.Server.SignalSync;
 
 var builder = WebApplication.CreateBuilder(args);
 builder.WebHost.UseStaticWebAssets();
@@ -9,6 +11,8 @@ builder.WebHost.UseStaticWebAssets();
 builder.Services.AddAuthentication(StandInTokenHandler.c_Scheme)
     .AddScheme<AuthenticationSchemeOptions, StandInTokenHandler>(StandInTokenHandler.c_Scheme, null);
 builder.Services.AddAuthorization();
+builder.Services.AddSignalSync();
+builder.Services.AddSingleton<AssociateDirectory>();
 builder.Services.AddRenrenexData();
 
 var app = builder.Build();
@@ -18,7 +22,12 @@ app.UseStaticFiles();
 app.UseRouting();
 app.UseAuthentication();
 app.UseAuthorization();
+app.MapSignalSync();
+app.MapHelpRoutes();
 
+app.MapGraphRoutes();
+app.MapAssociateRoutes();
+app.MapComponentsRoutes();
 app.MapFallbackToFile("index.html");
 
 app.Run();

@@ -15,6 +15,7 @@ using Renrenex.Shared;
 using Microsoft.AspNetCore.Components.Web;
 
 using Timer = System.Timers.Timer;
+using TinyEditor = TinyMCE.Blazor.Editor;
 
 namespace Renrenex.Components
 {
@@ -403,7 +404,7 @@ namespace Renrenex.Components
         private async void SearchTimer_Elapsed(Object? p_Sender, ElapsedEventArgs p_Args)
         {
             m_SearchTimer!.Stop();
-            await ProcessValidation();
+            await InvokeAsync(ProcessValidation);
         }
 
         private async Task ProcessValidation()
