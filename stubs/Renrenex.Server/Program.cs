@@ -13,6 +13,7 @@ builder.Services.AddAuthentication(StandInTokenHandler.c_Scheme)
 builder.Services.AddAuthorization();
 builder.Services.AddSignalSync();
 builder.Services.AddSingleton<AssociateDirectory>();
+builder.Services.AddRenrenexData();
 
 var app = builder.Build();
 
