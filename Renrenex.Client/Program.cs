@@ -5,7 +5,9 @@ using Microsoft.AspNetCore.Components.WebAssembly.Hosting;
 using Renrenex.Client;
 using Renrenex.Client.Helpers;
 using Renrenex.Client.Models;
+using Renrenex.Components.PointCloudViewer.Client;
 using Renrenex.Shared;
+using SolleNex.AccuView.Shared.Shared.Configuration.Options;
 
 var builder = WebAssemblyHostBuilder.CreateDefault(args);
 builder.RootComponents.Add<App>("#app");
@@ -21,5 +23,9 @@ builder.Services.AddScoped(fun => fun.GetRequiredService<IHttpClientFactory>().C
 builder.Services.AddSignInStandIn<WDUserAccount, AccountFactory>();
 builder.Services.AddAuthorizationCore(fun => fun.AddHubAuthorization());
 builder.Services.AddCascadingAuthenticationState();
+
+// the point-cloud viewer (006) and the app settings it reads
+builder.Services.AddPointCloudViewer();
+builder.Services.Configure<ClientAppSettingsOptions>(builder.Configuration.GetSection("ClientAppSettings"));
 
 await builder.Build().RunAsync();

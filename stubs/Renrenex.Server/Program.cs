@@ -2,6 +2,7 @@
 // it serves the built client and the routes the client's services call, on 127.0.0.1 only.
 using Microsoft.AspNetCore.Authentication;
 using Renrenex.Server;
+using Renrenex.Server.Routes;
 
 var builder = WebApplication.CreateBuilder(args);
 builder.WebHost.UseStaticWebAssets();
@@ -18,6 +19,7 @@ app.UseRouting();
 app.UseAuthentication();
 app.UseAuthorization();
 
+app.MapPointCloudRoutes();
 app.MapFallbackToFile("index.html");
 
 app.Run();

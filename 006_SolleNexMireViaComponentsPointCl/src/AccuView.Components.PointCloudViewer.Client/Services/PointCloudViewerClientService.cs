@@ -408,10 +408,10 @@ namespace Renrenex.Components.PointCloudViewer.Client.Services
                 });
                 await l_JSModule.InvokeVoidAsync("addScanPositions", m_CancellationTokenSource.Token, JsonSerializer.Serialize(l_Positions), l_AzureBlobSAS);
                 int l_ChunkSize = 30000000;
-                for(int i=0; i <= l_PointDataLength/l_ChunkSize; i ++)
+                for(int i=0; (long)i * l_ChunkSize < l_PointDataLength; i ++)
                 {
                     await l_JSModule.InvokeVoidAsync("addPoints", m_CancellationTokenSource.Token, 
-                                                fileId, l_PointDataStart + (long)i * l_ChunkSize, l_ChunkSize, l_AzureBlobSAS);
+                                                fileId, l_PointDataStart + (long)i * l_ChunkSize, Math.Min(l_ChunkSize, l_PointDataLength - (long)i * l_ChunkSize), l_AzureBlobSAS);
                 }
                 return true;
             }
@@ -454,7 +454,7 @@ namespace Renrenex.Components.PointCloudViewer.Client.Services
 
                     ZoomToCursor = await GetZoomToCursor();
                     ClipBetweenTarget = await GetClipBetweenTarget();
-                    IsLook = await GetOrbitLook();
+                    IsOrbit = await GetOrbitLook();
                     IsInvertX = await GetInvertX();
                     IsInvertY = await GetInvertY();
                 }

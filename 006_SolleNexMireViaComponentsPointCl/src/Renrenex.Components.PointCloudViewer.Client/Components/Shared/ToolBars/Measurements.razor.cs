@@ -15,7 +15,7 @@ namespace Renrenex.Components.PointCloudViewer.Client.Shared.ToolBars {
             __builder.AddComponentParameter(5, "ShowOnHover", false);
             __builder.AddComponentParameter(6, "ShowOnClick", true);
             __builder.AddComponentParameter(7, "MoveToEndOfDOM", false);
-            __builder.AddComponentParameter(8, "Position", (object)DropDown.DropDownPosition.BottomRight);
+            __builder.AddComponentParameter(8, "Position", (object)(DropDown.DropDownPosition.Bottom | DropDown.DropDownPosition.Right));
             __builder.AddComponentParameter(9, "Shown", this.Shown);
             __builder.AddComponentParameter(10, "ShownChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<bool>((object)this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback((object)this, __value => this.Shown = __value, this.Shown)));
             __builder.AddAttribute(11, "ControlBody", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {

@@ -19,14 +19,14 @@ namespace Renrenex.Components.PointCloudViewer.Client.Shared.ToolBars
 
         protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
         {
-            __builder.OpenComponent<global::Renrenex.Components.PointCloudViewer.Client.Shared.ToolBars.DropDown>(0);
+            __builder.OpenComponent<global::Renrenex.Components.DropDown>(0);
             __builder.AddComponentParameter(1, "AdditionalClasses", (object)(string)("hub-icon-xlarge"));
             __builder.AddComponentParameter(2, "CloseOnClickOutside", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(true));
             __builder.AddComponentParameter(3, "CloseOnClick", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(true));
             __builder.AddComponentParameter(4, "ShowOnHover", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(false));
             __builder.AddComponentParameter(5, "ShowOnClick", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(true));
             __builder.AddComponentParameter(6, "MoveToEndOfDOM", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(false));
-            __builder.AddComponentParameter(7, "Position", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Renrenex.Components.PointCloudViewer.Client.Shared.ToolBars.DropDown.DropDownPosition>(global::Renrenex.Components.PointCloudViewer.Client.Shared.ToolBars.DropDown.DropDownPosition.BottomLeft));
+            __builder.AddComponentParameter(7, "Position", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Renrenex.Components.DropDown.DropDownPosition>(global::Renrenex.Components.DropDown.DropDownPosition.Bottom | global::Renrenex.Components.DropDown.DropDownPosition.Left));
             __builder.AddAttribute(8, "ControlBody", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {
                 __builder2.OpenElement(9, "button");
                 __builder2.AddAttribute(10, "class", "btn btn-outline-light px-2 border-0");
