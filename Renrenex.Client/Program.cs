@@ -24,6 +24,9 @@ builder.Services.AddSignInStandIn<WDUserAccount, AccountFactory>();
 builder.Services.AddAuthorizationCore(fun => fun.AddHubAuthorization());
 builder.Services.AddCascadingAuthenticationState();
 
+// 011 Renrenex.Components: the shared controls' services
+builder.Services.AddRenrenexComponents();
+
 // the point-cloud viewer (006) and the app settings it reads
 builder.Services.AddPointCloudViewer();
 builder.Services.Configure<ClientAppSettingsOptions>(builder.Configuration.GetSection("ClientAppSettings"));
