@@ -5,13 +5,15 @@ using Microsoft.AspNetCore.Components.WebAssembly.Hosting;
 using Renrenex.Client;
 using Renrenex.Client.Helpers;
 using Renrenex.Client.Models;
-using Renrenex.Components;
 using Renrenex.Components.Associates;
 using Renrenex.Components.ImageViewer.Services;
 using Renrenex.Components.NetworkIO;
 using Renrenex.Components.PageTabs;
+using Renrenex.Components.PointCloudViewer.Client;
 using Renrenex.Components.SignalSync.Shared;
+using Renrenex.Components;
 using Renrenex.Shared;
+using SolleNex.AccuView.Shared.Shared.Configuration.Options;
 
 var builder = WebAssemblyHostBuilder.CreateDefault(args);
 builder.RootComponents.Add<App>("#app");
@@ -47,6 +49,10 @@ builder.Services.AddImageView();
 builder.Services.AddScoped<QuestionAttachmentClientService>();
 builder.Services.AddScoped<PrintJSClientService>();
 builder.Services.AddScoped<NetworkIOClientService>();
+
+// the point-cloud viewer (006) and the app settings it reads
+builder.Services.AddPointCloudViewer();
+builder.Services.Configure<ClientAppSettingsOptions>(builder.Configuration.GetSection("ClientAppSettings"));
 
 var l_Host = builder.Build();
 // the associates are cached at start, which sets the current associate to the signed-in user

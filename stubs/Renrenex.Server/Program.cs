@@ -29,6 +29,7 @@ app.MapGraphRoutes();
 app.MapAssociateRoutes();
 app.MapComponentsRoutes();
 app.MapNetworkIORoutes();
+app.MapPointCloudRoutes();
 app.MapFallbackToFile("index.html");
 
 app.Run();
