@@ -5,7 +5,9 @@ using Microsoft.AspNetCore.Components.WebAssembly.Hosting;
 using Renrenex.Client;
 using Renrenex.Client.Helpers;
 using Renrenex.Client.Models;
+using Renrenex.Components.ScanMapViewer.Client;
 using Renrenex.Shared;
+using SolleNex.AccuView.Shared.Shared.Services;
 
 var builder = WebAssemblyHostBuilder.CreateDefault(args);
 builder.RootComponents.Add<App>("#app");
@@ -24,5 +26,9 @@ builder.Services.AddCascadingAuthenticationState();
 
 // 011 Renrenex.Components: the shared controls' services
 builder.Services.AddRenrenexComponents();
+
+// 005 scan-map viewer and the field services it works on (SignalSync)
+builder.Services.AddScanMapViewer();
+builder.Services.AddScoped<FieldServicesClientService>();
 
 await builder.Build().RunAsync();

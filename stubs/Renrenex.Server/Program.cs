@@ -2,6 +2,7 @@
 // it serves the built client and the routes the client's services call, on 127.0.0.1 only.
 using Microsoft.AspNetCore.Authentication;
 using Renrenex.Server;
+using Renrenex.Server.FieldServices;
 using Renrenex.Server.SignalSync;
 
 var builder = WebApplication.CreateBuilder(args);
@@ -20,6 +21,7 @@ app.UseRouting();
 app.UseAuthentication();
 app.UseAuthorization();
 app.MapSignalSync();
+app.MapFieldServicesRoutes();
 
 app.MapFallbackToFile("index.html");
 

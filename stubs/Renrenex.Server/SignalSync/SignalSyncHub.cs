@@ -2,6 +2,7 @@
 // A client's remote call arrives as Call(service, method, args) and runs the public method of that name on a new
 // instance of the hub service registered under the service name; the service fires its events through Clients.
 using System.Reflection;
+using System.Security.Claims;
 using System.Text.Json;
 using Microsoft.AspNetCore.SignalR;
 using Microsoft.Extensions.Options;
@@ -13,6 +14,9 @@ public abstract class SignalSyncHubService
 {
     // the calling connection's clients: Caller, Others, All
     public IHubCallerClients Clients { get; set; }
+
+    // the signed-in user of the calling connection
+    public ClaimsPrincipal User { get; set; }
 }
 
 public class SignalSyncHub : Hub
@@ -30,6 +34,7 @@ public class SignalSyncHub : Hub
     {
         SignalSyncHubService l_Service = m_Services.GetRequiredKeyedService<SignalSyncHubService>(service);
         l_Service.Clients = Clients;
+        l_Service.User = Context.User;
 
         MethodInfo l_Method = l_Service.GetType().GetMethod(method) ?? throw new HubException($"{service} has no method {method}");
         object[] l_Args = l_Method.GetParameters().Select((fun, index) => args[index].Deserialize(fun.ParameterType, m_JsonOptions)).ToArray();
@@ -46,6 +51,7 @@ public static class SignalSyncRoutes
     {
         services.AddSignalR();
         services.AddKeyedTransient<SignalSyncHubService, ChannelHubService>("Channel");
+        services.AddKeyedTransient<SignalSyncHubService, FieldServices.FieldServicesHubService>("FieldServices");
         return services;
     }
 

@@ -51,7 +51,7 @@ namespace Renrenex.Shared
         {
         }
 
-        protected bool SetProperty(object value, [System.Runtime.CompilerServices.CallerMemberName] string propertyName = null, bool raisePropertyChanged = true)
+        protected bool SetProperty(object value, [System.Runtime.CompilerServices.CallerMemberName] string propertyName = null, bool raisePropertyChanged = true, bool fireEventEvenOnNoChange = false)
         {
             object l_OriginalValue = null;
 
@@ -74,7 +74,7 @@ namespace Renrenex.Shared
                 }
             }
 
-            if (l_Changed)
+            if (l_Changed || fireEventEvenOnNoChange)
             {
                 lock (m_PropertyValues)
                     m_PropertyValues[hash] = value;

@@ -16,13 +16,13 @@ namespace Renrenex.Components.ScanMapViewer.Client.Shared
         {
             builder.OpenComponent<DialogBox>(0);
             builder.AddComponentParameter(1, "Title", "delete scanner tag");
-            builder.AddComponentParameter(2, "DialogType", DialogTypes.YesCancel);
+            builder.AddComponentParameter(2, "DialogType", DialogTypes.OkCancel);
             builder.AddComponentParameter(3, "ButtonYesOkTitle", "yes/delete");
             builder.AddComponentParameter(4, "ButtonCancelTitle", "no/cancel");
             builder.AddComponentParameter(5, "DialogResponce",
                 EventCallback.Factory.Create<DialogResults>(this, (DialogResults responce) =>
                 {
-                    if (responce == DialogResults.Yes)
+                    if (responce == DialogResults.YesOk)
                     {
                         ScanMapViewerSrv.DeleteSelectedGraphic();
                     }

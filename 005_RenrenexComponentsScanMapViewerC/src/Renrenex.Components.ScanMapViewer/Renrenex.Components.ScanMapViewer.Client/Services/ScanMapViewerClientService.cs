@@ -263,7 +263,7 @@ namespace Renrenex.Components.ScanMapViewer.Client.Services
         {
             RectangleGraphic l_Rect = new()
             {
-                ColorString = "#4FC2F8",
+                ColorString = "255,79,194,248",
                 Height = 500,
                 Width = 500,
                 Location = new Vector2(x, y),
