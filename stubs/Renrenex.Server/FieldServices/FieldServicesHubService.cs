@@ -11,7 +11,7 @@ namespace Renrenex.Server.FieldServices;
 
 public static class FieldServicesStore
 {
-    public static readonly List<Scanner> Scanners = [new() { Id = "scanner-1", Name = "Scanner 1", ColorString = "violet" }, new() { Id = "scanner-2", Name = "Scanner 2", ColorString = "gold" }];
+    public static readonly List<Scanner> Scanners = [new() { Id = "scanner-1", Name = "Scanner 1", ColorString = "violet", NextIndex = 1 }, new() { Id = "scanner-2", Name = "Scanner 2", ColorString = "gold", NextIndex = 1 }];
     public static readonly List<IconTag> IconTags = [new() { Name = "door", FileId = "icon-door.png" }, new() { Name = "stairs", FileId = "icon-stairs.png" }];
     public static readonly List<SitePlan> SitePlans = [new() { Id = "1", FileId = "siteplan-1.png", IconScale = 1f, Project = new() { Id = "24001", Name = "24001-Tower" }, Created = DateTime.UtcNow, CreatedBy = "seed", Modified = DateTime.UtcNow, ModifiedBy = "seed" }];
     public static readonly List<Graphic> Graphics = new();

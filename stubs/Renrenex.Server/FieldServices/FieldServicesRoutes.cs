@@ -3,6 +3,7 @@
 // graphics exported as PDF (PDFsharp).
 using Microsoft.AspNetCore.StaticFiles;
 using PdfSharp.Drawing;
+using PdfSharp.Fonts;
 using PdfSharp.Pdf;
 using SolleNex.AccuView.Shared.Shared;
 using SolleNex.AccuView.Shared.Shared.Graphics;
@@ -18,6 +19,8 @@ public static class FieldServicesRoutes
     {
         string l_BlobFolder = Path.Combine(app.Environment.ContentRootPath, "data", "blobs");
         string BlobPath(string fileId) => Path.Combine(l_BlobFolder, Path.GetFileName(fileId ?? ""));
+        if (GlobalFontSettings.FontResolver == null)
+            GlobalFontSettings.FontResolver = new MachineFontResolver();
 
         app.MapGet("api/storageblob/download", (string fileId) =>
         {
@@ -28,7 +31,7 @@ public static class FieldServicesRoutes
             return Results.File(l_Path, l_ContentType ?? "application/octet-stream");
         });
 
-        app.MapGet("api/fieldservices/graphics/{sitePlanId}", (string sitePlanId) => Results.Json(FieldServicesStore.GetGraphics<Graphic>(sitePlanId).Cast<object>()));
+        app.MapGet("api/fieldservices/graphics/{sitePlanId}", (string sitePlanId) => Results.Json(new List<object>(FieldServicesStore.GetGraphics<Graphic>(sitePlanId))));
 
         app.MapGet("api/exporttopdf/export/{projectId}/{sitePlanId}", (string projectId, string sitePlanId) =>
         {
@@ -79,4 +82,18 @@ public static class FieldServicesRoutes
                 break;
         }
     }
+}
+
+// PDFsharp finds no fonts by itself on Linux: every family is drawn with a sans-serif TrueType font of this machine.
+public class MachineFontResolver : IFontResolver
+{
+    private static readonly Lazy<string> m_FontFile = new(() => new[] { "/usr/share/fonts", "/usr/local/share/fonts", Environment.GetFolderPath(Environment.SpecialFolder.Fonts) }
+        .Where(fun => fun != "" && Directory.Exists(fun))
+        .SelectMany(fun => Directory.EnumerateFiles(fun, "*.ttf", SearchOption.AllDirectories))
+        .OrderBy(fun => !Path.GetFileName(fun).Contains("Sans", StringComparison.OrdinalIgnoreCase)).ThenBy(fun => Path.GetFileName(fun).Length)
+        .FirstOrDefault() ?? throw new FileNotFoundException("no TrueType font on this machine"));
+
+    public FontResolverInfo ResolveTypeface(string familyName, bool bold, bool italic) => new("machine-font");
+
+    public byte[] GetFont(string faceName) => File.ReadAllBytes(m_FontFile.Value);
 }
