@@ -70,7 +70,7 @@ public class SignalSyncTests : IClassFixture<SignalSyncTests.Server>
         m_Server.StartServer();
     }
 
-    private async Task<T> Connected<T>(T client) where T : SignalSyncBaseClientService
+    internal static async Task<T> Connected<T>(T client) where T : SignalSyncBaseClientService
     {
         var l_Connected = new TaskCompletionSource();
         client.ConnectionStateChanged += (a, b) => l_Connected.TrySetResult();
@@ -82,7 +82,7 @@ public class SignalSyncTests : IClassFixture<SignalSyncTests.Server>
     }
 
     // the app's sign-in stand-in hands out the token
-    private static IAccessTokenProvider TokenProvider() =>
+    internal static IAccessTokenProvider TokenProvider() =>
         new SignInStandIn<WDUserAccount>(new ConfigurationBuilder().AddInMemoryCollection([new("SignIn:Email", "tester@renrenex.test")]).Build(), null);
 
     private EchoClientService NewEchoClient() => new(m_ErrorTrap, m_Server.CreateClient(), TokenProvider());
