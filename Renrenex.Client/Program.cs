@@ -10,10 +10,12 @@ using Renrenex.Components.ImageViewer.Services;
 using Renrenex.Components.NetworkIO;
 using Renrenex.Components.PageTabs;
 using Renrenex.Components.PointCloudViewer.Client;
+using Renrenex.Components.ScanMapViewer.Client;
 using Renrenex.Components.SignalSync.Shared;
 using Renrenex.Components;
 using Renrenex.Shared;
 using SolleNex.AccuView.Shared.Shared.Configuration.Options;
+using SolleNex.AccuView.Shared.Shared.Services;
 
 var builder = WebAssemblyHostBuilder.CreateDefault(args);
 builder.RootComponents.Add<App>("#app");
@@ -53,6 +55,10 @@ builder.Services.AddScoped<NetworkIOClientService>();
 // the point-cloud viewer (006) and the app settings it reads
 builder.Services.AddPointCloudViewer();
 builder.Services.Configure<ClientAppSettingsOptions>(builder.Configuration.GetSection("ClientAppSettings"));
+
+// 005 scan-map viewer and the field services it works on (SignalSync)
+builder.Services.AddScanMapViewer();
+builder.Services.AddScoped<FieldServicesClientService>();
 
 var l_Host = builder.Build();
 // the associates are cached at start, which sets the current associate to the signed-in user
