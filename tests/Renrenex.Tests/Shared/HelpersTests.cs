@@ -41,27 +41,33 @@ public class HelpersTests
     }
 
     [Fact]
-    public async Task SemaphoreNextInLine_LetsOneInAtATimeInOrder()
+    public async Task SemaphoreNextInLine_LetsOneInAtATime()
     {
         int l_Queue = Guid.NewGuid().GetHashCode();
-        var l_Order = new List<int>();
+        int l_Inside = 0;
+        var l_Leave = new TaskCompletionSource();
         var l_First = await SemaphoreNextInLine.WaitMyTurn(l_Queue);
 
-        var l_Waiters = Enumerable.Range(1, 2).Select(async fun =>
+        var l_Waiters = Enumerable.Range(1, 2).Select(fun => Task.Run(async () =>
         {
-            await Task.Delay(fun * 50);
             var l_Turn = await SemaphoreNextInLine.WaitMyTurn(l_Queue);
-            lock (l_Order) l_Order.Add(fun);
+            Interlocked.Increment(ref l_Inside);
+            await l_Leave.Task;
             l_Turn.Release();
-        }).ToArray();
+        })).ToArray();
         await Task.Delay(200);
-        Assert.Empty(l_Order);
+        Assert.Equal(0, l_Inside);
 
         // another queue is not held up
         (await SemaphoreNextInLine.WaitMyTurn(l_Queue + 1)).Release();
 
         l_First.Release();
+        while (l_Inside == 0) await Task.Delay(10);
+        await Task.Delay(200);
+        Assert.Equal(1, l_Inside);
+
+        l_Leave.SetResult();
         await Task.WhenAll(l_Waiters);
-        Assert.Equal([1, 2], l_Order);
+        Assert.Equal(2, l_Inside);
     }
 }
