@@ -390,7 +390,7 @@ namespace Renrenex.Components.Dashboards
         
         private async Task OnDeleteDialogResponse(DialogResults response)
         {
-            if (response == DialogResults.Yes)  ViewModel.DeleteDashboard();
+            if (response == DialogResults.YesOk)  ViewModel.DeleteDashboard();
             await m_DeleteDashboard.CloseDialogAsync();
         }
 

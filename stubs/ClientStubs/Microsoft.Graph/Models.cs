@@ -80,6 +80,14 @@ public class Presence : Entity
 
 public class Event : Entity
 {
+    public string Subject { get; set; }
+    public DateTimeTimeZone Start { get; set; }
+}
+
+public class DateTimeTimeZone
+{
+    public string DateTime { get; set; }
+    public string TimeZone { get; set; }
 }
 
 public class GraphServiceChatsCollectionResponse

@@ -16,7 +16,7 @@ namespace Renrenex.Components.Dashboards.Tiles
     [Authorize("authenticated")]
     [TileGalleryItem(Name = "quality control", Description = "quality control review packages that are due soon"
     , Height = 8, Width = 9, SchemaType = typeof(DashboardTile_QualityControl))]
-    public class QualityControlTile : DashboardTileBase<DashboardTile>
+    public class QualityControlTile : DashboardTileBase<Shared.DashboardTile>
     {
         private Type m_QCDashboard;
 

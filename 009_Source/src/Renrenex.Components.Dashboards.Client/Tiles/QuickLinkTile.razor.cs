@@ -45,7 +45,7 @@ namespace Renrenex.Components.Dashboards.Tiles
                 //remote applications are offered as a download of an .rdp file
                 builder.OpenElement(2, "a");
                 builder.AddAttribute(3, "href", Tile.Href);
-                builder.AddAttribute(4, "download", ((DashboardTile)Tile).Name + ".rdp");
+                builder.AddAttribute(4, "download", ((Shared.DashboardTile)Tile).Name + ".rdp");
                 builder.AddAttribute(5, "title", "launch: " + Tile.Href);
                 builder.AddAttribute(6, "class", "text-black w-100");
                 builder.OpenRegion(7);
@@ -56,7 +56,7 @@ namespace Renrenex.Components.Dashboards.Tiles
                 builder.OpenElement(8, "a");
                 builder.AddAttribute(9, "class", "btn btn-light py-1 px-1 ms-2 ms-auto me-2 my-auto lh-1");
                 builder.AddAttribute(10, "href", Tile.Href);
-                builder.AddAttribute(11, "download", ((DashboardTile)Tile).Name + ".rdp");
+                builder.AddAttribute(11, "download", ((Shared.DashboardTile)Tile).Name + ".rdp");
                 builder.AddAttribute(12, "title", "launch: " + Tile.Href);
                 builder.AddContent(13, "launch");
                 builder.CloseElement();

@@ -14,7 +14,7 @@ namespace Renrenex.Components.Dashboards.Tiles
     [Authorize("authenticated")]
     [TileGalleryItem(Name = "upcoming calendar", Description = "your upcoming calendar appointments"
     , Height = 8, Width = 8, SchemaType = typeof(DashboardTile_CalendarUpcoming))]
-    public class UpcomingCalendarTitle : DashboardTileBase<DashboardTile>
+    public class UpcomingCalendarTitle : DashboardTileBase<Shared.DashboardTile>
     {
         #region data members
         private List<Event> m_Events = new List<Event>();

@@ -30,7 +30,11 @@ public class PeopleTile : DashboardTileBase<Components.Dashboards.Shared.Dashboa
         );
         __builder.CloseComponent();
         __builder.AddMarkupContent(9, "\r\n\r\n");
-        _ = __builder.CreateInteractiveTable<Associate>(10, 11, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck($"db-tile-phonelist-{((Renrenex.Shared.DbDocument)Tile).Id}"), 12, AssociateSrv, 13, "w-100 pb-2 px-2", 14, (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {
+        __builder.OpenComponent<InteractiveTable<Associate>>(10);
+        __builder.AddComponentParameter(11, "Id", $"db-tile-phonelist-{((Renrenex.Shared.DbDocument)Tile).Id}");
+        __builder.AddComponentParameter(12, "FilterableService", AssociateSrv);
+        __builder.AddComponentParameter(13, "AdditionalClasses", "w-100 pb-2 px-2");
+        __builder.AddComponentParameter(14, "Header", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {
             __builder2.OpenElement(15, "div");
             __builder2.AddAttribute(16, "class", "d-flex flex-column");
             __builder2.OpenElement(17, "div");
@@ -50,10 +54,12 @@ public class PeopleTile : DashboardTileBase<Components.Dashboards.Shared.Dashboa
             __builder2.CloseElement();
             __builder2.CloseElement();
         }
-        ), 27, (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {
+        ));
+        __builder.AddComponentParameter(27, "Columns", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {
             __builder2.AddMarkupContent(28, "<th></th>\r\n        <th></th>");
         }
-        ), 29, (Microsoft.AspNetCore.Components.RenderFragment<Renrenex.Shared.Associate>)((associate) => (__builder2) => {
+        ));
+        __builder.AddComponentParameter(29, "RowTemplate", (Microsoft.AspNetCore.Components.RenderFragment<Renrenex.Shared.Associate>)((associate) => (__builder2) => {
             __builder2.OpenElement(30, "tr");
             __builder2.AddAttribute(31, "style", "cursor: pointer;");
             __builder2.AddAttribute(32, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, async () =>
@@ -91,10 +97,12 @@ public class PeopleTile : DashboardTileBase<Components.Dashboards.Shared.Dashboa
             __builder2.CloseElement();
             __builder2.CloseElement();
         }
-        ), 51, (__value) => {
-            m_InteractiveTable = __value;
+        ));
+        __builder.AddComponentReferenceCapture(51, (__value) => {
+            m_InteractiveTable = (InteractiveTable<Associate>)__value;
         }
         );
+        __builder.CloseComponent();
     }
     private DialogBox m_AssCard;
     private Associate m_AssCardAss;

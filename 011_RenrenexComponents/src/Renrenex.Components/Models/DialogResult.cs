@@ -7,7 +7,9 @@ namespace Renrenex.Components
         Ok,
         YesNoCancel,
         OkCancel,
-        Unknown = Cancel
+        Unknown = Cancel,
+        X = Cancel,
+        OkNoCancel = YesNoCancel
     }
 
     public enum DialogResults

@@ -15,7 +15,7 @@ using Renrenex.Components.Dashboards.Shared;
 
 namespace Renrenex.Components.Dashboards;
 
-public class DashboardClientService : InteractiveTableClientService<Dashboard>
+public class DashboardClientService : InteractiveTableClientService<Shared.Dashboard>
 {
     private HttpClient m_HttpClient;
     private NotificationClientService m_NotificationService;
@@ -39,11 +39,11 @@ public class DashboardClientService : InteractiveTableClientService<Dashboard>
     }
 
     // get a list of dashboards the current user can view
-    public async Task<List<Dashboard>> Get()
+    public async Task<List<Shared.Dashboard>> Get()
     {
         try
         {
-            var l_Return = await m_HttpClient.GetFromJsonAsync<List<Dashboard>>($"api/dashboard", m_Options);
+            var l_Return = await m_HttpClient.GetFromJsonAsync<List<Shared.Dashboard>>($"api/dashboard", m_Options);
 
             l_Return.ForEach((dashboard) =>
             {
@@ -60,14 +60,14 @@ public class DashboardClientService : InteractiveTableClientService<Dashboard>
             Logger.LogError(wtf, "Failed to load dashboards");
         }
 
-        return new List<Dashboard>();
+        return new List<Shared.Dashboard>();
     }
 
-    public async Task<Dashboard> Get(int dashboardId, bool includeTiles)
+    public async Task<Shared.Dashboard> Get(int dashboardId, bool includeTiles)
     {
         try
         {
-            var l_Tiles = await m_HttpClient.GetFromJsonAsync<Dashboard>($"api/dashboard/{dashboardId}/{includeTiles}", m_Options);
+            var l_Tiles = await m_HttpClient.GetFromJsonAsync<Shared.Dashboard>($"api/dashboard/{dashboardId}/{includeTiles}", m_Options);
             var l_Return = l_Tiles;
 
             l_Return.Tiles.ToList().ForEach(x => x.Dashboard = l_Return);
@@ -79,16 +79,16 @@ public class DashboardClientService : InteractiveTableClientService<Dashboard>
             Logger.LogError(wtf, $"Failed to load dashboard: [{dashboardId}]");
         }
 
-        return new Dashboard();
+        return new Shared.Dashboard();
     }
 
     // get a list of tiles for one dashboard
-    public async Task<List<DashboardTile>> GetTiles(Dashboard dashboard)
+    public async Task<List<Shared.DashboardTile>> GetTiles(Shared.Dashboard dashboard)
     {
         try
         {
             // gets the associated tiles for this dashboard
-            var l_Return = await m_HttpClient.GetFromJsonAsync<List<DashboardTile>>($"api/dashboard/gettiles/{dashboard.Id}", m_Options);
+            var l_Return = await m_HttpClient.GetFromJsonAsync<List<Shared.DashboardTile>>($"api/dashboard/gettiles/{dashboard.Id}", m_Options);
 
             l_Return.ForEach((tile) =>
             {
@@ -107,7 +107,7 @@ public class DashboardClientService : InteractiveTableClientService<Dashboard>
     }
 
     // update a dashboard
-    public async Task<bool> Update(Dashboard dashboard, bool isGlobal = false)
+    public async Task<bool> Update(Shared.Dashboard dashboard, bool isGlobal = false)
     {
         try
         {
@@ -125,7 +125,7 @@ public class DashboardClientService : InteractiveTableClientService<Dashboard>
     }
 
     // create new dashboard
-    public async Task<bool> Create(Dashboard dashboard, bool isGlobal = false)
+    public async Task<bool> Create(Shared.Dashboard dashboard, bool isGlobal = false)
     {
         try
         {
@@ -146,7 +146,7 @@ public class DashboardClientService : InteractiveTableClientService<Dashboard>
         return false;
     }
 
-    public async Task Delete(Dashboard dashboard, bool isGlobal = false)
+    public async Task Delete(Shared.Dashboard dashboard, bool isGlobal = false)
     {
         try
         {

@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using Renrenex.Components.InteractiveTable.Client;
 using Renrenex.Shared;
 using Renrenex.Shared.Helpers;
+using Renrenex.Components.Dashboards.Shared;
 
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
@@ -20,7 +21,7 @@ namespace Renrenex.Components.Dashboards.Tiles;
 [TileGalleryItem(Name = "phone list", Description = "a list of all WD associates", Height = 12, Width = 10, SchemaType = typeof(Components.Dashboards.Shared.DashboardTile_Phonelist))]
 public partial class PhoneListTile
 {
-	private Components.Dashboards.Shared.DialogBox m_AssCard;
+	private DialogBox m_AssCard;
 	private Associate m_AssCardAss;
 
 	InteractiveTable<Associate> m_InteractiveTable;

@@ -7,7 +7,7 @@ namespace Renrenex.Components.Dashboards.Tiles
 {
     [Authorize(Policy = "authenticated")]
     [TileGalleryItem(Name = "my associate", Description = "a display of your current information", Height = 8, Width = 8, SchemaType = typeof(DashboardTile_Associate))]
-    public class CurrentAssociateTile : DashboardTileBase<DashboardTile>
+    public class CurrentAssociateTile : DashboardTileBase<Shared.DashboardTile>
     {
         [Inject] private AssociateClientService AssSrv { get; set; } = null;
         Renrenex.Shared.Associate m_CurrentAssociate;

@@ -3,6 +3,7 @@ using Renrenex.Components.Dashboards.Shared;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using System.Timers;
+using TinyEditor = TinyMCE.Blazor.Editor;
 
 namespace Renrenex.Components.Dashboards.Tiles
 {

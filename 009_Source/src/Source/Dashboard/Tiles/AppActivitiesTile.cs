@@ -8,7 +8,7 @@ namespace Renrenex.Components.Dashboards.Tiles
 {
     [Authorize(Policy = "authenticated")]
     [TileGalleryItem(Name = "activities", Description = "a list of your activities inside of hub", Height = 10, Width = 8, SchemaType = typeof(DashboardTile_Activities))]
-    public class AppActivitiesTile : DashboardTileBase<DashboardTile>
+    public class AppActivitiesTile : DashboardTileBase<Shared.DashboardTile>
     {
         [Inject] private NavigationManager NavManager { get; set; } = null;
         [Inject] private UserSettingsClientService UserSettingsSrv { get; set; } = null;

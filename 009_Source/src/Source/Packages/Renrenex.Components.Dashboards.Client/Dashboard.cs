@@ -18,7 +18,7 @@ namespace Renrenex.Components.Dashboards
     public class DashboardViewModel : IDisposable
     {
         public event EventHandler StateHasChanged;
-        public List<Dashboard> Dashboards { get; private set; } = new List<Dashboard>();
+        public List<Shared.Dashboard> Dashboards { get; private set; } = new List<Shared.Dashboard>();
         public bool AllowDrawing { get; set; } = true;
 
         public DashboardViewModel(DashboardClientService dashboardService, UserSettingsClientService userSettingsService)
@@ -28,7 +28,7 @@ namespace Renrenex.Components.Dashboards
             m_UserSettingsService = userSettingsService;
         }
 
-        public Dashboard ActiveDashboard
+        public Shared.Dashboard ActiveDashboard
         {
             get => m_ActiveDashboard;
             set
@@ -60,7 +60,7 @@ namespace Renrenex.Components.Dashboards
             }
         }
 
-        public DashboardTile DraggingTile { get; private set; } = null;
+        public Shared.DashboardTile DraggingTile { get; private set; } = null;
         public bool IsEditing { get; private set; } = false;
         public bool HasChanges { get; private set; } = false;
         public bool IsGlobalActive => ActiveDashboard == null || ActiveDashboard.IsGlobal;
@@ -160,7 +160,7 @@ namespace Renrenex.Components.Dashboards
 
         public void NewDashboard()
         {
-            ActiveDashboard = new Dashboard()
+            ActiveDashboard = new Shared.Dashboard()
             {
                 Name = "My New Dashboard",
                 Created = DateTime.UtcNow, CreatedBy = AssociateClientService.CurrentAssociate.Email,
@@ -305,7 +305,7 @@ namespace Renrenex.Components.Dashboards
             tile.Dashboard = ActiveDashboard;
             tile.Modified = tile.Created = DateTime.UtcNow;
             tile.ModifiedBy = tile.CreatedBy = "client";
-            ActiveDashboard.Tiles.Add((DashboardTile)tile);
+            ActiveDashboard.Tiles.Add((Shared.DashboardTile)tile);
             tile.PropertyChanged += OnPropertyChanged;
 
             StateHasChanged?.Invoke(this, null);
@@ -328,7 +328,7 @@ namespace Renrenex.Components.Dashboards
             StateHasChanged?.Invoke(this, null);
         }
 
-        public Dashboard Clone()
+        public Shared.Dashboard Clone()
         {
             var l_Clone = ActiveDashboard.Clone();
             l_Clone.Id = 0;
@@ -349,7 +349,7 @@ namespace Renrenex.Components.Dashboards
             return l_Clone;
         }
         
-        public void DeleteTile(DashboardTile tile)
+        public void DeleteTile(Shared.DashboardTile tile)
         {
             tile.Deleted = DateTime.UtcNow;
             tile.DeletedBy = AssociateClientService.CurrentAssociate.Email;
@@ -359,7 +359,7 @@ namespace Renrenex.Components.Dashboards
         }
         
         
-        public void DragFromGallaryStarted(DashboardTile tile)
+        public void DragFromGallaryStarted(Shared.DashboardTile tile)
             => DraggingTile = tile;
 
         public void DragFromGallaryFinished(IDashboardTile tile)
@@ -371,7 +371,7 @@ namespace Renrenex.Components.Dashboards
         public void DragFromGallaryCanceled(IDashboardTile tile)
             => DraggingTile = null;
         
-        Dashboard m_ActiveDashboard;
+        Shared.Dashboard m_ActiveDashboard;
         
         DashboardClientService m_DashboardService;
         UserSettingsClientService m_UserSettingsService;

@@ -107,7 +107,7 @@ namespace Renrenex.Components.Dashboards
             }
         }
 
-        private Timer m_PushTilesTimer;
+        private System.Timers.Timer m_PushTilesTimer;
 
 
         private float Top => TilesToRem(Tile.Top == 0 ? 1:Tile.Top) + c_TileMargin_Rem;
@@ -128,7 +128,7 @@ namespace Renrenex.Components.Dashboards
         {
             if (firstRender)
             {
-                m_PushTilesTimer = new Timer()
+                m_PushTilesTimer = new System.Timers.Timer()
                 {
                     AutoReset = false,
                     Enabled = false,
