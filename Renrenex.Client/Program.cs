@@ -6,6 +6,7 @@ using Renrenex.Client;
 using Renrenex.Client.Helpers;
 using Renrenex.Client.Models;
 using Renrenex.Components.Associates;
+using Renrenex.Components.Dashboards;
 using Renrenex.Components.ImageViewer.Services;
 using Renrenex.Components.NetworkIO;
 using Renrenex.Components.PageTabs;
@@ -59,6 +60,10 @@ builder.Services.Configure<ClientAppSettingsOptions>(builder.Configuration.GetSe
 // 005 scan-map viewer and the field services it works on (SignalSync)
 builder.Services.AddScanMapViewer();
 builder.Services.AddScoped<FieldServicesClientService>();
+
+// 009 Dashboards: the home page's dashboard
+builder.Services.AddScoped<DashboardClientService>();
+builder.Services.AddScoped<DashboardViewModel>();
 
 var l_Host = builder.Build();
 // the associates are cached at start, which sets the current associate to the signed-in user

@@ -39,7 +39,7 @@ namespace Renrenex.Components.Dashboards.Tiles
         {
             try
             {
-                m_TimeZone = TimeZoneInfo.FindSystemTimeZoneById(m_LastTimeZone = Tile.TimeZone);
+                m_TimeZone = (m_LastTimeZone = Tile.TimeZone) == null ? TimeZoneInfo.Local : TimeZoneInfo.FindSystemTimeZoneById(m_LastTimeZone);
                 m_TileTime = TimeZoneInfo.ConvertTime(DateTime.Now, m_TimeZone);
 
                 m_UpdateTimer = new System.Timers.Timer(1000)
@@ -59,7 +59,7 @@ namespace Renrenex.Components.Dashboards.Tiles
         private void UpdateTimer_Elapsed(object sender, ElapsedEventArgs args)
         {
             if(m_LastTimeZone != Tile.TimeZone)
-                m_TimeZone = TimeZoneInfo.FindSystemTimeZoneById(m_LastTimeZone = Tile.TimeZone);
+                m_TimeZone = (m_LastTimeZone = Tile.TimeZone) == null ? TimeZoneInfo.Local : TimeZoneInfo.FindSystemTimeZoneById(m_LastTimeZone);
 
             m_TileTime = TimeZoneInfo.ConvertTime(DateTime.Now, m_TimeZone);
 

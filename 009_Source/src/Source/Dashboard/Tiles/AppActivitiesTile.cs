@@ -102,7 +102,7 @@ namespace Renrenex.Components.Dashboards.Tiles
             if (l_Activities != null)
             {
                 var l_CondencedEvents = new List<CondencedActivity>();
-                foreach (var l_Event in l_Activities.Where(fun => fun.CreatedDateTime.HasValue))
+                foreach (var l_Event in l_Activities.Where(fun => fun.LastModifiedDateTime.HasValue))
                 {
                     l_CondencedEvents.Add(
                         new CondencedActivity()

@@ -160,6 +160,7 @@ namespace Renrenex.Components.Dashboards
 
         public void NewDashboard()
         {
+            m_PreviousDashboardId = ActiveDashboard?.Id ?? 1;
             ActiveDashboard = new Shared.Dashboard()
             {
                 Name = "My New Dashboard",
@@ -332,6 +333,7 @@ namespace Renrenex.Components.Dashboards
         {
             var l_Clone = ActiveDashboard.Clone();
             l_Clone.Id = 0;
+            l_Clone.IsGlobal = false;
             l_Clone.Modified = l_Clone.Created = DateTime.UtcNow;
             l_Clone.ModifiedBy = l_Clone.CreatedBy = AssociateClientService.CurrentAssociate.Email;
 

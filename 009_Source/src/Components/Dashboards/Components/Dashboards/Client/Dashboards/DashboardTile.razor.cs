@@ -37,6 +37,7 @@ namespace Renrenex.Components.Dashboards
         private ElementReference m_Mover;
 
         private bool m_IsPointerDown = false;
+        private long m_PointerId = 1;
         private float m_AdditionY_Size, m_AdditionX_Size, m_AdditionY_Position, m_AdditionX_Position;
         private bool m_IsEditing = false;
         private bool m_IsDragging = false;
@@ -179,7 +180,7 @@ namespace Renrenex.Components.Dashboards
             if(args.Key == "Escape")
             {
                 await EditingChanged.InvokeAsync(m_IsEditing = false);
-                await MouseCapSrv.ReleaseMouse(m_Mover, 1);
+                await MouseCapSrv.ReleaseMouse(m_Mover, m_PointerId);
                 m_IsPointerDown = false;
 
 
@@ -208,6 +209,7 @@ namespace Renrenex.Components.Dashboards
             await m_Mover.FocusAsync(preventScroll: true);
 
             m_IsPointerDown = true;
+            m_PointerId = args.PointerId;
             if (IsDraggingTile) m_IsDragging = true;
             else
             {
@@ -270,7 +272,7 @@ namespace Renrenex.Components.Dashboards
                 if (!m_IsDragging) 
                 {
                     m_IsDragging = true;
-                    await MouseCapSrv.CaptureMouse(element, 1);
+                    await MouseCapSrv.CaptureMouse(element, m_PointerId);
                 }
                 
                 if (IsDraggingTile && m_LastY == 0 && m_LastY == 0)
@@ -321,7 +323,7 @@ namespace Renrenex.Components.Dashboards
             if(m_IsPointerDown && !m_IsDragging)
             {
                 m_IsDragging = true;
-                await MouseCapSrv.CaptureMouse(m_Mover, 1);
+                await MouseCapSrv.CaptureMouse(m_Mover, m_PointerId);
 
                 if (IsDraggingTile && m_LastY == 0 && m_LastY == 0)
                 {
