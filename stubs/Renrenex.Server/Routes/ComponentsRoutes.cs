@@ -42,5 +42,8 @@ public static class ComponentsRoutes
         return app;
     }
 
+    // a user's setting as the client stored it (JSON), for other routes (the dashboard a pinned tile goes to)
+    public static string UserSetting(ClaimsPrincipal user, string key, string additional = null) => m_UserSettings.GetValueOrDefault(SettingKey(user, key, additional));
+
     private static string SettingKey(ClaimsPrincipal user, string key, string additional) => $"{user.Identity.Name}/{key}/{additional}";
 }

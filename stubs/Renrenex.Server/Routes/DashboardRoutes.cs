@@ -97,11 +97,13 @@ public static class DashboardRoutes
                 return Results.Ok();
             });
 
-            // a pinned tile goes onto the global dashboard, or the user's dashboard changed last, at the first open space
+            // a pinned tile goes onto the global dashboard, or the user's dashboard shown last (else changed last), at the first open space
             l_Dashboard.MapPut(l_Prefix + "addtile", async (HttpRequest request, RenrenexDbContext db, ClaimsPrincipal user) =>
             {
                 var l_Tile = (DashboardTile)await request.ReadFromJsonAsync<IDashboardTile>(c_Json);
-                var l_Target = await Editable(db, user, l_Global).Include(fun => fun.Tiles).OrderByDescending(fun => fun.Modified).FirstOrDefaultAsync();
+                int.TryParse(ComponentsRoutes.UserSetting(user, "lastdashboard"), out var l_Last);
+                var l_Target = await Editable(db, user, l_Global).Include(fun => fun.Tiles)
+                    .OrderByDescending(fun => fun.Id == l_Last).ThenByDescending(fun => fun.Modified).FirstOrDefaultAsync();
                 if (l_Target == null)
                     return Results.NotFound();
 
