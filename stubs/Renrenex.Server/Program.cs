@@ -12,6 +12,7 @@ builder.Services.AddAuthentication(StandInTokenHandler.c_Scheme)
     .AddScheme<AuthenticationSchemeOptions, StandInTokenHandler>(StandInTokenHandler.c_Scheme, null);
 builder.Services.AddAuthorization();
 builder.Services.AddSignalSync();
+builder.Services.AddSingleton<AssociateDirectory>();
 
 var app = builder.Build();
 
@@ -21,7 +22,10 @@ app.UseRouting();
 app.UseAuthentication();
 app.UseAuthorization();
 app.MapSignalSync();
+app.MapHelpRoutes();
 
+app.MapGraphRoutes();
+app.MapAssociateRoutes();
 app.MapComponentsRoutes();
 app.MapNetworkIORoutes();
 app.MapFallbackToFile("index.html");
