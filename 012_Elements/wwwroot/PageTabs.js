@@ -1,4 +1,5 @@
-// PageTabs module (imported by PageTabsClientService): where the tabs of the strip stand, for dragging them.
+// PageTabs module (imported by PageTabsClientService): where the tabs of the strip stand, for dragging them;
+// (the window's resize event reaches BrowserResizeClientService through 011's global script).
 
 export function getPageTabsLocation() {
     return [...document.querySelectorAll('.tabpanel-tabs > .pagetab-container')].map(fun => {
