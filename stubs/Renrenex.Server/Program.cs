@@ -29,6 +29,7 @@ app.MapGraphRoutes();
 app.MapAssociateRoutes();
 app.MapComponentsRoutes();
 app.MapNetworkIORoutes();
+app.MapQuestionAttachmentRoutes();
 app.MapPointCloudRoutes();
 app.MapFallbackToFile("index.html");
 

@@ -12,10 +12,14 @@ public static class NetworkIORoutes
     private static readonly ConcurrentDictionary<string, int> m_Ids = new(StringComparer.OrdinalIgnoreCase);
     private static int m_LastId;
 
+    // where a path of the share (p:\..., or without the drive) lies in the data folder
+    public static string LocalPath(IWebHostEnvironment environment, string sharePath)
+        => Path.Combine(environment.ContentRootPath, c_ShareFolder, System.Text.RegularExpressions.Regex.Replace(sharePath ?? "", @"^[a-zA-Z]:", "").Replace('\\', '/').TrimStart('/'));
+
     public static void MapNetworkIORoutes(this WebApplication app)
     {
         string l_Root = Path.Combine(app.Environment.ContentRootPath, c_ShareFolder);
-        string l_Local(string path) => Path.Combine(l_Root, System.Text.RegularExpressions.Regex.Replace(path ?? "", @"^[a-zA-Z]:", "").Replace('\\', '/').TrimStart('/'));
+        string l_Local(string path) => LocalPath(app.Environment, path);
         string l_SharePath(string local) => Path.GetRelativePath(l_Root, local).Replace('/', '\\');
         int l_Id(string local) => m_Ids.GetOrAdd(l_SharePath(local), fun => Interlocked.Increment(ref m_LastId));
         NetworkDirectory l_Directory(string local) => new() { Id = l_Id(local), Name = Path.GetFileName(local), FullPath = l_SharePath(local) };

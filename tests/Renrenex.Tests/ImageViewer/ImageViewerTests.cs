@@ -1,5 +1,6 @@
 using System.Net.Http.Headers;
 using Bunit;
+using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.DependencyInjection;
@@ -85,5 +86,23 @@ public class ImageViewerTests : IClassFixture<WebApplicationFactory<Program>>
 
         l_Viewer.WaitForAssertion(() => Assert.Equal(isPanorama, l_Viewer.FindAll("#img-dragger").Count == 0));
         Assert.Equal(isPanorama ? 1 : 0, l_Module.Invocations.Count(fun => fun.Identifier == "loadImage" && (string)fun.Arguments[0] == "/productionfs/photo.jpg"));
+    }
+
+    [Fact]
+    public async Task QuestionAttachment_CreatedFromAShareFile_GivesBackItsBytes_UntilDeleted()
+    {
+        using var l_Context = SignedIn();
+        var l_Attachments = l_Context.Services.GetRequiredService<QuestionAttachmentClientService>();
+        string l_Folder = $@"p:\Projects\ABC120042 Sample Project\{c_Photos}\Level 1";
+
+        var l_Created = await l_Attachments.Create(new QuestionAttachment { Name = "survey-notes.pdf", Extention = ".pdf", Path = l_Folder }, 7);
+        var l_Data = await l_Attachments.GetData(l_Created.Id);
+        await l_Attachments.Delete(l_Created);
+
+        Assert.Equal(2, l_Created.NumberOfPages);
+        Assert.Equal("application/pdf", l_Data.Mime);
+        string l_Share = System.IO.Path.Combine(m_Factory.Services.GetRequiredService<IWebHostEnvironment>().ContentRootPath, "data", "productionfs");
+        Assert.Equal(await File.ReadAllBytesAsync(System.IO.Path.Combine(l_Share, l_Folder[3..].Replace('\\', '/'), "survey-notes.pdf")), l_Data.Image);
+        Assert.Null(await l_Attachments.Get(l_Created.Id));
     }
 }
