@@ -84,11 +84,11 @@ namespace Renrenex.Components.ImageViewer {
             __builder.AddMarkupContent(40, "\r\n\r\n");
             __builder.OpenComponent<StickyHeader>(41);
             __builder.AddComponentParameter(42, "Title", FolderName);
-            __builder.AddComponentParameter(43, "Id", FolderName.GetHashCode());
+            __builder.AddComponentParameter(43, "Id", (FolderName ?? "").GetHashCode());
             __builder.CloseComponent();
             __builder.AddMarkupContent(44, "\r\n");
             __builder.OpenElement(45, "div");
-            __builder.AddAttribute(46, "id", "photo-section-" + Math.Abs(FolderName.GetHashCode()).ToString());
+            __builder.AddAttribute(46, "id", "photo-section-" + Math.Abs((FolderName ?? "").GetHashCode()).ToString());
             __builder.AddAttribute(47, "class", "photo-tiles d-flex flex-wrap");
             __builder.AddAttribute(48, "b-2bpn0tqvg3");
             if (m_LoadingFiles) {

@@ -5,7 +5,7 @@ using TG.Blazor.IndexedDB;
 namespace Renrenex.Components.StorageDocuments.Client
 {
     /// <summary>
-    /// Reads stored documents of type T from the api (api/{T}/getdata/{id}) and keeps their bytes in the browser's IndexedDB.
+    /// Reads stored documents from the api (api/{the document's type}/getdata/{id}) and keeps their bytes in the browser's IndexedDB.
     /// </summary>
     public class StorageDocumentClientService<T> where T : StorageDocument
     {
@@ -34,7 +34,7 @@ namespace Renrenex.Components.StorageDocuments.Client
                 StorageDocumentData l_Data = await m_IndexedDBManager.GetRecordById<string, StorageDocumentData>(c_StoreName, document.SafeFileName);
                 if (l_Data == null)
                 {
-                    using HttpResponseMessage l_Response = await m_HttpClient.GetAsync($"api/{typeof(T).Name.ToLower()}/getdata/{document.Id}");
+                    using HttpResponseMessage l_Response = await m_HttpClient.GetAsync($"api/{document.GetType().Name.ToLower()}/getdata/{document.Id}");
                     l_Response.EnsureSuccessStatusCode();
                     l_Data = new StorageDocumentData { Id = document.SafeFileName, Image = await l_Response.Content.ReadAsByteArrayAsync(), Mime = l_Response.Content.Headers.ContentType?.MediaType, Page = 1 };
                     await m_IndexedDBManager.AddRecord(new StoreRecord<StorageDocumentData> { Storename = c_StoreName, Data = l_Data });

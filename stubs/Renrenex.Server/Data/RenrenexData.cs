@@ -38,7 +38,7 @@ public static class RenrenexData
         {
             base.Customize(modelBuilder, context);
 
-            foreach (var l_Property in modelBuilder.Model.GetEntityTypes().SelectMany(fun => fun.GetDeclaredProperties()).Where(fun => fun.GetDefaultValue() != null).ToList())
+            foreach (var l_Property in modelBuilder.Model.GetEntityTypes().SelectMany(fun => fun.GetDeclaredProperties()).Where(fun => !fun.IsPrimaryKey() && fun.GetDefaultValue() != null).ToList())
             {
                 var l_Default = l_Property.GetDefaultValue();
                 l_Property.ValueGenerated = ValueGenerated.OnAdd;

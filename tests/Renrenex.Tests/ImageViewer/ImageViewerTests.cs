@@ -64,9 +64,8 @@ public class ImageViewerTests : IClassFixture<WebApplicationFactory<Program>>
     {
         using var l_Context = SignedIn();
 
-        var l_Folder = l_Context.Render<PhotosFolder>(fun => fun
-            .Add(p => p.FolderName, "site photos")
-            .Add(p => p.FolderPath, $@"Projects\ABC120042 Sample Project\{c_Photos}"));
+        // without a FolderName, as 004's 360 photos page places it
+        var l_Folder = l_Context.Render<PhotosFolder>(fun => fun.Add(p => p.FolderPath, $@"Projects\ABC120042 Sample Project\{c_Photos}"));
 
         l_Folder.WaitForAssertion(() => Assert.Equal(4, l_Folder.FindComponents<ImagePreview>().Count), TimeSpan.FromSeconds(10));
         Assert.Equal(["corridor.jpg", "entrance.jpg", "survey-notes.pdf", "roof-unit.jpg"], l_Folder.FindAll(".image-container label").Select(fun => fun.TextContent));
@@ -95,10 +94,12 @@ public class ImageViewerTests : IClassFixture<WebApplicationFactory<Program>>
         var l_Attachments = l_Context.Services.GetRequiredService<QuestionAttachmentClientService>();
         string l_Folder = $@"p:\Projects\ABC120042 Sample Project\{c_Photos}\Level 1";
 
+        var l_Photo = await l_Attachments.Create(new QuestionAttachment { Name = "entrance.jpg", Extention = ".jpg", Path = l_Folder }, 7);
         var l_Created = await l_Attachments.Create(new QuestionAttachment { Name = "survey-notes.pdf", Extention = ".pdf", Path = l_Folder }, 7);
         var l_Data = await l_Attachments.GetData(l_Created.Id);
         await l_Attachments.Delete(l_Created);
 
+        Assert.NotEqual(l_Photo.Id, l_Created.Id);
         Assert.Equal(2, l_Created.NumberOfPages);
         Assert.Equal("application/pdf", l_Data.Mime);
         string l_Share = System.IO.Path.Combine(m_Factory.Services.GetRequiredService<IWebHostEnvironment>().ContentRootPath, "data", "productionfs");
