@@ -39,7 +39,7 @@ export function CheckForMobileDevice() {
 export function load(containerId, fileId, bearer, endPoint) {
     unload(containerId);
     const l_Container = document.getElementById(containerId);
-    const l_Renderer = new THREE.WebGLRenderer({ antialias: true });
+    const l_Renderer = new THREE.WebGLRenderer();
     l_Renderer.outputColorSpace = THREE.LinearSRGBColorSpace;
     l_Renderer.localClippingEnabled = true;
     l_Renderer.setPixelRatio(window.devicePixelRatio);
@@ -54,7 +54,7 @@ export function load(containerId, fileId, bearer, endPoint) {
     l_Controls.zoomToCursor = m_Settings.zoomToCursor;
 
     const l_Scene = new THREE.Scene();
-    l_Scene.background = new THREE.Color(0x20262e);
+    l_Scene.background = new THREE.Color().setRGB(0x20 / 255, 0x26 / 255, 0x2e / 255, THREE.LinearSRGBColorSpace);
     m_Viewer = {
         container: l_Container, renderer: l_Renderer, camera: l_Camera, controls: l_Controls, scene: l_Scene, fileId, endPoint,
         center: new THREE.Vector3(), extent: 1, orbitDistance: 1,
@@ -122,7 +122,7 @@ function animate() {
 export function setView(minX, maxX, minY, maxY, minZ, maxZ, totalPoints) {
     m_Viewer.center.set((minX + maxX) / 2, (minY + maxY) / 2, minZ);
     m_Viewer.extent = Math.max(maxX - minX, maxY - minY, maxZ - minZ, 1e-3);
-    m_Viewer.raycaster.params.Points.threshold = m_Viewer.extent / 300;
+    m_Viewer.raycaster.params.Points.threshold = m_Viewer.extent / 150;
     m_Viewer.camera.position.copy(toScene((minX + maxX) / 2, minY - (maxY - minY) * 0.6, maxZ + m_Viewer.extent * 0.6));
     m_Viewer.controls.target.copy(toScene((minX + maxX) / 2, (minY + maxY) / 2, minZ));
     m_Viewer.orbitDistance = m_Viewer.camera.position.distanceTo(m_Viewer.controls.target);
@@ -159,12 +159,12 @@ export async function addPoints(fileId, offset, length, sas) {
     }
     const l_Data = new DataView(await l_Response.arrayBuffer());
     const l_Count = Math.floor(l_Data.byteLength / c_PointBytes);
-    const l_Positions = new Float32Array(l_Count * 3), l_Colors = new Uint8Array(l_Count * 3);
+    const l_Positions = new Float32Array(l_Count * 3), l_Colors = new Float32Array(l_Count * 3);
     for (let i = 0; i < l_Count; i++) {
         const l_At = i * c_PointBytes;
         const l_Point = toScene(l_Data.getFloat32(l_At, true), l_Data.getFloat32(l_At + 4, true), l_Data.getFloat32(l_At + 8, true));
         l_Point.toArray(l_Positions, i * 3);
-        l_Colors.set([l_Data.getUint8(l_At + 12), l_Data.getUint8(l_At + 13), l_Data.getUint8(l_At + 14)], i * 3);
+        l_Colors.set([l_Data.getUint8(l_At + 12) / 255, l_Data.getUint8(l_At + 13) / 255, l_Data.getUint8(l_At + 14) / 255], i * 3);
     }
     if (l_Viewer === m_Viewer) {
         addGeometry(l_Positions, l_Colors);
@@ -175,7 +175,7 @@ export async function addPoints(fileId, offset, length, sas) {
 function addGeometry(positions, colors) {
     const l_Geometry = new THREE.BufferGeometry();
     l_Geometry.setAttribute('position', new THREE.BufferAttribute(positions, 3));
-    l_Geometry.setAttribute('color', new THREE.BufferAttribute(colors, 3, true));
+    l_Geometry.setAttribute('color', new THREE.BufferAttribute(colors, 3));
     m_Viewer.points.add(new THREE.Points(l_Geometry, m_Viewer.material));
 }
 
@@ -184,7 +184,7 @@ export function reducePoints() {
     for (const l_Points of [...m_Viewer.points.children]) {
         const l_Positions = l_Points.geometry.attributes.position.array, l_Colors = l_Points.geometry.attributes.color.array;
         const l_Keep = l_Positions.length / 3 >> 1;
-        const l_NewPositions = new Float32Array(l_Keep * 3), l_NewColors = new Uint8Array(l_Keep * 3);
+        const l_NewPositions = new Float32Array(l_Keep * 3), l_NewColors = new Float32Array(l_Keep * 3);
         for (let i = 0; i < l_Keep; i++) {
             l_NewPositions.set(l_Positions.subarray(i * 6, i * 6 + 3), i * 3);
             l_NewColors.set(l_Colors.subarray(i * 6, i * 6 + 3), i * 3);
@@ -274,14 +274,20 @@ function pick(event, objects) {
     return m_Viewer.raycaster.intersectObjects(objects.children, false)[0];
 }
 
+// the cloud point nearest the camera within the pick threshold of the pointer's ray
+function pickPoint(event) {
+    const l_Hit = pick(event, m_Viewer.points);
+    return l_Hit && new THREE.Vector3().fromBufferAttribute(l_Hit.object.geometry.attributes.position, l_Hit.index);
+}
+
 function onPointerMove(event) {
     if (!m_Viewer.measuring) {
         return;
     }
-    const l_Hit = pick(event, m_Viewer.points);
-    if (l_Hit) {
-        setMarker(m_Viewer.measuring, l_Hit.point);
-        callBack('OnMeasureHitTest', ...toMeasure(l_Hit.point));
+    const l_Point = pickPoint(event);
+    if (l_Point) {
+        setMarker(m_Viewer.measuring, l_Point);
+        callBack('OnMeasureHitTest', ...toMeasure(l_Point));
     }
 }
 
@@ -292,11 +298,11 @@ function onPointerUp(event) {
         return;
     }
     if (m_Viewer.measuring) {
-        const l_Hit = pick(event, m_Viewer.points);
-        if (l_Hit) {
-            setMarker(m_Viewer.measuring, l_Hit.point);
+        const l_Point = pickPoint(event);
+        if (l_Point) {
+            setMarker(m_Viewer.measuring, l_Point);
             m_Viewer.measuring = 0;
-            callBack('OnMeasureSelected', ...toMeasure(l_Hit.point));
+            callBack('OnMeasureSelected', ...toMeasure(l_Point));
         }
     } else if (!m_Viewer.pano) {
         const l_Orb = pick(event, m_Viewer.orbs)?.object;
