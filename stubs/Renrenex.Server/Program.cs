@@ -3,6 +3,7 @@
 using Microsoft.AspNetCore.Authentication;
 using Renrenex.Server;
 using Renrenex.Server.Routes;
+using Renrenex.Server.SignalSync;
 
 var builder = WebApplication.CreateBuilder(args);
 builder.WebHost.UseStaticWebAssets();
@@ -10,6 +11,9 @@ builder.WebHost.UseStaticWebAssets();
 builder.Services.AddAuthentication(StandInTokenHandler.c_Scheme)
     .AddScheme<AuthenticationSchemeOptions, StandInTokenHandler>(StandInTokenHandler.c_Scheme, null);
 builder.Services.AddAuthorization();
+builder.Services.AddSignalSync();
+builder.Services.AddSingleton<AssociateDirectory>();
+builder.Services.AddRenrenexData();
 
 var app = builder.Build();
 
@@ -18,7 +22,13 @@ app.UseStaticFiles();
 app.UseRouting();
 app.UseAuthentication();
 app.UseAuthorization();
+app.MapSignalSync();
+app.MapHelpRoutes();
 
+app.MapGraphRoutes();
+app.MapAssociateRoutes();
+app.MapComponentsRoutes();
+app.MapNetworkIORoutes();
 app.MapPointCloudRoutes();
 app.MapFallbackToFile("index.html");
 
