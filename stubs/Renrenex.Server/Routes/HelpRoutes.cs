@@ -9,6 +9,8 @@ namespace Renrenex.Server.Routes;
 
 public static class HelpRoutes
 {
+    private const int c_MediaCreatedDelay = 1000;
+
     public static WebApplication MapHelpRoutes(this WebApplication app)
     {
         HelpDocumentHubService.Seed(Path.Combine(app.Environment.ContentRootPath, "data", "helpdocuments.json"));
@@ -56,8 +58,13 @@ public static class HelpRoutes
             }
             HelpDocumentHubService.AddMedia(documentId, l_MediaFiles);
 
-            // after the response: the uploader adds the files from the response, the event then finds them there
-            request.HttpContext.Response.OnCompleted(() => hub.Clients.All.SendAsync("HelpDocumentMediaCreated", documentId, l_MediaFiles));
+            // a while after the response: the uploader adds the files from the response (it has no check for them there),
+            // its handler of the event finds them and passes them over
+            request.HttpContext.Response.OnCompleted(() =>
+            {
+                _ = Task.Delay(c_MediaCreatedDelay).ContinueWith(fun => hub.Clients.All.SendAsync("HelpDocumentMediaCreated", documentId, l_MediaFiles));
+                return Task.CompletedTask;
+            });
             return Results.Ok(l_MediaFiles);
         });
 
