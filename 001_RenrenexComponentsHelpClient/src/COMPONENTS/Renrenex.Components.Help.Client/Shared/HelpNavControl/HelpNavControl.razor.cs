@@ -244,10 +244,10 @@ public class HelpNavControl : ComponentBase, IDisposable
 
     private async ValueTask<ItemsProviderResult<HelpDocument>> LoadItems(ItemsProviderRequest request)
     {
-        var pageNumber = request.StartIndex / request.Count;
-        var l_HelpDocs = await HelpSrv.PageDocuments(pageNumber, request.Count);
+        // the documents up to the end of the request, and one more when more follow
+        var l_HelpDocs = await HelpSrv.PageDocuments(0, request.StartIndex + request.Count + 1);
 
-        return new ItemsProviderResult<HelpDocument>(l_HelpDocs, l_HelpDocs.Count);
+        return new ItemsProviderResult<HelpDocument>(l_HelpDocs.Skip(request.StartIndex).Take(request.Count), l_HelpDocs.Count);
     }
 
     public void Dispose()
