@@ -1,6 +1,5 @@
 // PageTabs module (imported by PageTabsClientService): where the tabs of the strip stand, for dragging them;
-// and the window's resize event for BrowserResizeClientService.
-window.addEventListener('resize', () => DotNet.invokeMethodAsync('Renrenex.Components.PageTabs', 'OnBrowserResize'));
+// (the window's resize event reaches BrowserResizeClientService through 011's global script).
 
 export function getPageTabsLocation() {
     return [...document.querySelectorAll('.tabpanel-tabs > .pagetab-container')].map(fun => {

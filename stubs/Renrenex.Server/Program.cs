@@ -3,8 +3,8 @@
 using Microsoft.AspNetCore.Authentication;
 using Renrenex.Server;
 using Renrenex.Server.Routes;
+using Renrenex.Server.FieldServices;
 using Renrenex.Server.SignalSync;
-using Renrenex.Server.Routes;
 
 var builder = WebApplication.CreateBuilder(args);
 builder.WebHost.UseStaticWebAssets();
@@ -14,6 +14,7 @@ builder.Services.AddAuthentication(StandInTokenHandler.c_Scheme)
 builder.Services.AddAuthorization();
 builder.Services.AddSignalSync();
 builder.Services.AddSingleton<AssociateDirectory>();
+builder.Services.AddRenrenexData();
 
 var app = builder.Build();
 
@@ -24,10 +25,13 @@ app.UseAuthentication();
 app.UseAuthorization();
 app.MapSignalSync();
 app.MapHelpRoutes();
+app.MapFieldServicesRoutes();
 
 app.MapGraphRoutes();
 app.MapAssociateRoutes();
 app.MapComponentsRoutes();
+app.MapNetworkIORoutes();
+app.MapPointCloudRoutes();
 app.MapFallbackToFile("index.html");
 
 app.Run();
