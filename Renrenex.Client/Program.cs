@@ -5,8 +5,16 @@ using Microsoft.AspNetCore.Components.WebAssembly.Hosting;
 using Renrenex.Client;
 using Renrenex.Client.Helpers;
 using Renrenex.Client.Models;
+using Renrenex.Components.Associates;
+using Renrenex.Components.ImageViewer.Services;
+using Renrenex.Components.NetworkIO;
+using Renrenex.Components.PageTabs;
+using Renrenex.Components.PointCloudViewer.Client;
 using Renrenex.Components.ScanMapViewer.Client;
+using Renrenex.Components.SignalSync.Shared;
+using Renrenex.Components;
 using Renrenex.Shared;
+using SolleNex.AccuView.Shared.Shared.Configuration.Options;
 using SolleNex.AccuView.Shared.Shared.Services;
 
 var builder = WebAssemblyHostBuilder.CreateDefault(args);
@@ -27,8 +35,32 @@ builder.Services.AddCascadingAuthenticationState();
 // 011 Renrenex.Components: the shared controls' services
 builder.Services.AddRenrenexComponents();
 
+// 013 InteractiveTable, 003 Associates: the firm's staff from Microsoft Graph (the stand-in server's /graph/v1.0)
+builder.Services.AddAssociates(builder.HostEnvironment.BaseAddress + "graph/v1.0");
+
+// 012 PageTabs: the tab strip of open pages
+builder.Services.AddScoped<AppEventsClientService>();
+builder.Services.AddScoped<PageTabsClientService>();
+
+// 001 help documents, on SignalSync, whose failed calls go to the error trap
+builder.Services.AddHelp();
+builder.Services.AddScoped<IErrorTrap, LoggingErrorTrap>();
+
+// 002 ImageViewer: photos, 360° panoramas and PDFs, and the services its viewers and 004's photo pages inject
+builder.Services.AddImageView();
+builder.Services.AddScoped<QuestionAttachmentClientService>();
+builder.Services.AddScoped<PrintJSClientService>();
+builder.Services.AddScoped<NetworkIOClientService>();
+
+// the point-cloud viewer (006) and the app settings it reads
+builder.Services.AddPointCloudViewer();
+builder.Services.Configure<ClientAppSettingsOptions>(builder.Configuration.GetSection("ClientAppSettings"));
+
 // 005 scan-map viewer and the field services it works on (SignalSync)
 builder.Services.AddScanMapViewer();
 builder.Services.AddScoped<FieldServicesClientService>();
 
-await builder.Build().RunAsync();
+var l_Host = builder.Build();
+// the associates are cached at start, which sets the current associate to the signed-in user
+l_Host.Services.GetRequiredService<AssociateClientService>().CacheAssociates();
+await l_Host.RunAsync();

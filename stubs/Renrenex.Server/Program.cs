@@ -2,6 +2,7 @@
 // it serves the built client and the routes the client's services call, on 127.0.0.1 only.
 using Microsoft.AspNetCore.Authentication;
 using Renrenex.Server;
+using Renrenex.Server.Routes;
 using Renrenex.Server.FieldServices;
 using Renrenex.Server.SignalSync;
 
@@ -12,6 +13,8 @@ builder.Services.AddAuthentication(StandInTokenHandler.c_Scheme)
     .AddScheme<AuthenticationSchemeOptions, StandInTokenHandler>(StandInTokenHandler.c_Scheme, null);
 builder.Services.AddAuthorization();
 builder.Services.AddSignalSync();
+builder.Services.AddSingleton<AssociateDirectory>();
+builder.Services.AddRenrenexData();
 
 var app = builder.Build();
 
@@ -21,8 +24,14 @@ app.UseRouting();
 app.UseAuthentication();
 app.UseAuthorization();
 app.MapSignalSync();
+app.MapHelpRoutes();
 app.MapFieldServicesRoutes();
 
+app.MapGraphRoutes();
+app.MapAssociateRoutes();
+app.MapComponentsRoutes();
+app.MapNetworkIORoutes();
+app.MapPointCloudRoutes();
 app.MapFallbackToFile("index.html");
 
 app.Run();
