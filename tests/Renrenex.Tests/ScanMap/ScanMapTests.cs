@@ -60,7 +60,7 @@ public class ScanMapTests : IClassFixture<SignalSyncTests.Server>
     }
 
     [Fact]
-    public async Task ViewerService_NumbersANewTag_AfterTheScannersLastIndex()
+    public async Task ViewerService_NumbersANewTag_AfterTheScannersLastIndex_AndShowsAnotherUsersScale()
     {
         using var l_Browser = new BunitContext();
         l_Browser.JSInterop.Mode = JSRuntimeMode.Loose;
@@ -84,6 +84,15 @@ public class ScanMapTests : IClassFixture<SignalSyncTests.Server>
         Assert.Equal(c_SitePlanId, l_Tag.ParentId);
         Assert.Contains(await l_FieldServices.GetScannerTags(c_ProjectId, c_SitePlanId), fun => fun.Id == l_Tag.Id && fun.Index == 4);
         Assert.True(l_Viewer.ModelLoaded);
+
+        using FieldServicesClientService l_Other = await SignalSyncTests.Connected(NewFieldServices());
+        SitePlan l_Changed = await l_Other.GetScanMap(c_ProjectId, c_SitePlanId);
+        l_Changed.IconScale = 2;
+        await l_Other.UpdateScanMap(l_Changed);
+        for (int l_Wait = 0; l_Wait < 200 && l_Viewer.ScanMap.IconScale != 2; l_Wait++)
+            await Task.Delay(50);
+
+        Assert.Equal(2, l_Viewer.ScanMap.IconScale);
     }
 
     [Fact]

@@ -155,6 +155,10 @@ namespace Renrenex.Components.ScanMapViewer.Client.Services
 
         async void FieldServicesClientService_ScanMapUpdated(object sender, SitePlan e)
         {
+            if (e.Id != ScanMap.Id)
+                return;
+
+            ScanMap = e;
             await UpdateScanMapOverallScale();
         }
 
