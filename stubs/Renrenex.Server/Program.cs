@@ -3,6 +3,7 @@
 using Microsoft.AspNetCore.Authentication;
 using Renrenex.Server;
 using Renrenex.Server.Routes;
+using Renrenex.Server.SignalSync;
 
 var builder = WebApplication.CreateBuilder(args);
 builder.WebHost.UseStaticWebAssets();
@@ -10,6 +11,7 @@ builder.WebHost.UseStaticWebAssets();
 builder.Services.AddAuthentication(StandInTokenHandler.c_Scheme)
     .AddScheme<AuthenticationSchemeOptions, StandInTokenHandler>(StandInTokenHandler.c_Scheme, null);
 builder.Services.AddAuthorization();
+builder.Services.AddSignalSync();
 builder.Services.AddSingleton<AssociateDirectory>();
 
 var app = builder.Build();
@@ -19,7 +21,9 @@ app.UseStaticFiles();
 app.UseRouting();
 app.UseAuthentication();
 app.UseAuthorization();
+app.MapSignalSync();
 
+app.MapComponentsRoutes();
 app.MapGraphRoutes();
 app.MapAssociateRoutes();
 app.MapFallbackToFile("index.html");

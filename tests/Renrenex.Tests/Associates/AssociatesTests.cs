@@ -59,6 +59,7 @@ public class AssociatesTests : IClassFixture<WebApplicationFactory<Program>>
         l_Hub.RunTimerOnDispatcher(l_Dialog.FindComponent<InteractiveTable<Associate>>().Instance, "m_RefreshTimer");
         l_Dialog.WaitForAssertion(() => Assert.Equal(6, l_Dialog.FindAll("tbody tr").Count), TimeSpan.FromSeconds(10));
         l_Dialog.FindAll("tbody tr").Single(fun => fun.TextContent.Contains("Casey")).Click();
+        l_Dialog.WaitForAssertion(() => Assert.False(l_Dialog.FindAll("button").Single(fun => fun.TextContent == "select").HasAttribute("disabled")));
         l_Dialog.FindAll("button").Single(fun => fun.TextContent == "select").Click();
 
         Assert.Equal("casey.test@company.example", l_Picked?.Email);
