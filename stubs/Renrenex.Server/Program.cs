@@ -27,6 +27,7 @@ app.MapHelpRoutes();
 
 app.MapGraphRoutes();
 app.MapAssociateRoutes();
+app.MapInteractiveTableRoutes();
 app.MapComponentsRoutes();
 app.MapNetworkIORoutes();
 app.MapPointCloudRoutes();

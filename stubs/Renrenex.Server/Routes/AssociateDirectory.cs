@@ -1,25 +1,34 @@
 // Stand-in for the firm's directory behind Microsoft Graph (Azure AD users, photos, presence, activities, mail):
-// the associates come from data/associates.json, their photos from data/photos/{WDNumber}.png; what the hub
+// the associates are the RenrenexDbContext's (seeded from data/associates.json), their photos data/photos/{WDNumber}.png; what the hub
 // writes (activities, sent mail, access levels) and when each user was last seen are kept in memory.
 using System.Collections.Concurrent;
-using System.Text.Json;
 using System.Text.Json.Nodes;
+using Microsoft.EntityFrameworkCore;
 using Renrenex.Shared;
+using Renrenex.Shared.DbAccess;
 
 namespace Renrenex.Server.Routes;
 
 public class AssociateDirectory
 {
     private readonly string m_DataFolder;
+    private readonly IServiceScopeFactory m_Scopes;
     private readonly ConcurrentDictionary<string, DateTime> m_LastSeen = new(StringComparer.OrdinalIgnoreCase);
 
-    public AssociateDirectory(IWebHostEnvironment environment)
+    public AssociateDirectory(IWebHostEnvironment environment, IServiceScopeFactory scopes)
     {
         m_DataFolder = Path.Combine(environment.ContentRootPath, "data");
-        Associates = JsonSerializer.Deserialize<List<Associate>>(File.ReadAllText(Path.Combine(m_DataFolder, "associates.json")));
+        m_Scopes = scopes;
     }
 
-    public List<Associate> Associates { get; }
+    public List<Associate> Associates
+    {
+        get
+        {
+            using var l_Scope = m_Scopes.CreateScope();
+            return l_Scope.ServiceProvider.GetRequiredService<RenrenexDbContext>().Associates.AsNoTracking().ToList();
+        }
+    }
     public ConcurrentDictionary<string, List<JsonObject>> Activities { get; } = new(StringComparer.OrdinalIgnoreCase);
     public ConcurrentQueue<JsonObject> SentMail { get; } = new();
     public ConcurrentDictionary<string, int> AccessLevels { get; } = new(StringComparer.OrdinalIgnoreCase);
