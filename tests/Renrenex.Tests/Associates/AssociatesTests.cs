@@ -3,6 +3,7 @@ using Bunit;
 using Microsoft.Graph;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.DependencyInjection;
+using Renrenex.Components;
 using Renrenex.Components.Associates;
 using Renrenex.Components.InteractiveTable.Client;
 using Renrenex.Shared;
@@ -81,5 +82,55 @@ public class AssociatesTests : IClassFixture<WebApplicationFactory<Program>>
         Assert.Equal(HttpStatusCode.NotFound, l_Response.StatusCode);
         Assert.Empty(l_Icon.FindAll("img"));
         Assert.Equal("BD", l_Icon.Find(".associate-icon div").TextContent);
+    }
+
+    [Fact]
+    public async Task AssociateDropDown_SearchesTheAssociates_AndPicksOne()
+    {
+        using var l_Hub = new HubServices(m_Factory);
+        Associate l_Picked = null;
+        var l_DropDown = l_Hub.Render<AssociateDropDown>(fun => fun.Add(dropDown => dropDown.SelectedAssociateChanged, (Associate associate) => l_Picked = associate));
+        var l_Input = l_DropDown.FindComponent<InputDropDown<Associate>>();
+        l_Hub.RunTimerOnDispatcher(l_Input.Instance, "m_SetFocusTimer");
+        l_Hub.RunTimerOnDispatcher(l_Input.Instance, "m_Timer");
+
+        l_DropDown.Find("input").Input("emer");
+        await l_Input.InvokeAsync(l_Input.Instance.SearchAsync);
+        l_DropDown.Find("input").KeyDown(Key.Down);
+        l_DropDown.WaitForAssertion(() => Assert.Contains("Emery Stub", l_DropDown.Find(".dropdown-item.is-highlighted").TextContent));
+        l_DropDown.Find("input").KeyDown(Key.Enter);
+
+        Assert.Equal("wda1006", l_Picked?.WDNumber);
+    }
+
+    [Fact]
+    public void AssociateCard_CopiesAField_AndSendsTheSignatureTestForITWriters()
+    {
+        using var l_Hub = new HubServices(m_Factory);
+        var l_Card = l_Hub.Render<AssociateCard>(fun => fun.Add(card => card.AssociateEmail, "alex.sample@company.example"));
+        l_Card.WaitForAssertion(() => Assert.Contains("test email sig", l_Card.Markup), TimeSpan.FromSeconds(10));
+
+        l_Card.FindAll(".associate-card-part").First(fun => fun.TextContent.Contains("alex.sample@")).QuerySelector(".part-copy").Click();
+        l_Card.Find("button.btn-outline-info").Click();
+
+        Assert.Equal("alex.sample@company.example", l_Hub.JSInterop.Invocations["clipboardCopy"].Single().Arguments[0]);
+        Assert.Equal("copy to clipboard", l_Hub.Services.GetRequiredService<NotificationClientService>().GetNotification()?.Title);
+        var l_SentMail = m_Factory.Services.GetRequiredService<Renrenex.Server.Routes.AssociateDirectory>().SentMail;
+        l_Card.WaitForAssertion(() => Assert.Contains(l_SentMail, fun => (string)fun["from"] == "alex.sample@company.example"));
+    }
+
+    [Fact]
+    public async Task PeopleClientService_PagesThePeopleAroundTheUser()
+    {
+        using var l_Hub = new HubServices(m_Factory);
+        var l_People = l_Hub.Services.GetRequiredService<PeopleClientService>();
+        var l_Query = new InteractiveTableQuery();
+
+        l_People.FlushPaged();
+        var l_Pages = new[] { await l_People.PageValues(l_Query, 0, 2), await l_People.PageValues(l_Query, null, 2), await l_People.PageValues(l_Query, null, 2) };
+
+        Assert.Equal([2, 2, 1], l_Pages.Select(fun => fun.Length));
+        Assert.Equal(5, l_Pages.SelectMany(fun => fun).Select(fun => fun.Email).Distinct().Count());
+        Assert.DoesNotContain(l_Pages.SelectMany(fun => fun), fun => fun.Email == "dana.example@company.example");
     }
 }

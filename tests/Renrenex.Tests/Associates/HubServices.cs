@@ -4,7 +4,9 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.WebAssembly.Authentication;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.Configuration;
+using Microsoft.AspNetCore.Authorization;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.DependencyInjection.Extensions;
 using ClientStubs.SignIn;
 using Renrenex.Client;
 using Renrenex.Client.Helpers;
@@ -25,11 +27,13 @@ public class HubServices : BunitContext
         Services.AddSingleton<IConfiguration>(new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string>
         {
             ["SignIn:Name"] = "Dana Example",
-            ["SignIn:Email"] = "dana.example@company.example"
+            ["SignIn:Email"] = "dana.example@company.example",
+            ["SignIn:Roles:0"] = "it.write"
         }).Build());
         Services.AddScoped(fun => factory.CreateDefaultClient(
             new BaseAddressAuthorizationMessageHandler(fun.GetRequiredService<IAccessTokenProvider>(), fun.GetRequiredService<NavigationManager>())));
         Services.AddSignInStandIn<WDUserAccount, AccountFactory>();
+        Services.RemoveAll<IAuthorizationService>(); // bunit's placeholder
         Services.AddAuthorizationCore(fun => fun.AddHubAuthorization());
         Services.AddCascadingAuthenticationState();
         Services.AddRenrenexComponents();
