@@ -3,6 +3,7 @@
 using Microsoft.AspNetCore.Authentication;
 using Renrenex.Server;
 using Renrenex.Server.Routes;
+using Renrenex.Server.FieldServices;
 using Renrenex.Server.SignalSync;
 
 var builder = WebApplication.CreateBuilder(args);
@@ -24,6 +25,7 @@ app.UseAuthentication();
 app.UseAuthorization();
 app.MapSignalSync();
 app.MapHelpRoutes();
+app.MapFieldServicesRoutes();
 
 app.MapGraphRoutes();
 app.MapAssociateRoutes();
