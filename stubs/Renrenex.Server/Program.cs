@@ -29,6 +29,7 @@ app.MapFieldServicesRoutes();
 
 app.MapGraphRoutes();
 app.MapAssociateRoutes();
+app.MapInteractiveTableRoutes();
 app.MapComponentsRoutes();
 app.MapNetworkIORoutes();
 app.MapQuestionAttachmentRoutes();
