@@ -140,6 +140,7 @@ namespace Renrenex.Components.PageTabs
 				foreach (var l_PendingPageTab in m_PendingPageTabs)
 					l_PageTabs.Add(l_PendingPageTab);
 
+				List<UserPageTab> l_PendingPageTabs = m_PendingPageTabs.ToList();
 				m_PendingPageTabs.Clear();
 
 				string l_CurrentUrl = m_NavManager.Uri.Replace(m_NavManager.BaseUri, "").ToLower();
@@ -150,10 +151,16 @@ namespace Renrenex.Components.PageTabs
 					if (m_Tabs.Any(fun => fun.Url.Equals(l_PageTab.Url, StringComparison.CurrentCultureIgnoreCase) || (!string.IsNullOrWhiteSpace(l_JoinedUri) && fun.Url.StartsWith(l_JoinedUri, StringComparison.CurrentCultureIgnoreCase))) == false)
 						m_Tabs.Add(l_PageTab);
 				}
+				//The new tabs added while loading come after the loaded ones
+				foreach (var l_PendingPageTab in l_PendingPageTabs.Where(m_Tabs.Contains))
+					l_PendingPageTab.SortOrder += m_Tabs.Count;
 
 				ActiveTab = m_Tabs.FirstOrDefault(fun => fun.Url.Equals(l_CurrentUrl, StringComparison.InvariantCultureIgnoreCase) || (!string.IsNullOrWhiteSpace(l_GroupedUri) && fun.Url.StartsWith(l_GroupedUri, StringComparison.CurrentCultureIgnoreCase)));
 
 				m_Initialized = true;
+				//Keep the tabs added while loading, as the tabs added later are kept
+				if (l_PendingPageTabs.Count > 0)
+					await Update(ActiveTab);
 				TabsUpdated?.Invoke(this, null);
 			}
 			catch (Exception wtf)
