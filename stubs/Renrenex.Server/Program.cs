@@ -2,8 +2,8 @@
 // it serves the built client and the routes the client's services call, on 127.0.0.1 only.
 using Microsoft.AspNetCore.Authentication;
 using Renrenex.Server;
-using Renrenex.Server.SignalSync;
 using Renrenex.Server.Routes;
+using Renrenex.Server.SignalSync;
 
 var builder = WebApplication.CreateBuilder(args);
 builder.WebHost.UseStaticWebAssets();
@@ -13,6 +13,7 @@ builder.Services.AddAuthentication(StandInTokenHandler.c_Scheme)
 builder.Services.AddAuthorization();
 builder.Services.AddSignalSync();
 builder.Services.AddSingleton<AssociateDirectory>();
+builder.Services.AddRenrenexData();
 
 var app = builder.Build();
 
@@ -22,10 +23,13 @@ app.UseRouting();
 app.UseAuthentication();
 app.UseAuthorization();
 app.MapSignalSync();
+app.MapHelpRoutes();
 
 app.MapGraphRoutes();
 app.MapAssociateRoutes();
 app.MapComponentsRoutes();
+app.MapNetworkIORoutes();
+app.MapPointCloudRoutes();
 app.MapFallbackToFile("index.html");
 
 app.Run();
