@@ -59,8 +59,12 @@ public class AssociatesTests : IClassFixture<WebApplicationFactory<Program>>
         await l_Dialog.InvokeAsync(l_Dialog.Instance.ShowDialog);
         l_Hub.RunTimerOnDispatcher(l_Dialog.FindComponent<InteractiveTable<Associate>>().Instance, "m_RefreshTimer");
         l_Dialog.WaitForAssertion(() => Assert.Equal(6, l_Dialog.FindAll("tbody tr").Count), TimeSpan.FromSeconds(10));
-        l_Dialog.FindAll("tbody tr").Single(fun => fun.TextContent.Contains("Casey")).Click();
-        l_Dialog.WaitForAssertion(() => Assert.False(l_Dialog.FindAll("button").Single(fun => fun.TextContent == "select").HasAttribute("disabled")));
+        l_Dialog.WaitForAssertion(() => // the table may render again between finding a row and clicking it
+        {
+            if (l_Dialog.FindAll("button").Single(fun => fun.TextContent == "select").HasAttribute("disabled"))
+                l_Dialog.FindAll("tbody tr").Single(fun => fun.TextContent.Contains("Casey")).Click();
+            Assert.False(l_Dialog.FindAll("button").Single(fun => fun.TextContent == "select").HasAttribute("disabled"));
+        });
         l_Dialog.FindAll("button").Single(fun => fun.TextContent == "select").Click();
 
         Assert.Equal("casey.test@company.example", l_Picked?.Email);
@@ -94,6 +98,7 @@ public class AssociatesTests : IClassFixture<WebApplicationFactory<Program>>
         l_Hub.RunTimerOnDispatcher(l_Input.Instance, "m_SetFocusTimer");
         l_Hub.RunTimerOnDispatcher(l_Input.Instance, "m_Timer");
 
+        await Task.Delay(400); // the drop-down takes the focus again 200 ms after its first render
         l_DropDown.Find("input").Input("emer");
         await l_Input.InvokeAsync(l_Input.Instance.SearchAsync);
         l_DropDown.Find("input").KeyDown(Key.Down);
@@ -132,5 +137,56 @@ public class AssociatesTests : IClassFixture<WebApplicationFactory<Program>>
         Assert.Equal([2, 2, 1], l_Pages.Select(fun => fun.Length));
         Assert.Equal(5, l_Pages.SelectMany(fun => fun).Select(fun => fun.Email).Distinct().Count());
         Assert.DoesNotContain(l_Pages.SelectMany(fun => fun), fun => fun.Email == "dana.example@company.example");
+    }
+
+    [Fact]
+    public void AssociateNamePlateAndNameTag_ShowTheAssociate_ByWDNumberAndEmail()
+    {
+        using var l_Hub = new HubServices(m_Factory);
+
+        var l_Plate = l_Hub.Render<AssociateNamePlate>(fun => fun.Add(plate => plate.AssociateUserName, "WDA1004"));
+        var l_Tag = l_Hub.Render<AssociateNameTag>(fun => fun.Add(tag => tag.EmailAddress, "drew.mock@company.example"));
+
+        l_Plate.WaitForAssertion(() => Assert.Contains("Casey Test", l_Plate.Markup), TimeSpan.FromSeconds(10));
+        Assert.Contains("CAD Drafter", l_Plate.Markup);
+        l_Tag.WaitForAssertion(() => Assert.Equal("Drew Mock", l_Tag.Find(".participant-name").TextContent.Trim()), TimeSpan.FromSeconds(10));
+    }
+
+    [Fact]
+    public async Task AssociateSelectDialog_MultiSelect_KeepsEveryPickedAssociate()
+    {
+        using var l_Hub = new HubServices(m_Factory);
+        var l_Dialog = l_Hub.Render<AssociateSelectDialog>(fun => fun.Add(dialog => dialog.MultiSelect, true));
+
+        await l_Dialog.InvokeAsync(l_Dialog.Instance.ShowDialog);
+        l_Hub.RunTimerOnDispatcher(l_Dialog.FindComponent<InteractiveTable<Associate>>().Instance, "m_RefreshTimer");
+        l_Dialog.WaitForAssertion(() => Assert.Equal(6, l_Dialog.FindAll("tbody tr").Count), TimeSpan.FromSeconds(10));
+        foreach (string l_Name in new[] { "Blair", "Emery" })
+            l_Dialog.WaitForAssertion(() => // the table may render again between finding a row and clicking it
+            {
+                if (!l_Dialog.Find(".selected-associates").TextContent.Contains(l_Name))
+                    l_Dialog.FindAll("tbody tr").Single(fun => fun.TextContent.Contains(l_Name)).Click();
+                Assert.Contains(l_Name, l_Dialog.Find(".selected-associates").TextContent);
+            });
+
+        Assert.Equal(["Blair Demo", "Emery Stub"], l_Dialog.Instance.SelectedAssociates.Select(fun => fun.Fullname).Order());
+        Assert.Equal(2, l_Dialog.FindComponents<AssociateNamePlate>().Count);
+    }
+
+    [Fact]
+    public async Task AssociateClientService_ReadsGroupsAndPresence_AndSendsMail()
+    {
+        using var l_Hub = new HubServices(m_Factory);
+        var l_Service = l_Hub.Services.GetRequiredService<AssociateClientService>();
+        await l_Service.CacheAssociatesAsync();
+
+        var l_Groups = await l_Service.GetGroupMembership("alex.sample@company.example");
+        var l_Presence = await l_Service.GetPresence();
+        await l_Service.SendEmail("weekly report", "<p>attached</p>", ["alex.sample@company.example"]);
+
+        Assert.Equal("group-sv", Assert.Single(l_Groups).Id);
+        Assert.Equal(AssociateClientService.CurrentAssociate.UserID, l_Presence.Id);
+        var l_SentMail = m_Factory.Services.GetRequiredService<Renrenex.Server.Routes.AssociateDirectory>().SentMail;
+        Assert.Contains(l_SentMail, fun => (string)fun["message"]["subject"] == "weekly report" && (string)fun["from"] == "dana.example@company.example");
     }
 }
