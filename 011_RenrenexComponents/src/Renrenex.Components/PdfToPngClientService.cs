@@ -136,7 +136,6 @@ namespace Renrenex.Components
         {
             if (m_LoadingActions.TryGetValue(pdfId, out PdfImage? l_Image))
             {
-                l_Image.IsLoaded = true;
                 l_Image.PdfLoadProgress.ForEach(action =>
                 {
                     action(progress);
