@@ -10,10 +10,11 @@ using Renrenex.Components.ImageViewer.Services;
 using Renrenex.Components.NetworkIO;
 using Renrenex.Components.PageTabs;
 using Renrenex.Components.PointCloudViewer.Client;
-using Renrenex.Components.SignalSync.Shared;
+using Renrenex.Components.ScanMapViewer.Client;
 using Renrenex.Components;
 using Renrenex.Shared;
 using SolleNex.AccuView.Shared.Shared.Configuration.Options;
+using SolleNex.AccuView.Shared.Shared.Services;
 
 var builder = WebAssemblyHostBuilder.CreateDefault(args);
 builder.RootComponents.Add<App>("#app");
@@ -40,9 +41,8 @@ builder.Services.AddAssociates(builder.HostEnvironment.BaseAddress + "graph/v1.0
 builder.Services.AddScoped<AppEventsClientService>();
 builder.Services.AddScoped<PageTabsClientService>();
 
-// 001 help documents, on SignalSync, whose failed calls go to the error trap
+// 001 help documents, on SignalSync (its error trap, IErrorTrap, is the one AddScanMapViewer registers)
 builder.Services.AddHelp();
-builder.Services.AddScoped<IErrorTrap, LoggingErrorTrap>();
 
 // 002 ImageViewer: photos, 360° panoramas and PDFs, and the services its viewers and 004's photo pages inject
 builder.Services.AddImageView();
@@ -53,6 +53,10 @@ builder.Services.AddScoped<NetworkIOClientService>();
 // the point-cloud viewer (006) and the app settings it reads
 builder.Services.AddPointCloudViewer();
 builder.Services.Configure<ClientAppSettingsOptions>(builder.Configuration.GetSection("ClientAppSettings"));
+
+// 005 scan-map viewer and the field services it works on (SignalSync)
+builder.Services.AddScanMapViewer();
+builder.Services.AddScoped<FieldServicesClientService>();
 
 var l_Host = builder.Build();
 // the associates are cached at start, which sets the current associate to the signed-in user
