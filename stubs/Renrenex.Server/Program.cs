@@ -32,6 +32,7 @@ app.MapAssociateRoutes();
 app.MapInteractiveTableRoutes();
 app.MapComponentsRoutes();
 app.MapNetworkIORoutes();
+app.MapQuestionAttachmentRoutes();
 app.MapPointCloudRoutes();
 app.MapFallbackToFile("index.html");
 

@@ -3,13 +3,13 @@ using Microsoft.JSInterop;
 namespace Renrenex.Components
 {
     /// <summary>
-    /// Tells the components that the browser window was resized (the global script calls OnBrowserResized on window resize).
+    /// Tells the components that the browser window was resized (the global script calls OnBrowserResize on window resize).
     /// </summary>
     public class BrowserResizeClientService
     {
         public static event EventHandler OnResize;
 
         [JSInvokable]
-        public static void OnBrowserResized() => OnResize?.Invoke(null, EventArgs.Empty);
+        public static void OnBrowserResize() => OnResize?.Invoke(null, EventArgs.Empty);
     }
 }
