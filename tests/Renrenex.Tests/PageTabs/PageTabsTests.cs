@@ -52,6 +52,9 @@ public class PageTabsTests : IClassFixture<WebApplicationFactory<Program>>
         var l_Service = hub.Services.GetRequiredService<PageTabsClientService>();
         hub.Services.GetRequiredService<NavigationManager>().NavigateTo(uri);
         await Updated(l_Service, () => l_Service.AddPageTab(name, title ?? name, typeof(Renrenex.Components.Icons.Dashboard)));
+        // an update left over from the step before may come first: wait for the page's own tab
+        for (int l_Wait = 0; l_Wait < 500 && l_Service.ActiveTab?.Url != uri; l_Wait++)
+            await Task.Delay(20);
     }
 
     private static async Task Updated(PageTabsClientService service, Action action)
