@@ -12,7 +12,6 @@ using Renrenex.Components.NetworkIO;
 using Renrenex.Components.PageTabs;
 using Renrenex.Components.PointCloudViewer.Client;
 using Renrenex.Components.ScanMapViewer.Client;
-using Renrenex.Components.SignalSync.Shared;
 using Renrenex.Components;
 using Renrenex.Shared;
 using SolleNex.AccuView.Shared.Shared.Configuration.Options;
@@ -43,9 +42,8 @@ builder.Services.AddAssociates(builder.HostEnvironment.BaseAddress + "graph/v1.0
 builder.Services.AddScoped<AppEventsClientService>();
 builder.Services.AddScoped<PageTabsClientService>();
 
-// 001 help documents, on SignalSync, whose failed calls go to the error trap
+// 001 help documents, on SignalSync (its error trap, IErrorTrap, is the one AddScanMapViewer registers)
 builder.Services.AddHelp();
-builder.Services.AddScoped<IErrorTrap, LoggingErrorTrap>();
 
 // 002 ImageViewer: photos, 360° panoramas and PDFs, and the services its viewers and 004's photo pages inject
 builder.Services.AddImageView();

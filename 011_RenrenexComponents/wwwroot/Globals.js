@@ -69,7 +69,7 @@
     });
 
     // BrowserResizeClientService: the window was resized
-    window.addEventListener('resize', () => DotNet.invokeMethodAsync('Renrenex.Components', 'OnBrowserResized'));
+    window.addEventListener('resize', () => DotNet.invokeMethodAsync('Renrenex.Components', 'OnBrowserResize'));
 
     // MouseCaptureClientService: pointer capture by element or element id
     Object.assign(window, {

@@ -29,8 +29,10 @@ app.MapFieldServicesRoutes();
 
 app.MapGraphRoutes();
 app.MapAssociateRoutes();
+app.MapInteractiveTableRoutes();
 app.MapComponentsRoutes();
 app.MapNetworkIORoutes();
+app.MapQuestionAttachmentRoutes();
 app.MapPointCloudRoutes();
 app.MapDashboardRoutes();
 app.MapFallbackToFile("index.html");
