@@ -1,5 +1,6 @@
 using System.Text.Json;
 using Bunit;
+using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.DependencyInjection;
 using Renrenex.Components.Associates;
@@ -103,6 +104,23 @@ public class DashboardTests
     }
 
     [Fact]
+    public async Task DiscardingANewDashboard_ShowsThePreviousOneAgain()
+    {
+        using var l_Factory = new WebApplicationFactory<Program>();
+        using var l_Hub = await Hub(l_Factory);
+        var l_ViewModel = l_Hub.Services.GetRequiredService<DashboardViewModel>();
+        await l_ViewModel.LoadDashboards();
+        l_ViewModel.NewDashboard();
+        l_ViewModel.AddTile(new DashboardTile_Notes { Name = "notes", Width = 4, Height = 4, TileType = typeof(DashboardTile_Notes).FullName + ";" + typeof(NotesTile).FullName });
+
+        l_ViewModel.DiscardChanges();
+        await WaitFor(() => l_ViewModel.ActiveDashboard != null && !l_ViewModel.IsEditing);
+
+        Assert.Equal("global dashboard", l_ViewModel.ActiveDashboard.Name);
+        Assert.Single(l_ViewModel.Dashboards);
+    }
+
+    [Fact]
     public async Task PinnedQuickLink_GoesToTheShownDashboardAtAnOpenSpace()
     {
         using var l_Factory = new WebApplicationFactory<Program>();
@@ -163,6 +181,19 @@ public class DashboardTests
         Assert.NotNull(l_Gallery.Find($"tr[id='{typeof(QualityControlTile).FullName}'] svg.bi-patch-check"));
         // a tile without an icon of its own gets the gallery's default icon
         Assert.NotNull(l_Gallery.Find($"tr[id='{typeof(NotesTile).FullName}'] svg.bi-square"));
+    }
+
+    [Fact]
+    public async Task ClockTile_FromTheGallery_WithoutATimeZone_ShowsTheLocalTime()
+    {
+        using var l_Factory = new WebApplicationFactory<Program>();
+        using var l_Hub = await Hub(l_Factory);
+
+        var l_Clock = l_Hub.Render<CascadingValue<DashboardViewModel>>(fun => fun
+            .Add(value => value.Value, l_Hub.Services.GetRequiredService<DashboardViewModel>())
+            .AddChildContent<DateTimeTile>(tile => tile.Add(clock => clock.Tile, new DashboardTile_DateTime())));
+
+        l_Clock.WaitForAssertion(() => Assert.Contains(DateTime.Now.ToLongDateString(), l_Clock.Markup), TimeSpan.FromSeconds(30));
     }
 
     private static async Task<HubServices> Hub(WebApplicationFactory<Program> factory)
