@@ -3,6 +3,7 @@ using Bunit;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.DependencyInjection;
+using Renrenex.Components;
 using Renrenex.Components.Associates;
 using Renrenex.Components.Dashboards;
 using Renrenex.Components.Dashboards.Shared;
@@ -50,9 +51,14 @@ public class DashboardTests
             await l_ViewModel.SaveChanges();
             l_Id = l_ViewModel.ActiveDashboard.Id;
             Assert.False(l_ViewModel.IsEditing);
+
+            // the app goes on running while the last dashboard shown is stored
+            var l_Settings = l_Hub.Services.GetRequiredService<UserSettingsClientService>();
+            for (var l_Waited = 0; l_Waited < 600 && await l_Settings.Get<int>("lastdashboard", null, true) != l_Id; l_Waited++)
+                await Task.Delay(100);
         }
 
-        // a new start of the app: the last dashboard is shown again
+        // a new start of the app: the last dashboard shown is shown again
         using var l_Reloaded = await Hub(l_Factory);
         var l_Again = l_Reloaded.Services.GetRequiredService<DashboardViewModel>();
         await l_Again.LoadDashboards();
