@@ -59,9 +59,9 @@ builder.Services.Configure<ClientAppSettingsOptions>(builder.Configuration.GetSe
 builder.Services.AddScanMapViewer();
 builder.Services.AddScoped<FieldServicesClientService>();
 
-// 009 Dashboards: the home page's dashboard
+// 009 Dashboards: the home page's dashboard (a view model for each visit: the dashboard disposes it when it closes)
 builder.Services.AddScoped<DashboardClientService>();
-builder.Services.AddScoped<DashboardViewModel>();
+builder.Services.AddTransient<DashboardViewModel>();
 
 var l_Host = builder.Build();
 // the associates are cached at start, which sets the current associate to the signed-in user

@@ -206,7 +206,7 @@ public class DashboardTests
     {
         var l_Hub = new HubServices(factory);
         l_Hub.Services.AddScoped<DashboardClientService>();
-        l_Hub.Services.AddScoped<DashboardViewModel>();
+        l_Hub.Services.AddTransient<DashboardViewModel>();
         await l_Hub.Services.GetRequiredService<AssociateClientService>().CacheAssociatesAsync();
         return l_Hub;
     }
