@@ -6,10 +6,13 @@ using Renrenex.Client;
 using Renrenex.Client.Helpers;
 using Renrenex.Client.Models;
 using Renrenex.Components.Associates;
+using Renrenex.Components.Channels.Client.Services;
+using Renrenex.Components.Channels.Shared;
 using Renrenex.Components.ImageViewer.Services;
 using Renrenex.Components.NetworkIO;
 using Renrenex.Components.PageTabs;
 using Renrenex.Components.PointCloudViewer.Client;
+using Renrenex.Components.Projects;
 using Renrenex.Components.ScanMapViewer.Client;
 using Renrenex.Components.SignalSync.Shared;
 using Renrenex.Components;
@@ -59,6 +62,10 @@ builder.Services.Configure<ClientAppSettingsOptions>(builder.Configuration.GetSe
 // 005 scan-map viewer and the field services it works on (SignalSync)
 builder.Services.AddScanMapViewer();
 builder.Services.AddScoped<FieldServicesClientService>();
+
+// 004 projects, clients, concepts and their settings; the project channels (008, on SignalSync) they message
+builder.Services.AddProjects();
+builder.Services.AddScoped<IChannelClientService, ChannelClientService>();
 
 var l_Host = builder.Build();
 // the associates are cached at start, which sets the current associate to the signed-in user

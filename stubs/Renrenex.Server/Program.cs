@@ -32,6 +32,7 @@ app.MapAssociateRoutes();
 app.MapComponentsRoutes();
 app.MapNetworkIORoutes();
 app.MapPointCloudRoutes();
+app.MapProjectsRoutes();
 app.MapFallbackToFile("index.html");
 
 app.Run();

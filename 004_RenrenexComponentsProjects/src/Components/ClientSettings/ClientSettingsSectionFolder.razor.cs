@@ -8,8 +8,10 @@ using Renrenex.Shared;
 namespace Renrenex.Components.Projects.Shared.ClientSettings
 {
     [Authorize("authenticated")]
-    public class ClientSettingsSectionFolder : ComponentBase
+    public class ClientSettingsSectionFolder : ClientSettingsSectionBase
     {
+        public override string? Name => "folders";
+
         protected override void BuildRenderTree(RenderTreeBuilder __builder)
         {
             __builder.AddMarkupContent(0, "<h3>folders client settings</h3>");

@@ -1,7 +1,4 @@
-using Renrenex.Components.Communications.Shared;
 using Renrenex.Components.Projects.Services;
-using Renrenex.Components.Projects.Shared.ClientTree.ClientTreeView;
-using Renrenex.Components.Projects.Shared.RecentOpenProjects;
 using Renrenex.Shared;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;

@@ -12,8 +12,8 @@ namespace Renrenex.Components.Projects.Shared.ClientSettings
         public virtual string? IconPath { get; }    // use path for simple icons
         public virtual Type? IconType { get; }      // use type for complex icons
 
-        public virtual string? ClientCode { get; set; }
-        public virtual string? ConceptCode { get; set; }
-        public virtual string? ProjectCode { get; set; }
+        [Parameter] public virtual string? ClientCode { get; set; }
+        [Parameter] public virtual string? ConceptCode { get; set; }
+        [Parameter] public virtual string? ProjectCode { get; set; }
     }
 }

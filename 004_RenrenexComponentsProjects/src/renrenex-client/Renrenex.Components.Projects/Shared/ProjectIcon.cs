@@ -54,7 +54,7 @@ public class ProjectIcon : ComponentBase, IDisposable
             builder.AddAttribute(4, "class", imageClass);
             builder.AddAttribute(5, "src", m_CurrentImage);
             builder.AddAttribute(6, "onload", EventCallback.Factory.Create<ProgressEventArgs>(this, OnImageLoaded));
-            builder.AddAttribute(7, "onerror", EventCallback.Factory.Create<ErrorEventArgs>(this, OnImageError));
+            builder.AddAttribute(7, "onerror", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.ErrorEventArgs>(this, OnImageError));
             builder.AddAttribute(8, ScopeAttribute);
             builder.CloseElement();
         }

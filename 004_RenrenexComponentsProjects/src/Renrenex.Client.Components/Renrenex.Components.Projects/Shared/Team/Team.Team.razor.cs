@@ -5,13 +5,16 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Renrenex.Components.Associates;
 using Renrenex.Shared;
 using Renrenex.Components.Projects.Services;
+using Renrenex.Components.Projects.Shared.ClientSettings;
 
 namespace Renrenex.Components.Projects.Shared.Team;
 
 [Authorize("authenticated")]
 [Obsolete("Being replace with .Teams.ProjectTeam")]
-public class Team : ComponentBase
+public class Team : ClientSettingsSectionBase
 {
+    public override string Name => "team";
+
     protected override void BuildRenderTree(RenderTreeBuilder __builder)
     {
         __builder.OpenElement(0, "div");
@@ -59,19 +62,19 @@ public class Team : ComponentBase
     /// client to work with.  can be null but teams are only accessed through client/concept/project hierachies
     /// </summary>
     [Parameter]
-    public string ClientCode { get; set; }
+    public override string ClientCode { get; set; }
 
     /// <summary>
     /// concept to work with.
     /// </summary>
     [Parameter]
-    public string ConceptCode { get; set; }
+    public override string ConceptCode { get; set; }
 
     /// <summary>
     /// project to work with.
     /// </summary>
     [Parameter]
-    public string ProjectCode { get; set; }
+    public override string ProjectCode { get; set; }
 
     [Inject]
     private ClientSettingsClientService SettingsSrv { get; set; }

@@ -187,7 +187,7 @@ public class TeamDisciplines : ComponentBase
         }
         async Task DeleteAssociateResponce(DialogResults responce)
         {
-            if (responce == DialogResults.Yes)
+            if (responce == DialogResults.YesOk)
             {
                 await TeamsSrv.DeleteRole(m_DeletingMember.Value, null, null,
                     Parent.ProjectCode, Group, m_Discipline);
