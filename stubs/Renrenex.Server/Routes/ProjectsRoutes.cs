@@ -50,7 +50,7 @@ public static class ProjectsRoutes
         l_Api.MapPost("clientsettings/add", (ClientSetting setting, RenrenexDbContext db) =>
         {
             Normalize(setting);
-            setting.Id = 0;
+            setting.Id = NextId(db);
             setting.IsOverride = Inherited(db, setting) != null;
             db.ClientSettings.Add(setting);
             db.SaveChanges();
@@ -76,7 +76,7 @@ public static class ProjectsRoutes
             var l_Stored = Same(db, setting).FirstOrDefault();
             if (l_Stored == null)
             {
-                setting.Id = 0;
+                setting.Id = NextId(db);
                 setting.IsOverride = Inherited(db, setting) != null;
                 db.ClientSettings.Add(l_Stored = setting);
             }
@@ -112,6 +112,9 @@ public static class ProjectsRoutes
     #region Helpers
     private static Project[] Search(RenrenexDbContext db, string search, bool includeDormant) =>
         db.Projects.Where(fun => (includeDormant || fun.Status == "A") && fun.ProjectNumber.StartsWith(search.ToUpper())).OrderBy(fun => fun.ProjectNumber).ToArray();
+
+    // the next free id (the InMemory provider leaves the identity column at 0)
+    private static int NextId(RenrenexDbContext db) => db.ClientSettings.Select(fun => fun.Id).AsEnumerable().DefaultIfEmpty().Max() + 1;
 
     // a setting's owner in a route: a project number (9), a client and concept code (5) or a client code (3)
     private static (string Client, string Concept, string Project) Owner(string owner)

@@ -1,0 +1,111 @@
+using Bunit;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.DependencyInjection;
+using Renrenex.Components;
+using Renrenex.Components.Associates;
+using Renrenex.Components.NetworkIO;
+using Renrenex.Components.PageTabs;
+using Renrenex.Components.Projects;
+using Renrenex.Components.Projects.Pages;
+using Renrenex.Components.Projects.Services;
+using Renrenex.Components.Projects.Shared.ClientTree;
+using Renrenex.Shared;
+using Renrenex.Tests.Associates;
+
+namespace Renrenex.Tests.Projects;
+
+// 004's services and pages against the stand-in server, joined as Program.cs joins them
+public class ProjectsTests : IClassFixture<WebApplicationFactory<Program>>
+{
+    private const string c_Project = "ABC120042";
+    private static readonly TimeSpan c_Wait = TimeSpan.FromSeconds(30);
+    private readonly WebApplicationFactory<Program> m_Factory;
+
+    public ProjectsTests(WebApplicationFactory<Program> factory) => m_Factory = factory;
+
+    private HubServices Hub()
+    {
+        var l_Hub = new HubServices(m_Factory);
+        l_Hub.Services.AddProjects();
+        l_Hub.Services.AddScoped<AppEventsClientService>();
+        l_Hub.Services.AddScoped<PageTabsClientService>();
+        l_Hub.Services.AddScoped<NetworkIOClientService>();
+        return l_Hub;
+    }
+
+    [Fact]
+    public async Task Services_ReadClientsConceptsProjectsAndTasks()
+    {
+        using var l_Hub = Hub();
+        var l_Clients = l_Hub.Services.GetRequiredService<ClientClientService>();
+        var l_Projects = l_Hub.Services.GetRequiredService<ProjectClientService>();
+
+        await l_Clients.LoadClients();
+
+        Assert.Equal("ABC Stores", l_Clients.GetClient("abc").Name);
+        Assert.Equal(["12"], (await l_Hub.Services.GetRequiredService<ConceptClientService>().GetConcepts("abc")).Select(fun => fun.Code));
+        Assert.Equal("ABC Neighborhood #42 survey", (await l_Projects.GetProjectAsync(c_Project)).Name);
+        Assert.True(await l_Projects.IsProjectValid(c_Project));
+        Assert.Equal([c_Project], (await l_Projects.SearchCondensed("ABC12")).Select(fun => fun.ProjectNumber));
+        Assert.Equal(["Site survey", "Laser scanning"], (await l_Projects.GetTasks(c_Project)).Select(fun => fun.Name));
+    }
+
+    [Fact]
+    public async Task ClientSettings_AddedThenRead_AndAnOverrideResetsToTheClientsSetting()
+    {
+        using var l_Hub = Hub();
+        await l_Hub.Services.GetRequiredService<AssociateClientService>().CacheAssociatesAsync();
+        var l_Settings = l_Hub.Services.GetRequiredService<ClientSettingsClientService>();
+
+        await l_Settings.Add("p:\\clients\\abc", "ABC", null, null, "Folders", "Root");
+        var l_Override = await l_Settings.Add("p:\\projects\\abc", c_Project, "Folders", "Root");
+
+        Assert.True(l_Override.IsOverride);
+        Assert.Equal("p:\\projects\\abc", Assert.Single(await l_Settings.Get(c_Project, "Folders", "Root")).Value);
+        Assert.Equal("p:\\clients\\abc", (await l_Settings.Reset(l_Override.Id)).Value);
+        Assert.Empty(await l_Settings.Get(c_Project, "Folders", "Root"));
+    }
+
+    [Fact]
+    public async Task TeamRole_AssignedAssociate_IsStoredAsAClientSettingAndReadBack()
+    {
+        using var l_Hub = Hub();
+        await l_Hub.Services.GetRequiredService<AssociateClientService>().CacheAssociatesAsync();
+        var l_Teams = l_Hub.Services.GetRequiredService<TeamsClientService>();
+        var l_Discipline = DisciplineClientService.Disciplines.First();
+
+        // the team components pass no client and concept for a project's team
+        await l_Teams.AddRole("wda1003", null, null, c_Project, TeamsClientService.RolesSection_Lead, l_Discipline);
+
+        var l_Lead = Assert.Single(await l_Teams.GetLeads(null, null, c_Project));
+        Assert.Equal(("wda1003", l_Discipline.Abbreviation, "Roles"), (l_Lead.Value, l_Lead.SubKey, l_Lead.Section));
+        Assert.Empty(await l_Teams.GetReviewers(null, null, c_Project));
+    }
+
+    [Fact]
+    public async Task ClientTreeView_SearchForAConcept_ExpandsItsClientAndConcept()
+    {
+        using var l_Hub = Hub();
+        var l_Tree = l_Hub.Render<ClientTreeView>();
+        l_Tree.WaitForElement("#client-node-ABC", c_Wait);
+        // a node ignores expand clicks in its first 200 ms (double-click guard)
+        await Task.Delay(250);
+
+        l_Tree.Render(fun => fun.Add(tree => tree.Search, "ABC12"));
+
+        l_Tree.WaitForElement("#project-node-" + c_Project, c_Wait);
+        Assert.Empty(l_Tree.FindAll("#client-node-ACM"));
+        Assert.Equal("12", Assert.IsType<Concept>(l_Tree.Instance.SelectedItem).Code);
+    }
+
+    [Fact]
+    public void ProjectPage_ShowsTheProjectsNameAndTasks()
+    {
+        using var l_Hub = Hub();
+
+        var l_Page = l_Hub.Render<ProjectPage>(fun => fun.Add(page => page.ProjectNumber, c_Project.ToLower()));
+
+        l_Page.WaitForAssertion(() => Assert.Contains(c_Project + " - ABC Neighborhood #42 survey", l_Page.Find("h3.text-dark").TextContent), c_Wait);
+        l_Page.WaitForAssertion(() => Assert.Contains("Laser scanning", l_Page.Find(".project-tasks").TextContent), c_Wait);
+    }
+}
