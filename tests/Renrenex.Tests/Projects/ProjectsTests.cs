@@ -1,6 +1,8 @@
 using Bunit;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging.Abstractions;
+using Renrenex.Components.Channels.Client.Services;
 using Renrenex.Components;
 using Renrenex.Components.Associates;
 using Renrenex.Components.NetworkIO;
@@ -10,7 +12,9 @@ using Renrenex.Components.Projects.Pages;
 using Renrenex.Components.Projects.Services;
 using Renrenex.Components.Projects.Shared.ClientTree;
 using Renrenex.Shared;
+using Renrenex.Components.ScanMapViewer.Client.Services;
 using Renrenex.Tests.Associates;
+using Renrenex.Tests.SignalSync;
 
 namespace Renrenex.Tests.Projects;
 
@@ -51,6 +55,23 @@ public class ProjectsTests : IClassFixture<WebApplicationFactory<Program>>
     }
 
     [Fact]
+    public async Task ProjectMessage_GoesIntoTheProjectsSystemChannel()
+    {
+        using var l_Hub = Hub();
+        // the channels' SignalSync needs the server on a real socket
+        using var l_Server = new SignalSyncTests.Server();
+        l_Server.StartServer();
+        using var l_Channels = new ChannelClientService(new SignalSyncErrorTrap(), null, l_Server.CreateClient(), NullLogger<ChannelClientService>.Instance, null, SignalSyncTests.TokenProvider(), null);
+        var l_Projects = l_Hub.Services.GetRequiredService<ProjectClientService>();
+
+        await l_Projects.SendChannelMessage(c_Project, "survey photos uploaded", l_Channels, [], false, "photos");
+        var l_Channel = await l_Projects.GetChannel(c_Project, l_Channels);
+
+        Assert.Equal((c_Project + "-ABC Neighborhood #42 survey", "project-" + c_Project), (l_Channel.Name, l_Channel.SystemIdentifier));
+        Assert.Equal("survey photos uploaded", Assert.Single(l_Channel.Messages).Body);
+    }
+
+    [Fact]
     public async Task ClientSettings_AddedThenRead_AndAnOverrideResetsToTheClientsSetting()
     {
         using var l_Hub = Hub();
@@ -82,20 +103,37 @@ public class ProjectsTests : IClassFixture<WebApplicationFactory<Program>>
         Assert.Empty(await l_Teams.GetReviewers(null, null, c_Project));
     }
 
+    private static async Task<IRenderedComponent<ClientTreeView>> TreeSearching(HubServices hub, string search)
+    {
+        var l_Tree = hub.Render<ClientTreeView>();
+        l_Tree.WaitForElement("#client-node-ABC", c_Wait);
+        // a node ignores expand clicks in its first 200 ms (double-click guard)
+        await Task.Delay(250);
+        l_Tree.Render(fun => fun.Add(tree => tree.Search, search));
+        return l_Tree;
+    }
+
     [Fact]
     public async Task ClientTreeView_SearchForAConcept_ExpandsItsClientAndConcept()
     {
         using var l_Hub = Hub();
-        var l_Tree = l_Hub.Render<ClientTreeView>();
-        l_Tree.WaitForElement("#client-node-ABC", c_Wait);
-        // a node ignores expand clicks in its first 200 ms (double-click guard)
-        await Task.Delay(250);
 
-        l_Tree.Render(fun => fun.Add(tree => tree.Search, "ABC12"));
+        var l_Tree = await TreeSearching(l_Hub, "ABC12");
 
         l_Tree.WaitForElement("#project-node-" + c_Project, c_Wait);
         Assert.Empty(l_Tree.FindAll("#client-node-ACM"));
         Assert.Equal("12", Assert.IsType<Concept>(l_Tree.Instance.SelectedItem).Code);
+    }
+
+    [Fact]
+    public async Task ClientTreeView_SearchForAProjectNumber_ExpandsToTheProject()
+    {
+        using var l_Hub = Hub();
+
+        // the concept's projects are not loaded yet when the search reaches it
+        var l_Tree = await TreeSearching(l_Hub, c_Project);
+
+        l_Tree.WaitForElement("#project-node-" + c_Project, c_Wait);
     }
 
     [Fact]

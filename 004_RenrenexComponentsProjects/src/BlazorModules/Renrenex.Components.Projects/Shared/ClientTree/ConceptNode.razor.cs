@@ -175,7 +175,7 @@ namespace Renrenex.Components.Projects.Shared.ClientTree
 
                 if (this.TreeView.Search.Length > 5)
                 {
-                    this.m_FilteredProjects = m_Projects.Where(fun =>
+                    this.m_FilteredProjects = m_Projects?.Where(fun =>
                                                                fun.ProjectNumber.StartsWith(this.m_LastSearch)
                                                                || fun.Name.Contains(this.m_LastSearch.Substring(5).TrimStart(' '), StringComparison.InvariantCultureIgnoreCase)
                                                                 ).ToList();
