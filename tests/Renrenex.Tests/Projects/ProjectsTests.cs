@@ -122,7 +122,7 @@ public class ProjectsTests : IClassFixture<WebApplicationFactory<Program>>
 
         l_Tree.WaitForElement("#project-node-" + c_Project, c_Wait);
         Assert.Empty(l_Tree.FindAll("#client-node-ACM"));
-        Assert.Equal("12", Assert.IsType<Concept>(l_Tree.Instance.SelectedItem).Code);
+        l_Tree.WaitForAssertion(() => Assert.Equal("12", Assert.IsType<Concept>(l_Tree.Instance.SelectedItem).Code), c_Wait);
     }
 
     [Fact]
@@ -132,6 +132,10 @@ public class ProjectsTests : IClassFixture<WebApplicationFactory<Program>>
 
         // the concept's projects are not loaded yet when the search reaches it
         var l_Tree = await TreeSearching(l_Hub, c_Project);
+        l_Tree.WaitForElement("#concept-node-ABC12", c_Wait);
+        // the concept expands on its next render once its double-click guard has passed
+        await Task.Delay(250);
+        l_Tree.Render();
 
         l_Tree.WaitForElement("#project-node-" + c_Project, c_Wait);
     }
