@@ -3,7 +3,6 @@ using Renrenex.Components.Projects.Services;
 using Renrenex.Shared;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
-using Microsoft.AspNetCore.Components.Shared;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.AspNetCore.Components.Web.Virtualization;
 
@@ -176,7 +175,7 @@ namespace Renrenex.Components.Projects.Shared.ClientTree
 
                 if (this.TreeView.Search.Length > 5)
                 {
-                    this.m_FilteredProjects = m_Projects.Where(fun =>
+                    this.m_FilteredProjects = m_Projects?.Where(fun =>
                                                                fun.ProjectNumber.StartsWith(this.m_LastSearch)
                                                                || fun.Name.Contains(this.m_LastSearch.Substring(5).TrimStart(' '), StringComparison.InvariantCultureIgnoreCase)
                                                                 ).ToList();
