@@ -8,6 +8,7 @@ using Renrenex.Client.Models;
 using Renrenex.Components.Associates;
 using Renrenex.Components.Channels.Client.Services;
 using Renrenex.Components.Channels.Shared;
+using Renrenex.Components.Dashboards;
 using Renrenex.Components.ImageViewer.Services;
 using Renrenex.Components.NetworkIO;
 using Renrenex.Components.PageTabs;
@@ -64,6 +65,10 @@ builder.Services.AddScoped<FieldServicesClientService>();
 // 004 projects, clients, concepts and their settings; the project channels (008, on SignalSync) they message
 builder.Services.AddProjects();
 builder.Services.AddScoped<IChannelClientService, ChannelClientService>();
+
+// 009 Dashboards: the home page's dashboard
+builder.Services.AddScoped<DashboardClientService>();
+builder.Services.AddScoped<DashboardViewModel>();
 
 var l_Host = builder.Build();
 // the associates are cached at start, which sets the current associate to the signed-in user

@@ -35,6 +35,7 @@ app.MapNetworkIORoutes();
 app.MapQuestionAttachmentRoutes();
 app.MapPointCloudRoutes();
 app.MapProjectsRoutes();
+app.MapDashboardRoutes();
 app.MapFallbackToFile("index.html");
 
 app.Run();

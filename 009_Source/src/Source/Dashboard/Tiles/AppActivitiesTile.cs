@@ -8,7 +8,7 @@ namespace Renrenex.Components.Dashboards.Tiles
 {
     [Authorize(Policy = "authenticated")]
     [TileGalleryItem(Name = "activities", Description = "a list of your activities inside of hub", Height = 10, Width = 8, SchemaType = typeof(DashboardTile_Activities))]
-    public class AppActivitiesTile : DashboardTileBase<DashboardTile>
+    public class AppActivitiesTile : DashboardTileBase<Shared.DashboardTile>
     {
         [Inject] private NavigationManager NavManager { get; set; } = null;
         [Inject] private UserSettingsClientService UserSettingsSrv { get; set; } = null;
@@ -102,7 +102,7 @@ namespace Renrenex.Components.Dashboards.Tiles
             if (l_Activities != null)
             {
                 var l_CondencedEvents = new List<CondencedActivity>();
-                foreach (var l_Event in l_Activities.Where(fun => fun.CreatedDateTime.HasValue))
+                foreach (var l_Event in l_Activities.Where(fun => fun.LastModifiedDateTime.HasValue))
                 {
                     l_CondencedEvents.Add(
                         new CondencedActivity()
