@@ -34,6 +34,7 @@ app.MapComponentsRoutes();
 app.MapNetworkIORoutes();
 app.MapQuestionAttachmentRoutes();
 app.MapPointCloudRoutes();
+app.MapProjectsRoutes();
 app.MapDashboardRoutes();
 app.MapFallbackToFile("index.html");
 
