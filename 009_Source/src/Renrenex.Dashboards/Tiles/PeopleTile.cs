@@ -15,7 +15,7 @@ public class PeopleTile : DashboardTileBase<Components.Dashboards.Shared.Dashboa
     {
         __builder.OpenComponent<DialogBox>(0);
         __builder.AddComponentParameter(1, "Title", "associate card");
-        __builder.AddComponentParameter(2, "DialogType", DialogTypes.OkNoCancel);
+        __builder.AddComponentParameter(2, "DialogType", DialogTypes.YesNoCancel);
         __builder.AddComponentParameter(3, "DialogResponce", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<DialogResults>(this, CloseAssociateCardAsync));
         __builder.AddComponentParameter(4, "AdditionalContentClasses", "select");
         __builder.AddAttribute(5, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {

@@ -7,9 +7,7 @@ namespace Renrenex.Components
         Ok,
         YesNoCancel,
         OkCancel,
-        Unknown = Cancel,
-        X = Cancel,
-        OkNoCancel = YesNoCancel
+        Unknown = Cancel
     }
 
     public enum DialogResults
