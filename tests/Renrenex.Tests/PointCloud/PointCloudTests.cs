@@ -103,7 +103,7 @@ public class PointCloudTests : IClassFixture<PointCloudServer>
         var l_Request = new HttpRequestMessage(HttpMethod.Get, $"blob/pointclouds/{l_FileId}/{PointCloudRoutes.c_CloudFile}?{l_Sas}");
         l_Request.Headers.Range = new RangeHeaderValue(60, 89);
         var l_Range = await l_Http.SendAsync(l_Request);
-        var l_Forged = await l_Http.GetAsync($"blob/pointclouds/{l_FileId}/{PointCloudRoutes.c_CloudFile}?{l_Sas[..^1]}0");
+        var l_Forged = await l_Http.GetAsync($"blob/pointclouds/{l_FileId}/{PointCloudRoutes.c_CloudFile}?{l_Sas[..^1]}{(l_Sas[^1] == '0' ? '1' : '0')}");
 
         Assert.Equal(HttpStatusCode.PartialContent, l_Range.StatusCode);
         Assert.Equal($"bytes 60-89/{l_File.Length}", l_Range.Content.Headers.ContentRange.ToString());
