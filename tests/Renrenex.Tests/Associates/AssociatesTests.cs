@@ -65,9 +65,12 @@ public class AssociatesTests : IClassFixture<WebApplicationFactory<Program>>
                 l_Dialog.FindAll("tbody tr").Single(fun => fun.TextContent.Contains("Casey")).Click();
             Assert.False(l_Dialog.FindAll("button").Single(fun => fun.TextContent == "select").HasAttribute("disabled"));
         });
-        l_Dialog.FindAll("button").Single(fun => fun.TextContent == "select").Click();
-
-        Assert.Equal("casey.test@company.example", l_Picked?.Email);
+        l_Dialog.WaitForAssertion(() => // likewise, a click may land between two renders
+        {
+            if (l_Picked == null)
+                l_Dialog.FindAll("button").Single(fun => fun.TextContent == "select").Click();
+            Assert.Equal("casey.test@company.example", l_Picked?.Email);
+        });
     }
 
     [Fact]
