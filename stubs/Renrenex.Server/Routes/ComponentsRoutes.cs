@@ -1,12 +1,14 @@
-// Stand-in backend routes for the services of 011 Renrenex.Components: office addresses (seed file data/officeaddresses.json),
+// Stand-in backend routes for the services of 011 Renrenex.Components: office addresses (RenrenexDbContext's OfficeAddresses),
 // per-user settings (kept in memory), the client versions (settings "Version:Minimum", this server's own version as current),
 // and the production file share /productionfs/ (the folder data/productionfs).
 using System.Collections.Concurrent;
 using System.Reflection;
 using System.Security.Claims;
 using System.Text.Json;
+using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.FileProviders;
 using Renrenex.Shared;
+using Renrenex.Shared.DbAccess;
 
 namespace Renrenex.Server.Routes;
 
@@ -17,7 +19,6 @@ public static class ComponentsRoutes
     public static WebApplication MapComponentsRoutes(this WebApplication app)
     {
         string l_Data = Path.Combine(app.Environment.ContentRootPath, "data");
-        OfficeAddress[] l_OfficeAddresses = JsonSerializer.Deserialize<OfficeAddress[]>(File.ReadAllText(Path.Combine(l_Data, "officeaddresses.json")), JsonSerializerOptions.Web);
 
         app.UseStaticFiles(new StaticFileOptions
         {
@@ -25,7 +26,7 @@ public static class ComponentsRoutes
             RequestPath = "/productionfs"
         });
 
-        app.MapGet("api/officeaddress", () => l_OfficeAddresses);
+        app.MapGet("api/officeaddress", (RenrenexDbContext db) => db.OfficeAddresses.AsNoTracking().ToArray());
 
         app.MapGet("api/version/currentversion", () => typeof(ComponentsRoutes).Assembly.GetName().Version.ToString());
         app.MapGet("api/version/minimumversion", (IConfiguration configuration) => configuration["Version:Minimum"]);
