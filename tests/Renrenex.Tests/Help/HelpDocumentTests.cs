@@ -205,4 +205,23 @@ public class HelpDocumentTests : IClassFixture<SignalSyncTests.Server>
         l_Editor.WaitForAssertion(() => Assert.Contains("Drag a scanner from the list", l_Editor.Markup), TimeSpan.FromSeconds(10));
         Assert.Equal(isWriter, l_Editor.FindAll("button").Any(fun => fun.TextContent.Contains("start editing")));
     }
+
+    [Fact]
+    public async Task DocumentBody_RemoteRename_ReachesAWritersCover()
+    {
+        using var l_Context = new BunitContext();
+        l_Context.JSInterop.Mode = JSRuntimeMode.Loose;
+        l_Context.Services.AddRenrenexComponents();
+        using HelpDocumentClientService l_Help = await Connected();
+        l_Context.Services.AddSingleton(l_Help);
+        l_Context.AddAuthorization().SetAuthorized(c_Email).SetPolicies("helpdoc.writer");
+        var l_Body = l_Context.Render<DocumentBody>(fun => fun.Add(p => p.DocumentId, c_GettingStarted));
+        l_Body.WaitForAssertion(() => Assert.Equal(2, l_Body.FindAll(".document-title .reading-input").Count), TimeSpan.FromSeconds(10));
+
+        // the hub's HelpDocumentUpdated, delivered on the renderer's thread as the browser's single thread delivers it
+        var l_Remote = new HelpDocument { Id = c_GettingStarted, Name = "first steps", Description = "sign in, open a project" };
+        await l_Body.InvokeAsync(() => typeof(HelpDocumentClientService).GetMethod("OnHelpDocumentUpdated", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(l_Help, [l_Remote]));
+
+        l_Body.WaitForAssertion(() => Assert.Equal(["first steps", "sign in, open a project"], l_Body.FindAll(".document-title .reading-input").Select(fun => fun.TextContent)));
+    }
 }

@@ -14,6 +14,8 @@ public partial class DocumentBody : ComponentBase, IDisposable
 
     private HelpDocument? m_Document = null;
     private Guid m_LastDocumentId;
+    private InputDelayed? m_NameEdit = null;
+    private InputDelayed? m_DescriptionEdit = null;
 
     #region == inputs ==
     /// <summary>
@@ -61,10 +63,17 @@ public partial class DocumentBody : ComponentBase, IDisposable
         await base.OnAfterRenderAsync( firstRender );
     }
 
-    private void OnDocumentChanged( object? sender, HelpDocument document ) 
+    private async void OnDocumentChanged( object? sender, HelpDocument document ) 
     {
         if ( document.Id == this.DocumentId )
+        {
             this.StateHasChanged();
+            if ( this.m_NameEdit is not null && sender as String == "remote" )
+                await this.m_NameEdit.PropertyUpdated();
+
+            if ( this.m_DescriptionEdit is not null && sender as String == "remote" )
+                await this.m_DescriptionEdit.PropertyUpdated();
+        }
     }
 
     private void OnSectionChanged( object? sender, HelpDocumentSection section ) 
