@@ -2,15 +2,18 @@ using Bunit;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging.Abstractions;
+using Renrenex.Client.Pages.Examples;
 using Renrenex.Components.Channels.Client.Services;
 using Renrenex.Components;
 using Renrenex.Components.Associates;
+using Renrenex.Components.ImageViewer;
 using Renrenex.Components.NetworkIO;
 using Renrenex.Components.PageTabs;
 using Renrenex.Components.Projects;
 using Renrenex.Components.Projects.Pages;
 using Renrenex.Components.Projects.Services;
 using Renrenex.Components.Projects.Shared.ClientTree;
+using Renrenex.Components.Projects.Shared.Team;
 using Renrenex.Shared;
 using Renrenex.Components.ScanMapViewer.Client.Services;
 using Renrenex.Tests.Associates;
@@ -149,5 +152,40 @@ public class ProjectsTests : IClassFixture<WebApplicationFactory<Program>>
 
         l_Page.WaitForAssertion(() => Assert.Contains(c_Project + " - ABC Neighborhood #42 survey", l_Page.Find("h3.text-dark").TextContent), c_Wait);
         l_Page.WaitForAssertion(() => Assert.Contains("Laser scanning", l_Page.Find(".project-tasks").TextContent), c_Wait);
+    }
+
+    [Fact]
+    public async Task ControlsExample_PicksClientThenItsConceptThenProjectThenItsTask_EachPickShows()
+    {
+        using var l_Hub = Hub();
+        // the page's other controls are not part of the chain (the associate drop-down takes the focus on a timer)
+        l_Hub.ComponentFactories.AddStub<AssociateDropDown>();
+        l_Hub.ComponentFactories.AddStub<TeamMatrix>();
+        l_Hub.ComponentFactories.AddStub<CanvasPDFViewer>();
+        // the client list is there before the drop-down's first search, as it is once the page has loaded
+        await l_Hub.Services.GetRequiredService<ClientClientService>().LoadClients();
+        var l_Page = l_Hub.Render<ControlsExample>();
+
+        AngleSharp.Dom.IElement Row(string control) => l_Page.FindAll("tr").Single(fun => fun.FirstElementChild.TextContent == control);
+        AngleSharp.Dom.IElement Item(string control, string item) => Row(control).QuerySelectorAll(".dropdown-item").SingleOrDefault(fun => fun.TextContent.Contains(item));
+        void Pick(string control, string item)
+        {
+            Row(control).QuerySelector("button[title=search]").Click();
+            l_Page.WaitForAssertion(() => Assert.NotNull(Item(control, item)), c_Wait);
+            Item(control, item).Click();
+        }
+
+        Pick("ClientDropDown", "ABC Stores");
+        l_Page.WaitForAssertion(() => Assert.Equal("ABC", l_Page.Find("#value-client").TextContent), c_Wait);
+        Pick("ConceptDropDown", "ABC Neighborhood");
+        l_Page.WaitForAssertion(() => Assert.Equal("12", l_Page.Find("#value-concept").TextContent), c_Wait);
+        // the project selector takes no client or concept: its number is typed, then searched
+        Row("ProjectSelector").QuerySelector("input").Input("ABC12");
+        Pick("ProjectSelector", c_Project);
+        l_Page.WaitForAssertion(() => Assert.Equal(c_Project, l_Page.Find("#value-project").TextContent), c_Wait);
+        Pick("TaskDropDown", "Laser scanning");
+
+        l_Page.WaitForAssertion(() => Assert.Equal("02 Laser scanning", l_Page.Find("#value-task").TextContent), c_Wait);
+        l_Page.WaitForAssertion(() => Assert.Contains("ABC Stores : ABC Neighborhood", l_Page.Find(".project-plate-container").TextContent), c_Wait);
     }
 }
