@@ -148,4 +148,24 @@ public class PageTabsTests : IClassFixture<WebApplicationFactory<Program>>
         var l_Project = l_Tabs.Single(fun => fun.Url == "project/24-00112");
         Assert.Equal(("proj: 24-00112", "24-00112 - Harbour Bridge", typeof(Renrenex.Components.Icons.Dashboard)), (l_Project.Name, l_Project.Title, l_Project.Icon));
     }
+
+    [Fact]
+    public async Task TabOpenedAfterReload_ComesAfterTheTabAddedWhileLoading()
+    {
+        using (var l_Hub = Reloaded("tabs.order@company.example"))
+        {
+            await Initialized(l_Hub);
+            await Open(l_Hub, "help/documents/1", "help");
+        }
+
+        // the home page adds its tab before the saved tabs are loaded
+        using var l_Reloaded = Reloaded("tabs.order@company.example");
+        l_Reloaded.Services.GetRequiredService<NavigationManager>().NavigateTo("?x=1");
+        l_Reloaded.Services.GetRequiredService<PageTabsClientService>().AddPageTab("home?x=1", "the hub's home page");
+        var l_Tabs = await Initialized(l_Reloaded);
+
+        await Open(l_Reloaded, "project/ABC120042", "proj: ABC120042");
+
+        Assert.Equal(["", "help/documents/1", "?x=1", "project/ABC120042"], Urls(l_Tabs));
+    }
 }

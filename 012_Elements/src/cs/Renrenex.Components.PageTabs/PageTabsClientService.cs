@@ -154,6 +154,9 @@ namespace Renrenex.Components.PageTabs
 				//The new tabs added while loading come after the loaded ones
 				foreach (var l_PendingPageTab in l_PendingPageTabs.Where(m_Tabs.Contains))
 					l_PendingPageTab.SortOrder += m_Tabs.Count;
+				int l_Sort = 1;
+				foreach (var l_PageTab in m_Tabs.Skip(1).OrderBy(fun => fun.SortOrder))
+					l_PageTab.SortOrder = l_Sort++;
 
 				ActiveTab = m_Tabs.FirstOrDefault(fun => fun.Url.Equals(l_CurrentUrl, StringComparison.InvariantCultureIgnoreCase) || (!string.IsNullOrWhiteSpace(l_GroupedUri) && fun.Url.StartsWith(l_GroupedUri, StringComparison.CurrentCultureIgnoreCase)));
 
