@@ -1,3 +1,4 @@
+using System.Reflection;
 using Bunit;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.DependencyInjection;
@@ -11,6 +12,7 @@ using Renrenex.Components.Projects;
 using Renrenex.Components.Projects.Pages;
 using Renrenex.Components.Projects.Services;
 using Renrenex.Components.Projects.Shared.ClientTree;
+using Renrenex.Components.Projects.Shared.Team;
 using Renrenex.Shared;
 using Renrenex.Components.ScanMapViewer.Client.Services;
 using Renrenex.Tests.Associates;
@@ -101,6 +103,25 @@ public class ProjectsTests : IClassFixture<WebApplicationFactory<Program>>
         var l_Lead = Assert.Single(await l_Teams.GetLeads(null, null, c_Project));
         Assert.Equal(("wda1003", l_Discipline.Abbreviation, "Roles"), (l_Lead.Value, l_Lead.SubKey, l_Lead.Section));
         Assert.Empty(await l_Teams.GetReviewers(null, null, c_Project));
+    }
+
+    [Fact]
+    public async Task ClientSettingsPage_AClientPickedInTheTree_ShowsItsClientLevelTeam()
+    {
+        using var l_Hub = Hub();
+        await l_Hub.Services.GetRequiredService<AssociateClientService>().CacheAssociatesAsync();
+        await l_Hub.Services.GetRequiredService<ClientSettingsClientService>().Add("wda1005", "ACM", null, null, TeamsClientService.RolesSection, "manager", "PM");
+
+        // the settings page looks for its sections on a worker thread, which the test renderer refuses: it is given the team
+        typeof(Renrenex.Components.Projects.Shared.ClientSettings.ClientSettingsPage).GetField("m_ClientSettingsSections", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new[] { typeof(Team) });
+
+        var l_Page = l_Hub.Render<ClientSettingsPage>();
+        l_Page.WaitForAssertion(() => // the tree renders again while its clients load
+        {
+            if (l_Page.FindAll("#client-node-ACM.active").Count == 0)
+                l_Page.Find("#client-node-ACM").Click();
+            Assert.Contains("Drew Mock", l_Page.Find(".role-group").TextContent);
+        }, c_Wait);
     }
 
     private static async Task<IRenderedComponent<ClientTreeView>> TreeSearching(HubServices hub, string search)

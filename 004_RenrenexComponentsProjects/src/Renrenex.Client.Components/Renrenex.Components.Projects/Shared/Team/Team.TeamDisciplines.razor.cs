@@ -174,7 +174,7 @@ public class TeamDisciplines : ComponentBase
 
             foreach (var l_Associate in m_AddAssociate.SelectedAssociates)
             {
-                var l_NewMember = await TeamsSrv.AddRole(l_Associate.WDNumber, null, null,
+                var l_NewMember = await TeamsSrv.AddRole(l_Associate.WDNumber, Parent.ClientCode, Parent.ConceptCode,
                     Parent.ProjectCode, Group, m_Discipline);
 
                 if (l_NewMember != null)
@@ -189,7 +189,7 @@ public class TeamDisciplines : ComponentBase
         {
             if (responce == DialogResults.YesOk)
             {
-                await TeamsSrv.DeleteRole(m_DeletingMember.Value, null, null,
+                await TeamsSrv.DeleteRole(m_DeletingMember.Value, Parent.ClientCode, Parent.ConceptCode,
                     Parent.ProjectCode, Group, m_Discipline);
 
                 Members = Members.Where(fun => fun != m_DeletingMember).ToList();
@@ -220,7 +220,7 @@ public class TeamDisciplines : ComponentBase
     {
         if (firstRender)
         {
-            Members = await TeamsSrv.GetRoles(null, null, Parent.ProjectCode, Group, null);
+            Members = await TeamsSrv.GetRoles(Parent.ClientCode, Parent.ConceptCode, Parent.ProjectCode, Group, null);
             StateHasChanged();
         }
 

@@ -61,7 +61,7 @@ public class TeamGroup : ComponentBase
     {
         if (firstRender)
         {
-            Members = await TeamsSrv.GetRoles(null, null, Parent.ProjectCode, Group, null);
+            Members = await TeamsSrv.GetRoles(Parent.ClientCode, Parent.ConceptCode, Parent.ProjectCode, Group, null);
             StateHasChanged();
         }
 
