@@ -1,11 +1,13 @@
 using System.Reflection;
 using Bunit;
 using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging.Abstractions;
 using Renrenex.Components.Channels.Client.Services;
 using Renrenex.Components;
 using Renrenex.Components.Associates;
+using Renrenex.Components.InteractiveTable.Client;
 using Renrenex.Components.NetworkIO;
 using Renrenex.Components.PageTabs;
 using Renrenex.Components.Projects;
@@ -122,6 +124,36 @@ public class ProjectsTests : IClassFixture<WebApplicationFactory<Program>>
                 l_Page.Find("#client-node-ACM").Click();
             Assert.Contains("Drew Mock", l_Page.Find(".role-group").TextContent);
         }, c_Wait);
+    }
+
+    [Fact]
+    public async Task TeamGroupMember_Assign_StoresThePickedAssociateAsTheMembersValue()
+    {
+        using var l_Hub = Hub();
+        l_Hub.Services.AddSingleton<IConfiguration>(new ConfigurationBuilder().AddInMemoryCollection([new("SignIn:Name", "Dana Example"), new("SignIn:Email", "dana.example@company.example"), new("SignIn:Roles:0", "Admins")]).Build());
+        await l_Hub.Services.GetRequiredService<AssociateClientService>().CacheAssociatesAsync();
+        var l_Settings = l_Hub.Services.GetRequiredService<ClientSettingsClientService>();
+        var l_Manager = await l_Settings.Add("wda1003", c_Project, TeamsClientService.RolesSection, "manager");
+        var l_Member = l_Hub.Render<TeamGroupMember>(fun => fun.Add(member => member.Member, l_Manager));
+
+        l_Member.WaitForAssertion(() => l_Member.FindAll("button").Single(fun => fun.TextContent == "assign").Click(), c_Wait);
+        l_Member.WaitForAssertion(() => l_Member.FindComponent<InteractiveTable<Associate>>(), c_Wait);
+        l_Hub.RunTimerOnDispatcher(l_Member.FindComponent<InteractiveTable<Associate>>().Instance, "m_RefreshTimer");
+        bool l_Selected = false;
+        l_Member.WaitForAssertion(() => // the table may render again between a click and the next; "select" is clicked once
+        {
+            var l_Select = l_Selected ? null : l_Member.FindAll("button").Single(fun => fun.TextContent == "select");
+            if (l_Select?.HasAttribute("disabled") == true)
+                l_Member.FindAll("tbody tr").Single(fun => fun.TextContent.Contains("Emery")).Click();
+            else if (l_Select != null)
+            {
+                l_Select.Click();
+                l_Selected = true;
+            }
+            Assert.Contains("Emery Stub", l_Member.Find(".associate-name-plate").TextContent);
+        }, c_Wait);
+
+        Assert.Equal("wda1006", Assert.Single(await l_Settings.Get(c_Project, TeamsClientService.RolesSection, "manager")).Value);
     }
 
     private static async Task<IRenderedComponent<ClientTreeView>> TreeSearching(HubServices hub, string search)

@@ -29,6 +29,7 @@ public class TeamGroupMember : ComponentBase
         __builder.AddComponentParameter(1, "Title", "select new assignment");
         __builder.AddComponentParameter(2, "AssociateSelected", EventCallback.Factory.Create<Associate>(this, new Func<Associate, Task>(async associate =>
         {
+            Member = await ClientSettingsSrv.Set(associate.WDNumber, Member.ClientCode, Member.ConceptCode, Member.ProjectCode, Member.Section, Member.Key, Member.SubKey);
             StateHasChanged();
         })));
         __builder.AddComponentReferenceCapture(3, l_Value =>
