@@ -39,11 +39,14 @@ public static class ProjectsRoutes
         l_Api.MapGet("clientsettings/get/{owner}", (string owner, string section, string key, string subkey, bool includeAll, RenrenexDbContext db) =>
         {
             var (l_Client, l_Concept, l_Project) = Owner(owner);
+            // each section, key and sub key from the nearest level that holds it (the owner's own, then the concept's, then the client's); every level with includeAll
             return db.ClientSettings.AsEnumerable()
                 .Where(fun => fun.ClientCode == l_Client
-                    && (fun.ConceptCode == l_Concept || includeAll && fun.ConceptCode == null)
-                    && (fun.ProjectCode == l_Project || includeAll && fun.ProjectCode == null))
+                    && (fun.ConceptCode == l_Concept || fun.ConceptCode == null)
+                    && (fun.ProjectCode == l_Project || fun.ProjectCode == null))
                 .Where(fun => (string.IsNullOrEmpty(section) || fun.Section == section) && (string.IsNullOrEmpty(key) || fun.Key == key) && (string.IsNullOrEmpty(subkey) || fun.SubKey == subkey))
+                .GroupBy(fun => (fun.Section, fun.Key, fun.SubKey))
+                .SelectMany(fun => includeAll ? fun.AsEnumerable() : fun.GroupBy(l_Setting => (l_Setting.ProjectCode != null ? 2 : 0) + (l_Setting.ConceptCode != null ? 1 : 0)).MaxBy(l_Level => l_Level.Key))
                 .OrderBy(fun => fun.SortOrder).ThenBy(fun => fun.Id).ToArray();
         });
 

@@ -90,7 +90,7 @@ public class ProjectsTests : IClassFixture<WebApplicationFactory<Program>>
         Assert.True(l_Override.IsOverride);
         Assert.Equal("p:\\projects\\abc", Assert.Single(await l_Settings.Get(c_Project, "Folders", "Root")).Value);
         Assert.Equal("p:\\clients\\abc", (await l_Settings.Reset(l_Override.Id)).Value);
-        Assert.Empty(await l_Settings.Get(c_Project, "Folders", "Root"));
+        Assert.Equal("p:\\clients\\abc", Assert.Single(await l_Settings.Get(c_Project, "Folders", "Root")).Value);
     }
 
     [Fact]
