@@ -101,7 +101,7 @@ public class ProjectsTests : IClassFixture<WebApplicationFactory<Program>>
         var l_Teams = l_Hub.Services.GetRequiredService<TeamsClientService>();
         var l_Discipline = DisciplineClientService.Disciplines.First();
 
-        // the team components pass no client and concept for a project's team
+        // a project's role may come without its client and concept: the server fills them from the project number
         await l_Teams.AddRole("wda1003", null, null, c_Project, TeamsClientService.RolesSection_Lead, l_Discipline);
 
         var l_Lead = Assert.Single(await l_Teams.GetLeads(null, null, c_Project));
