@@ -39,14 +39,16 @@ public static class ProjectsRoutes
         l_Api.MapGet("clientsettings/get/{owner}", (string owner, string section, string key, string subkey, bool includeAll, RenrenexDbContext db) =>
         {
             var (l_Client, l_Concept, l_Project) = Owner(owner);
-            // each section, key and sub key from the nearest level that holds it (the owner's own, then the concept's, then the client's); every level with includeAll
-            return db.ClientSettings.AsEnumerable()
+            // each section, key and sub key from the nearest level that holds it (the owner's own, then the concept's, then the client's); every level with includeAll.
+            // for the owner asked, a row of a level above is its default, not an override (in the answer only)
+            return db.ClientSettings.AsNoTracking().AsEnumerable()
                 .Where(fun => fun.ClientCode == l_Client
                     && (fun.ConceptCode == l_Concept || fun.ConceptCode == null)
                     && (fun.ProjectCode == l_Project || fun.ProjectCode == null))
                 .Where(fun => (string.IsNullOrEmpty(section) || fun.Section == section) && (string.IsNullOrEmpty(key) || fun.Key == key) && (string.IsNullOrEmpty(subkey) || fun.SubKey == subkey))
                 .GroupBy(fun => (fun.Section, fun.Key, fun.SubKey))
                 .SelectMany(fun => includeAll ? fun.AsEnumerable() : fun.GroupBy(l_Setting => (l_Setting.ProjectCode != null ? 2 : 0) + (l_Setting.ConceptCode != null ? 1 : 0)).MaxBy(l_Level => l_Level.Key))
+                .Select(fun => { fun.IsOverride &= fun.ConceptCode == l_Concept && fun.ProjectCode == l_Project; return fun; })
                 .OrderBy(fun => fun.SortOrder).ThenBy(fun => fun.Id).ToArray();
         });
 
@@ -105,6 +107,7 @@ public static class ProjectsRoutes
             }
             db.ClientSettings.Remove(l_Stored);
             db.SaveChanges();
+            l_Inherited.IsOverride = false; // the reset owner's default (in the answer only)
             return Results.Ok(l_Inherited);
         });
         #endregion

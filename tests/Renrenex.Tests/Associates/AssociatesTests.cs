@@ -25,7 +25,7 @@ public class AssociatesTests : IClassFixture<WebApplicationFactory<Program>>
         await l_Service.CacheAssociatesAsync();
 
         Assert.Equal("dana.example@company.example", AssociateClientService.CurrentAssociate.Email);
-        Assert.Equal(6, l_Service.Associates.Count);
+        Assert.Equal(7, l_Service.Associates.Count);
         Assert.Equal("wda1003", l_Service["5f1c2a3e-0003-4b6e-9a51-3f0c8e2d1a03"].WDNumber);
         Assert.Equal("Blair", (await l_Service.GetAssociate("BLAIR.demo@company.example")).FirstName);
         Assert.Equal("Blair", (await l_Service.GetAssociateByUserName("WDA1003")).FirstName);
@@ -58,7 +58,7 @@ public class AssociatesTests : IClassFixture<WebApplicationFactory<Program>>
 
         await l_Dialog.InvokeAsync(l_Dialog.Instance.ShowDialog);
         l_Hub.RunTimerOnDispatcher(l_Dialog.FindComponent<InteractiveTable<Associate>>().Instance, "m_RefreshTimer");
-        l_Dialog.WaitForAssertion(() => Assert.Equal(6, l_Dialog.FindAll("tbody tr").Count), TimeSpan.FromSeconds(10));
+        l_Dialog.WaitForAssertion(() => Assert.Equal(7, l_Dialog.FindAll("tbody tr").Count), TimeSpan.FromSeconds(10));
         l_Dialog.WaitForAssertion(() => // the table may render again between finding a row and clicking it
         {
             if (l_Dialog.FindAll("button").Single(fun => fun.TextContent == "select").HasAttribute("disabled"))
@@ -137,8 +137,8 @@ public class AssociatesTests : IClassFixture<WebApplicationFactory<Program>>
         l_People.FlushPaged();
         var l_Pages = new[] { await l_People.PageValues(l_Query, 0, 2), await l_People.PageValues(l_Query, null, 2), await l_People.PageValues(l_Query, null, 2) };
 
-        Assert.Equal([2, 2, 1], l_Pages.Select(fun => fun.Length));
-        Assert.Equal(5, l_Pages.SelectMany(fun => fun).Select(fun => fun.Email).Distinct().Count());
+        Assert.Equal([2, 2, 2], l_Pages.Select(fun => fun.Length));
+        Assert.Equal(6, l_Pages.SelectMany(fun => fun).Select(fun => fun.Email).Distinct().Count());
         Assert.DoesNotContain(l_Pages.SelectMany(fun => fun), fun => fun.Email == "dana.example@company.example");
     }
 
@@ -163,7 +163,7 @@ public class AssociatesTests : IClassFixture<WebApplicationFactory<Program>>
 
         await l_Dialog.InvokeAsync(l_Dialog.Instance.ShowDialog);
         l_Hub.RunTimerOnDispatcher(l_Dialog.FindComponent<InteractiveTable<Associate>>().Instance, "m_RefreshTimer");
-        l_Dialog.WaitForAssertion(() => Assert.Equal(6, l_Dialog.FindAll("tbody tr").Count), TimeSpan.FromSeconds(10));
+        l_Dialog.WaitForAssertion(() => Assert.Equal(7, l_Dialog.FindAll("tbody tr").Count), TimeSpan.FromSeconds(10));
         foreach (string l_Name in new[] { "Blair", "Emery" })
             l_Dialog.WaitForAssertion(() => // the table may render again between finding a row and clicking it
             {

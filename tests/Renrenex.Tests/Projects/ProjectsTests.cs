@@ -129,14 +129,16 @@ public class ProjectsTests : IClassFixture<WebApplicationFactory<Program>>
     }
 
     [Fact]
-    public async Task TeamGroupMember_Assign_StoresThePickedAssociateAsTheMembersValue()
+    public async Task TeamGroupMember_AssignOnAnInheritedMember_StoresThePickAtThePagesLevel()
     {
         using var l_Hub = Hub();
         l_Hub.Services.AddSingleton<IConfiguration>(new ConfigurationBuilder().AddInMemoryCollection([new("SignIn:Name", "Dana Example"), new("SignIn:Email", "dana.example@company.example"), new("SignIn:Roles:0", "Admins")]).Build());
         await l_Hub.Services.GetRequiredService<AssociateClientService>().CacheAssociatesAsync();
         var l_Settings = l_Hub.Services.GetRequiredService<ClientSettingsClientService>();
-        var l_Manager = await l_Settings.Add("wda1003", c_Project, TeamsClientService.RolesSection, "manager");
-        var l_Member = l_Hub.Render<TeamGroupMember>(fun => fun.Add(member => member.Member, l_Manager));
+        // the project shows its client's manager until it has one of its own
+        var l_Manager = await l_Settings.Add("wda1003", "ABC", null, null, TeamsClientService.RolesSection, "manager", null);
+        var l_Member = l_Hub.Render<TeamGroupMember>(fun => fun.Add(member => member.Member, l_Manager)
+            .AddCascadingValue(new Team { ClientCode = "ABC", ConceptCode = "12", ProjectCode = c_Project }));
 
         l_Member.WaitForAssertion(() => l_Member.FindAll("button").Single(fun => fun.TextContent == "assign").Click(), c_Wait);
         l_Member.WaitForAssertion(() => l_Member.FindComponent<InteractiveTable<Associate>>(), c_Wait);
@@ -156,6 +158,7 @@ public class ProjectsTests : IClassFixture<WebApplicationFactory<Program>>
         }, c_Wait);
 
         Assert.Equal("wda1006", Assert.Single(await l_Settings.Get(c_Project, TeamsClientService.RolesSection, "manager")).Value);
+        Assert.Equal("wda1003", Assert.Single(await l_Settings.Get("ABC", null, null, TeamsClientService.RolesSection, "manager")).Value);
     }
 
     private static async Task<IRenderedComponent<ClientTreeView>> TreeSearching(HubServices hub, string search)

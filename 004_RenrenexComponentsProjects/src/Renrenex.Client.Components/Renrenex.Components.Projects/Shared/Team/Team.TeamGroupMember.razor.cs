@@ -20,6 +20,9 @@ public class TeamGroupMember : ComponentBase
     [Parameter]
     public ClientSetting Member { get; set; }
 
+    [CascadingParameter]
+    public Team Parent { get; set; }
+
     private AssociateSelectDialog m_SelectAssociateDialog;
     private bool m_CanAssignMember = false;
 
@@ -29,7 +32,7 @@ public class TeamGroupMember : ComponentBase
         __builder.AddComponentParameter(1, "Title", "select new assignment");
         __builder.AddComponentParameter(2, "AssociateSelected", EventCallback.Factory.Create<Associate>(this, new Func<Associate, Task>(async associate =>
         {
-            Member = await ClientSettingsSrv.Set(associate.WDNumber, Member.ClientCode, Member.ConceptCode, Member.ProjectCode, Member.Section, Member.Key, Member.SubKey);
+            Member = await ClientSettingsSrv.Set(associate.WDNumber, Parent.ClientCode, Parent.ConceptCode, Parent.ProjectCode, Member.Section, Member.Key, Member.SubKey);
             StateHasChanged();
         })));
         __builder.AddComponentReferenceCapture(3, l_Value =>
