@@ -94,6 +94,7 @@ namespace Renrenex.Components
             }
             else if ((Position & DropDownPosition.Top) == DropDownPosition.Top)
             {
+                l_X_Offset = ParentDropDown is null ? l_Control_Left : 0; // inside a parent's (transformed) menu, 0 is that menu's left
                 l_Y_Offset = l_Control_Top;
             }
             else if ((Position & DropDownPosition.Bottom) == DropDownPosition.Bottom)
