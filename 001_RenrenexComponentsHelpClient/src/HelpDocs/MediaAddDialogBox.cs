@@ -101,7 +101,14 @@ namespace Renrenex.Components.Help.Client.Shared.HelpDocs
         }
         private void OnInputFileChange(InputFileChangeEventArgs e)
         {
-            m_SelectedFiles = e.GetMultipleFiles(10);
+            try
+            {
+                m_SelectedFiles = e.GetMultipleFiles(10);
+            }
+            catch (InvalidOperationException)
+            {
+                m_SelectedFiles = new List<IBrowserFile>();
+            }
             StateHasChanged();
         }
     }
