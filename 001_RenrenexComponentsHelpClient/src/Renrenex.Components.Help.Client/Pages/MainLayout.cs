@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 namespace Renrenex.Components.Help.Client.Pages
 { 
     [Authorize(Policy="authenticated")]
-    public class MainLayout : ComponentBase
+    public class MainLayout : ComponentBase, IDisposable
     {
         [Parameter]
         public string PageName { get; set; }
@@ -24,9 +24,16 @@ namespace Renrenex.Components.Help.Client.Pages
 
         protected override void OnInitialized()
         {
-            HelpSrv.ConnectionStateChanged += (a, b) => this.StateHasChanged();
+            HelpSrv.ConnectionStateChanged += OnConnectionStateChanged;
             PageTabsSrv.AddPageTab("help", "helpful resources and support", typeof(Icons.QuestionCircle));
             base.OnInitialized();
+        }
+
+        private void OnConnectionStateChanged(object sender, EventArgs e) => this.StateHasChanged();
+
+        public void Dispose()
+        {
+            HelpSrv.ConnectionStateChanged -= OnConnectionStateChanged;
         }
 
         protected override async Task OnAfterRenderAsync(bool firstRender)
