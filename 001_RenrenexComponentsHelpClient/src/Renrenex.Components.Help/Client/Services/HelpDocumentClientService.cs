@@ -289,7 +289,7 @@ namespace Renrenex.Components.Help.Client.Services
         {
             SemaphoreSlim l_MyTurn = await SemaphoreNextInLine.WaitMyTurn(m_SessionId, 1, 10000);
 
-            List<HelpDocument>? l_Return = await CallRemoteEndpoint<int, int, string, List<HelpDocument>?>(page, pageSize, search);
+            List<HelpDocument>? l_Return = await CallRemoteEndpoint<int, int, string, List<HelpDocument>?>(page, pageSize, search) ?? new();
             foreach (HelpDocument l_Doc in l_Return.ToArray())
             {
                 HelpDocument? l_ExistingDoc = m_HelpDocuments.FirstOrDefault(fun => fun.Id == l_Doc.Id);
@@ -334,9 +334,19 @@ namespace Renrenex.Components.Help.Client.Services
         {
             SemaphoreSlim l_MyTurn = await SemaphoreNextInLine.WaitMyTurn("HelpDocumentClientServiceGetSections".GetHashCode(), 1, 10000);
             HelpDocument? l_Document = await GetDocument(documentId);
+            if (l_Document == null)
+            {
+                l_MyTurn.Release();
+                return null;
+            }
             if (l_Document!.Sections.Count == 0)
             {
                 List<HelpDocumentSection>? l_Return = await CallRemoteEndpoint<Guid, List<HelpDocumentSection>?>(documentId);
+                if (l_Return == null)
+                {
+                    l_MyTurn.Release();
+                    return null;
+                }
                 foreach (HelpDocumentSection l_Section in l_Return!)
                 {
                     l_Document.Sections.Add(l_Section);
@@ -388,6 +398,11 @@ namespace Renrenex.Components.Help.Client.Services
 
             HelpDocument? l_Document = await GetDocument(documentId);
             HelpDocumentSection? l_Return = await CallRemoteEndpoint<Guid?, Guid?, HelpDocumentSection, HelpDocumentSection?>(documentId, parentSectionId, section);
+            if (l_Return == null)
+            {
+                if (l_ParentSection != null) l_ParentSection.IsSaving = false;
+                return null;
+            }
             // The returned value is still the same object, though returns null on error
             l_Return!.Document = l_Document;
 
