@@ -123,7 +123,7 @@ namespace Renrenex.Components.Help.Client.Shared.HelpDocs
             __builder.AddAttribute(57, "b-dzawihbnk6");
             __builder.OpenElement(58, "div");
             __builder.AddAttribute(59, "class", "mx-auto h-fc");
-            __builder.AddAttribute(60, "style", "zoom: " + (m_IsEditing ? 1.0 : m_Zoom) + ";");
+            __builder.AddAttribute(60, "style", "zoom: " + (m_IsEditing ? 1.0 : m_Zoom).ToString(System.Globalization.CultureInfo.InvariantCulture) + ";");
             __builder.AddAttribute(61, "b-dzawihbnk6");
             __builder.OpenComponent<DocumentBody>(62);
             __builder.AddComponentParameter(63, "DocumentId", RazorComponents.TypeCheck<System.Guid>(DocumentId));
