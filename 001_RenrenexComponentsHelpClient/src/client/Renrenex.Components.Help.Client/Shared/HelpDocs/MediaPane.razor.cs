@@ -199,6 +199,7 @@ namespace Renrenex.Components.Help.Client.Shared.HelpDocs
         {
             var l_CopyData = $"<img src=\"{NavManager.BaseUri}{HelpGlobals.RootFolderName}fs/documents/{DocumentId}/{media.FileName}\">";
             if (media.FileExtension.Contains("video/")) l_CopyData = $"<video controls src=\"{NavManager.BaseUri}{HelpGlobals.RootFolderName}fs/documents/{DocumentId}/{media.FileName}\">";
+            else if (!media.FileExtension.Contains("image/")) l_CopyData = $"<audio controls src=\"{NavManager.BaseUri}{HelpGlobals.RootFolderName}fs/documents/{DocumentId}/{media.FileName}\"></audio>";
 
             await jsRuntime.InvokeVoidAsync("clipboardCopyHtml", l_CopyData);
             NotificationSrv.PostNotification("copy to clipboard", "the media has been copied to the clipboard as HTML", 2000);
