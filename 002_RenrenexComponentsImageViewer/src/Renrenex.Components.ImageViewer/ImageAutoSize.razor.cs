@@ -56,6 +56,12 @@ namespace Renrenex.Components.ImageViewer
             await AdjustImageSize();
         }
 
+        private void OnBrowserResize(object a, EventArgs b)
+        {
+            m_Resize.Stop();
+            m_Resize.Start();
+        }
+
         protected override void OnInitialized()
         {
             base.OnInitialized();
@@ -66,11 +72,7 @@ namespace Renrenex.Components.ImageViewer
             if (_firstRender)
             {
                 m_Resize.Elapsed += OnResize;
-                BrowserResizeClientService.OnResize += (object a, EventArgs b) =>
-                {
-                    m_Resize.Stop();
-                    m_Resize.Start();
-                };
+                BrowserResizeClientService.OnResize += OnBrowserResize;
             }
 
             await base.OnAfterRenderAsync(_firstRender);
@@ -133,6 +135,7 @@ namespace Renrenex.Components.ImageViewer
         
         public void Dispose() {
             m_Resize.Elapsed -= OnResize;
+            BrowserResizeClientService.OnResize -= OnBrowserResize;
         }
     }
 }
