@@ -7,6 +7,7 @@ using Microsoft.JSInterop;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.Net.Http.Json;
 using System.Text.Json;
 using System.Threading.Tasks;
@@ -190,7 +191,7 @@ namespace Renrenex.Components.ImageViewer
             if(l_Page == 0)
             {
                 string[] l_Size = (await jsRuntime.InvokeAsync<string>("getComputedSizeById", $"pdfviewer-page-container-{Attachment.Id}")).Replace("px","").Split(',');
-                m_Size = m_MinSize = (double.Parse(l_Size[0]), double.Parse(l_Size[1]));
+                m_Size = m_MinSize = (double.Parse(l_Size[0], CultureInfo.InvariantCulture), double.Parse(l_Size[1], CultureInfo.InvariantCulture));
             }
             PdfJSClientService.RenderPage(jsRuntime, Attachment.Id, $"{CanvasId}{l_Page}", l_Page + 1, true
             , async (page) =>
