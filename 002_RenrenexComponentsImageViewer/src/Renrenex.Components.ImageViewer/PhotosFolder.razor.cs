@@ -145,7 +145,8 @@ namespace Renrenex.Components.ImageViewer {
             StateHasChanged();
 
             var l_File = m_Files[++m_FileIndex];
-            while(m_ViewableFileTypes.Contains(l_File.Extention.ToLower()) == false) {
+            var l_Steps = 0;
+            while(m_ViewableFileTypes.Contains(l_File.Extention.ToLower()) == false && l_Steps++ < m_Files.Length) {
                 if (m_FileIndex >= m_Files.Length - 1) {
                     m_FileIndex = -1;
                 }
@@ -172,7 +173,8 @@ namespace Renrenex.Components.ImageViewer {
             StateHasChanged();
 
             var l_File = m_Files[--m_FileIndex];
-            while (m_ViewableFileTypes.Contains(l_File.Extention.ToLower()) == false) {
+            var l_Steps = 0;
+            while (m_ViewableFileTypes.Contains(l_File.Extention.ToLower()) == false && l_Steps++ < m_Files.Length) {
                 if (m_FileIndex <= 0) {
                     m_FileIndex = m_Files.Length;
                 }
