@@ -179,7 +179,7 @@ public class QuestionAttachmentClientService
 			}
 
 			using (var l_Responce = await this.m_HttpClient.GetAsync($"api/questionattachment/getdata/{attachment.Id}"))
-			using (var stream = await l_Responce.Content.ReadAsStreamAsync())
+			using (var stream = await l_Responce.EnsureSuccessStatusCode().Content.ReadAsStreamAsync())
 			{
 				byte[] l_Return_Bytes = new byte[stream.Length];
 
