@@ -6,6 +6,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
+using System.Globalization;
 
 namespace Renrenex.Components.ImageViewer
 {
@@ -276,7 +277,7 @@ namespace Renrenex.Components.ImageViewer
             var str = await JSRuntime.InvokeAsync<string>("getComputedSize", element);
             var arr = str.Split(",");
 
-            return (double.Parse(arr[0].Replace("px", "")), double.Parse(arr[1].Replace("px", "")));
+            return (double.Parse(arr[0].Replace("px", ""), CultureInfo.InvariantCulture), double.Parse(arr[1].Replace("px", ""), CultureInfo.InvariantCulture));
         }
 
         private void TranslateImage()
