@@ -34,6 +34,10 @@ namespace Renrenex.Components.ImageViewer {
                 __builder.AddAttribute(11, "onerror", 
                 EventCallback.Factory.Create(this, () => {
                         m_DelayedLazyLoadStep = 1;
+                        if (m_MyTurn != null) {
+                            m_MyTurn.Release();
+                            m_MyTurn = null;
+                        }
                         m_ImageLoaded = m_DisplayingImage = false;
                         StateHasChanged();
                         m_ImageSrc = "/images/DelayedLazy.png?" + Guid.NewGuid().ToString(); m_DisplayingImage = true;
