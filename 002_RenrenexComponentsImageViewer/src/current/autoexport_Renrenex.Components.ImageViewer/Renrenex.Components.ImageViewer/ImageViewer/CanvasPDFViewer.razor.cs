@@ -258,15 +258,7 @@ namespace Renrenex.Components.ImageViewer
                     LoadPDF();
                 },null, -1, -1);
 
-                BrowserResizeClientService.OnResize += async (sender, args) =>
-                {
-                    try
-                    {
-                        var size = await GetElementSize(m_ImageWrapper);
-                        m_TouchHandler.ViewportSize = new Vector2((float)size.width, (float)size.height);
-                    }
-                    catch { }
-                };
+                BrowserResizeClientService.OnResize += OnBrowserResize;
 
                 var containerSize = await GetElementSize(m_ImageContainer);
                 m_ContainerWidth = containerSize.width;
@@ -281,6 +273,16 @@ namespace Renrenex.Components.ImageViewer
                     StateHasChanged();
                 }
             }
+        }
+
+        private async void OnBrowserResize(object sender, EventArgs args)
+        {
+            try
+            {
+                var size = await GetElementSize(m_ImageWrapper);
+                m_TouchHandler.ViewportSize = new Vector2((float)size.width, (float)size.height);
+            }
+            catch { }
         }
 
         private void LoadPDF()
@@ -430,6 +432,7 @@ namespace Renrenex.Components.ImageViewer
 
         public void Dispose()
         {
+            BrowserResizeClientService.OnResize -= OnBrowserResize;
             if (PdfId != Guid.Empty)
             {
                 PdfToPngSrv.UnloadFile(PdfId);
