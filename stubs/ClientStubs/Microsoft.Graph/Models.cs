@@ -153,6 +153,8 @@ public class Message : Entity
     public string Subject { get; set; }
     public ItemBody Body { get; set; }
     public IEnumerable<Recipient> ToRecipients { get; set; }
+    public IEnumerable<Recipient> CcRecipients { get; set; }
+    public IEnumerable<Recipient> BccRecipients { get; set; }
     public Importance? Importance { get; set; }
     public bool? IsDeliveryReceiptRequested { get; set; }
     public string ConversationId { get; set; }

@@ -118,7 +118,7 @@ namespace Renrenex.Components.Associates
             }
             catch (Exception wtf)
             {
-                m_CachedAssociates = null;
+                m_CachedAssociates = new List<Associate>();
                 Logger.LogError(wtf, "failed to cache associates");
             }
             IsCached = true;
@@ -279,6 +279,7 @@ namespace Renrenex.Components.Associates
             try
             {
                 var l_Schedule = await m_HttpClient.GetFromJsonAsync<List<AssociateSchedule>>("api/associate/getschedule/" + CurrentAssociate.WDNumber);
+                if (l_Schedule != null) return l_Schedule;
             }
             catch (Exception wtf)
             {
@@ -426,7 +427,7 @@ namespace Renrenex.Components.Associates
             var l_Users = l_GraphUsers.ToArray();
             var l_NotInGroup =
                 l_Users.Where(user => !l_Members.Any(member => member.Id == user.Id)).ToArray();
-            return null;
+            return l_NotInGroup.Select(user => BuildAssociate(user)).ToArray();
         }
         public async Task<Presence> GetPresence(string userPrincipalName = null)
         {
@@ -493,7 +494,9 @@ namespace Renrenex.Components.Associates
             {
                 Subject = subject,
                 Body = new ItemBody { ContentType = BodyType.Html, Content = body },
-                ToRecipients = new Recipient[] { new Recipient { EmailAddress = new EmailAddress { Address = "mail.recipient@mail.example" } } },
+                ToRecipients = toRecipients?.Select(address => new Recipient { EmailAddress = new EmailAddress { Address = address } }).ToList(),
+                CcRecipients = ccRecipients?.Select(address => new Recipient { EmailAddress = new EmailAddress { Address = address } }).ToList(),
+                BccRecipients = bccRecipients?.Select(address => new Recipient { EmailAddress = new EmailAddress { Address = address } }).ToList(),
                 Importance = importance,
                 IsDeliveryReceiptRequested = requestReadReceipt,
                 ConversationId = conversationId,
