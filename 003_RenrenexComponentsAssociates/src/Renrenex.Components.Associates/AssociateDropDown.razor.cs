@@ -59,6 +59,8 @@ namespace Renrenex.Components.Associates
                     m_SelectedUserId = value;
                     if (!string.IsNullOrWhiteSpace(m_SelectedUserId) && m_SelectedUserId != SelectedAssociate?.UserID)
                         SelectedAssociate = AssociateSrv[m_SelectedUserId];
+                    else if (string.IsNullOrWhiteSpace(m_SelectedUserId))
+                        SelectedAssociate = null;
                     SelectedUserIdChanged.InvokeAsync(value);
                     StateHasChanged();
                 }
