@@ -145,8 +145,8 @@ namespace Renrenex.Components.Associates
 		#endregion
 
 		private GraphServiceClient m_GraphClient;
-		private static PageIterator<Person> m_PageIterator = null!;
-		private static List<Associate> m_PagedAssociateList = new List<Associate>();
+		private PageIterator<Person> m_PageIterator = null!;
+		private List<Associate> m_PagedAssociateList = new List<Associate>();
 		private int m_Count = 0;
 
 		private async Task<Renrenex.Shared.Associate[]?> Search(string search)
