@@ -22,7 +22,7 @@ namespace Renrenex.Components.Associates
                 CheckSerchString();
             }
         }
-        [Parameter] public IReadOnlyList<Associate>? SelectedAssociates { get => m_SelectedAssociates; set => m_SelectedAssociates = (List<Associate>)value; }
+        [Parameter] public IReadOnlyList<Associate>? SelectedAssociates { get => m_SelectedAssociates; set => m_SelectedAssociates = value as List<Associate> ?? value?.ToList() ?? new List<Associate>(); }
         [Parameter] public EventCallback<IReadOnlyList<Associate>?> SelectedAssociatesChanged { get; set; }
         [Parameter] public Associate? SelectedAssociate {
             get => m_Associate;
@@ -54,7 +54,7 @@ namespace Renrenex.Components.Associates
                     }
                 }
 
-                m_InteractiveTable!.Redraw();
+                m_InteractiveTable?.Redraw();
                 StateHasChanged();
             }
         }
