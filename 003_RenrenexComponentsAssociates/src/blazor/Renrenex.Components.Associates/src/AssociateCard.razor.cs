@@ -30,6 +30,8 @@ namespace Renrenex.Components.Associates
 		[Inject]
 		private protected AssociateClientService? AssociateSrv { get; set; } = null;
 
+		private bool m_LoadFailed;
+
 
 		protected async override  Task OnAfterRenderAsync(bool firstRender)
 		{
@@ -40,6 +42,7 @@ namespace Renrenex.Components.Associates
 					Associate = await AssociateSrv!.GetAssociate(UserId ?? AssociateEmail!);
 				}
 				catch { }
+				m_LoadFailed = Associate == null;
 				StateHasChanged();
 				
 			}
@@ -67,6 +70,15 @@ namespace Renrenex.Components.Associates
 		{
 			if (Associate == null)
 			{
+				if (m_LoadFailed)
+				{
+					builder.OpenElement(87, "div");
+					builder.AddAttribute(88, "class", "associate-card text-danger");
+					builder.AddAttribute(89, CssScope);
+					builder.AddContent(90, "unable to load associate");
+					builder.CloseElement();
+					return;
+				}
 				builder.OpenComponent<LoadingWave>(0);
 				builder.AddAttribute(1, "ChildContent", (RenderFragment)BuildLoadingPlaceholder);
 				builder.CloseComponent();
