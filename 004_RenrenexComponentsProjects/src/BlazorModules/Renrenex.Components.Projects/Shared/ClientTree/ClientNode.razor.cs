@@ -169,7 +169,7 @@ namespace Renrenex.Components.Projects.Shared.ClientTree
         private IEnumerable<Concept> m_Concepts;
         private string m_LastSearchClient;
 
-        private DateTime m_LastToggle = DateTime.UtcNow;
+        private DateTime m_LastToggle = DateTime.MinValue;
 
 
 
