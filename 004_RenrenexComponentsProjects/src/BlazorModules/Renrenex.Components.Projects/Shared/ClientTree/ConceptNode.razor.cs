@@ -211,6 +211,7 @@ namespace Renrenex.Components.Projects.Shared.ClientTree
                 var l_Projects = await this.ProjectSrv.GetProjects(this.Concept.ClientCode, this.Concept.Code);
 
                 this.m_FilteredProjects = this.m_Projects = l_Projects;
+                this.m_LastSearch = null;
 
                 this.m_ShouldRender = true;
                 this.StateHasChanged();
