@@ -156,6 +156,8 @@ namespace Renrenex.Components.Projects
             }
 
             SemaphoreSlim l_MyTurn = await SemaphoreNextInLine.WaitMyTurn(m_Id, 1);
+            try
+            {
 
             Project[] l_Results = m_LastSearchResults;
 
@@ -182,6 +184,12 @@ namespace Renrenex.Components.Projects
             l_MyTurn.Release();
 
             return l_Results;
+            }
+            catch
+            {
+                l_MyTurn.Release();
+                throw;
+            }
         }
     }
 }
