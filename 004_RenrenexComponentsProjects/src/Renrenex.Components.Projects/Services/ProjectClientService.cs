@@ -151,16 +151,18 @@ public class ProjectClientService : InteractiveTableClientService<Project> {
 	private async Task<List<ProjectTask>> LoadTasks(string projectNumber) {
 		SemaphoreSlim l_MyTurn = await SemaphoreNextInLine.WaitMyTurn(projectNumber.GetHashCode());
 
-		List<ProjectTask> l_Tasks = GetTaskList(projectNumber);
-		if (l_Tasks.Count > 0) {
-			l_MyTurn.Release();
+		try {
+			List<ProjectTask> l_Tasks = GetTaskList(projectNumber);
+			if (l_Tasks.Count > 0) {
+				return l_Tasks;
+			}
+
+			l_Tasks.AddRange(await m_HttpClient.GetFromJsonAsync<ProjectTask[]>($"api/projecttask/{projectNumber}/True/0/50"));
+
 			return l_Tasks;
+		} finally {
+			l_MyTurn.Release();
 		}
-
-		l_Tasks.AddRange(await m_HttpClient.GetFromJsonAsync<ProjectTask[]>($"api/projecttask/{projectNumber}/True/0/50"));
-		l_MyTurn.Release();
-
-		return l_Tasks;
 	}
 
 	/// <summary>
