@@ -60,6 +60,7 @@ public class ProjectSelector : ComponentBase
             itemBuilder.CloseElement();
             itemBuilder.CloseElement();
         }));
+        builder.AddComponentParameter(24, "Disabled", Disabled);
         builder.AddComponentReferenceCapture(23, value => m_DropDown = (InputDropDown<Project>)value);
         builder.CloseComponent();
     }
