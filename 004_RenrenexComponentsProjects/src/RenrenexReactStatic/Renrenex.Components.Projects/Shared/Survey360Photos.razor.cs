@@ -85,7 +85,11 @@ namespace Renrenex.Components.Projects.Shared
                 m_LoadingFolders = false;
                 StateHasChanged();
             }
-            catch (Exception) { }
+            catch (Exception)
+            {
+                m_LoadingFolders = false;
+                StateHasChanged();
+            }
         }
     }
 }
