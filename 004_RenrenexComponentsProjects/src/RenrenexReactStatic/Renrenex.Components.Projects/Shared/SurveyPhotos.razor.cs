@@ -72,7 +72,7 @@ namespace Renrenex.Components.Projects.Shared
                     ViewModel.SitePhotoFolders = await NetworkIOSrv.GetDirectories( l_FolderPath );
 
                     //new school 2024-2025-07
-                    if (ViewModel.SitePhotoFolders.Count() == 0)
+                    if (ViewModel.SitePhotoFolders == null || ViewModel.SitePhotoFolders.Count() == 0)
                     {
                         l_FolderPath = $"{l_FullPath}\\01-ProjMgmt\\01 Site Data\\03 WD AE Survey\\02 Non Scan Scope\\Photos";
                         ViewModel.SitePhotoFolders = await NetworkIOSrv.GetDirectories( l_FolderPath );
@@ -98,7 +98,11 @@ namespace Renrenex.Components.Projects.Shared
                 m_LoadingFolders = false;
                 StateHasChanged();
             }
-            catch (Exception) { }
+            catch (Exception)
+            {
+                m_LoadingFolders = false;
+                StateHasChanged();
+            }
         }
     }
 }
