@@ -41,8 +41,12 @@ namespace Renrenex.Components.Projects.Services
                 return l_Concepts;
             }
 
-            l_Concepts.AddRange(await m_HttpClient!
-                    .GetFromJsonAsync<Concept[]>($"api/concept/{clientCode}"));
+            var l_Fetched = await m_HttpClient!
+                    .GetFromJsonAsync<Concept[]>($"api/concept/{clientCode}");
+            if (l_Concepts.Count == 0)
+            {
+                l_Concepts.AddRange(l_Fetched);
+            }
 
             return l_Concepts;
         }
