@@ -88,6 +88,8 @@ namespace Renrenex.Components.ScanMapViewer.Client.Services
             await l_JSModule.InvokeVoidAsync("updateTag", m_CancellationTokenSource.Token, e);
 
             var l_Scanner = Scanners.FirstOrDefault(fun => fun.Id == e.Scanner.Id);
+            if (l_Scanner == null)
+                return;
             int l_Index = await l_JSModule.InvokeAsync<int>("GetLastScannerTagIndex", m_CancellationTokenSource.Token, l_Scanner.Id);
             l_Scanner.NextIndex = l_Index + 1;
         }
@@ -467,7 +469,10 @@ namespace Renrenex.Components.ScanMapViewer.Client.Services
                     l_IsDeleted = await m_FieldServicesClientService.DeleteRectangle(SelectedGraphic.ParentId, SelectedGraphic.Id);
 
                 if (!l_IsDeleted)
+                {
                     m_Singleton.FatialError?.Invoke(m_Singleton, null);
+                    return;
+                }
             }
             catch
             {
