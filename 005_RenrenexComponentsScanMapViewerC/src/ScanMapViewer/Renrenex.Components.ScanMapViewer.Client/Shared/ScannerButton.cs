@@ -10,7 +10,7 @@ using SolleNex.AccuView.Shared.Shared.Helpers;
 namespace Renrenex.Components.ScanMapViewer.Client.Shared
 {
     [Authorize("authenticated")]
-    public class ScannerButton : ComponentBase
+    public class ScannerButton : ComponentBase, System.IDisposable
     {
         //###################################################################################	
         //###################################################################################	
@@ -54,6 +54,12 @@ namespace Renrenex.Components.ScanMapViewer.Client.Shared
         {
             // index may have changed										
             StateHasChanged();
+        }
+        public void Dispose()
+        {
+            // stop listening to scanner	
+            if (Scanner != null)
+                Scanner.PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(OnScannerPropertyChanged);
         }
         //###################################################################################	
         //###################################################################################	
