@@ -21,12 +21,8 @@ namespace Renrenex.Components.ScanMapViewer.Client.Shared.Print.Graphics
 
             builder.OpenElement(0, "div");
             builder.AddAttribute(1, "class", "graphicbase-container print-area");
-            builder.AddAttribute(2, "style",
-                "top: " + (Graphic.Location.Y / scale) +
-                "px; left: " + (Graphic.Location.X / scale) +
-                "px; zoom: " + (scale ?? 1f) +
-                "; opacity: " + (Graphic.Transparency ?? 1f) +
-                "; position: absolute;");
+            builder.AddAttribute(2, "style", FormattableString.Invariant(
+                $"top: {Graphic.Location.Y / scale}px; left: {Graphic.Location.X / scale}px; zoom: {scale ?? 1f}; opacity: {Graphic.Transparency ?? 1f}; position: absolute;"));
             builder.AddAttribute(3, "b-2tn61gn64v");
             builder.AddContent(4, ChildContent);
             builder.CloseElement();
