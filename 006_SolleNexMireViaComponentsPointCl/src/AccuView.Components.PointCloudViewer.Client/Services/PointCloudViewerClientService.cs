@@ -466,6 +466,7 @@ namespace Renrenex.Components.PointCloudViewer.Client.Services
             }
 
             m_IsLoaded = true;
+            m_IsInitialized = true;
         }
 
         public async ValueTask Unload(string containereId)
@@ -713,8 +714,13 @@ namespace Renrenex.Components.PointCloudViewer.Client.Services
 
         public async void ReducePoints()
         {
-            var module = await moduleTask.Value;
-            await module.InvokeVoidAsync("reducePoints", m_CancellationTokenSource.Token);
+            try
+            {
+                var module = await moduleTask.Value;
+                await module.InvokeVoidAsync("reducePoints", m_CancellationTokenSource.Token);
+            }
+            catch (OperationCanceledException) { }
+            catch { }
         }
 
         public async ValueTask SetCameraPosition(Vector3 postion, float weight)
@@ -735,8 +741,13 @@ namespace Renrenex.Components.PointCloudViewer.Client.Services
 
         public async void LeavePanoView()
         {
-            var module = await moduleTask.Value;
-            await module.InvokeVoidAsync("leavePanoView", m_CancellationTokenSource.Token);
+            try
+            {
+                var module = await moduleTask.Value;
+                await module.InvokeVoidAsync("leavePanoView", m_CancellationTokenSource.Token);
+            }
+            catch (OperationCanceledException) { }
+            catch { }
         }
 
         public async ValueTask DisposeAsync()
