@@ -32,6 +32,7 @@ namespace Renrenex.Components.PointCloudViewer.Client
                 m_LastFileId = FileId;
                 LoadCloud();
                 StateHasChanged();
+                PointCloudViewerSrv.PropertyChanged -= OnPropertyChanged;
                 PointCloudViewerSrv.PropertyChanged += OnPropertyChanged;
             }
 
@@ -71,6 +72,7 @@ namespace Renrenex.Components.PointCloudViewer.Client
 
         public async ValueTask DisposeAsync()
         {
+            PointCloudViewerSrv.PropertyChanged -= OnPropertyChanged;
             await PointCloudViewerSrv.Unload("point-cloud");
         }
     }
