@@ -293,7 +293,11 @@ public class RenrenexDbContext : DbContext
             .Property(p => p.CoverSheetAddress)
             .HasConversion(
                 v => JsonSerializer.Serialize(v, (JsonSerializerOptions?)null),
-                v => JsonSerializer.Deserialize<Address>(v, (JsonSerializerOptions?)null)!);
+                v => JsonSerializer.Deserialize<Address>(v, (JsonSerializerOptions?)null)!,
+                new ValueComparer<Address>(
+                    (a1, a2) => JsonSerializer.Serialize(a1, (JsonSerializerOptions?)null) == JsonSerializer.Serialize(a2, (JsonSerializerOptions?)null),
+                    a => JsonSerializer.Serialize(a, (JsonSerializerOptions?)null).GetHashCode(),
+                    a => JsonSerializer.Deserialize<Address>(JsonSerializer.Serialize(a, (JsonSerializerOptions?)null), (JsonSerializerOptions?)null)!));
 
         // particulars on clientlogo table
         modelBuilder.Entity<ReportClientLogo>()
