@@ -29,14 +29,12 @@ public partial class AzureUserIds : Migration
     /// <inheritdoc />
     protected override void Down(MigrationBuilder migrationBuilder)
     {
-        migrationBuilder.RenameColumn(
+        migrationBuilder.DropColumn(
             name: "AzureUserId",
-            table: "_QuickSelectFields",
-            newName: "UserId");
+            table: "_QuickSelectFields");
 
-        migrationBuilder.RenameColumn(
+        migrationBuilder.DropColumn(
             name: "AzureUserId",
-            table: "_Notifications",
-            newName: "UserId");
+            table: "_Notifications");
     }
 }
