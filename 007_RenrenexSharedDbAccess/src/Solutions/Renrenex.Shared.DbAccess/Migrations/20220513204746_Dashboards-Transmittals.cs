@@ -16,6 +16,8 @@ namespace Renrenex.Shared.DbAccess.Migrations
                 name: "Transmittals",
                 newName: "TransmittalsOriginal");
 
+            migrationBuilder.Sql("IF OBJECT_ID(N'PK_Transmittals', N'PK') IS NOT NULL EXEC sp_rename N'PK_Transmittals', N'PK_TransmittalsOriginal', N'OBJECT';");
+
             migrationBuilder.AlterColumn<int>(
                 name: "ClientReportTypeId",
                 table: "Reports",
@@ -349,6 +351,8 @@ namespace Renrenex.Shared.DbAccess.Migrations
                 oldDefaultValue: 1);
 
             migrationBuilder.RenameTable("TransmittalsOriginal", null, "Transmittals", null);
+
+            migrationBuilder.Sql("IF OBJECT_ID(N'PK_TransmittalsOriginal', N'PK') IS NOT NULL EXEC sp_rename N'PK_TransmittalsOriginal', N'PK_Transmittals', N'OBJECT';");
         }
     }
 }
