@@ -346,8 +346,8 @@ namespace Renrenex.Components.Dashboards
             m_WasGalleryCollapsed = true;
             
             string[] l_ScrollView_TopLeft = (await jsRuntime.InvokeAsync<string>("getElementRefTopLeft", m_ScrollView)).Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-            double l_ScrollView_Top = double.Parse(l_ScrollView_TopLeft[0]);
-            double l_ScrollView_Left = double.Parse(l_ScrollView_TopLeft[1]);
+            double l_ScrollView_Top = double.Parse(l_ScrollView_TopLeft[0], System.Globalization.CultureInfo.InvariantCulture);
+            double l_ScrollView_Left = double.Parse(l_ScrollView_TopLeft[1], System.Globalization.CultureInfo.InvariantCulture);
             double l_ScrollView_ScrollTop = await jsRuntime.InvokeAsync<double>("getScrollTop", m_ScrollView);
             double l_ScrollView_ScrollLeft = await jsRuntime.InvokeAsync<double>("getScrollLeft", m_ScrollView);
             double l_Cursor_X = args.ClientX - l_ScrollView_Left + l_ScrollView_ScrollLeft;
