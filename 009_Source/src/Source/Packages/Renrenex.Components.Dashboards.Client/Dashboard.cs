@@ -115,7 +115,7 @@ namespace Renrenex.Components.Dashboards
 
         public async Task LoadDashboards()
         {
-            if (Dashboards.Count > 1)
+            if (Dashboards.Count > 0)
                 return;
 
             Dashboards.AddRange(await m_DashboardService.Get());
@@ -210,6 +210,7 @@ namespace Renrenex.Components.Dashboards
             if (ActiveDashboard.IsGlobal && !IsEditingGlobal)
             {
                 var l_Index = Dashboards.IndexOf(ActiveDashboard);
+                var l_Global = ActiveDashboard;
                 Dashboards.Remove(ActiveDashboard);
                 var l_Clone = Clone();
                 ActiveDashboard = null;
@@ -219,7 +220,11 @@ namespace Renrenex.Components.Dashboards
                     Dashboards.Insert(l_Index, ActiveDashboard = await m_DashboardService.Get(l_Clone.Id, true));
                 }
                 else
+                {
+                    Dashboards.Insert(l_Index, ActiveDashboard = l_Global);
+                    StateHasChanged?.Invoke(this, null);
                     return;
+                }
             }
             else if (ActiveDashboard.Id == 0)
             {
@@ -240,6 +245,7 @@ namespace Renrenex.Components.Dashboards
                     
                 if (!await m_DashboardService.Update(l_Dashboard, IsEditingGlobal))
                 {
+                    ActiveDashboard = l_Dashboard;
                     DiscardChanges();
                     return;
                 }
