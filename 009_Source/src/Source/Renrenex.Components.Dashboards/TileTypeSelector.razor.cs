@@ -36,9 +36,9 @@ namespace Renrenex.Components.Dashboards
             if (string.IsNullOrWhiteSpace(Tile.TileType)) return;
 
             var l_Split = Tile.TileType.Split(';');
-            var l_Type = Type.GetType(l_Split[1])!;
+            var l_Type = Type.GetType(l_Split[1]);
 
-            if ((m_TileType == null) || (m_TileType != null && m_TileType != l_Type))
+            if (l_Type != null && ((m_TileType == null) || (m_TileType != null && m_TileType != l_Type)))
             {
                 m_TileType = l_Type;
                 StateHasChanged();
