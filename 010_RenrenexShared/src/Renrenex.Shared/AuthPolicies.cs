@@ -44,8 +44,8 @@ public static class AuthPolicies
 
     #region PrintRoomWriter
 
-    public static AuthPolicy PrintRoomSuper => new("clientlogos.super", ["admins.super", "Admins", "printroom.super"]);
-    public static AuthPolicy PrintRoomWriter => new("clientlogos.write", ["admins.super", "Admins", "printroom.write", "printroom.super"]);
+    public static AuthPolicy PrintRoomSuper => new("printroom.super", ["admins.super", "Admins", "printroom.super"]);
+    public static AuthPolicy PrintRoomWriter => new("printroom.write", ["admins.super", "Admins", "printroom.write", "printroom.super"]);
     #endregion
 
     #region AdeskConstructionCloudWriter
@@ -80,8 +80,8 @@ public static class AuthPolicies
 
     #region CITrackingWriter
 
-    public static AuthPolicy CITrackingSuper => new("associatedesignation.super", ["admins.super", "Admins", "citracking.super", "experimental"]);
-    public static AuthPolicy CITrackingWriter => new("associatedesignation.writer", ["admins.super", "Admins", "citracking.super", "citracking.writer", "experimental"]);
+    public static AuthPolicy CITrackingSuper => new("citracking.super", ["admins.super", "Admins", "citracking.super", "experimental"]);
+    public static AuthPolicy CITrackingWriter => new("citracking.writer", ["admins.super", "Admins", "citracking.super", "citracking.writer", "experimental"]);
     #endregion
 
     #region HelpDocWriter
@@ -111,7 +111,7 @@ public static class AuthPolicies
         "filetemplate.super"
     ]);
 
-    public static AuthPolicy WDAssociate => new("helpdoc.writer", ["authenticated"]);
+    public static AuthPolicy WDAssociate => new("wdassociate", ["authenticated"]);
 
 
 
