@@ -167,11 +167,16 @@ namespace Renrenex.Shared
                 propertyReference = Expression.MakeMemberAccess(type1Parameter, propertyInfo);
             }
 
+            if (method == "GroupBy" && propertyReference.Type != typeof(string))
+            {
+                propertyReference = Expression.Call(propertyReference, "ToString", Type.EmptyTypes);
+            }
+
             var lambda = Expression.Lambda(propertyReference, type1Parameter);
             var genericMethod = Expression.Call(
                 typeof(Queryable),
                 method,
-                [_type, propertyInfo.PropertyType],
+                [_type, propertyReference.Type],
                 [source.Expression, Expression.Quote(lambda)]);
 
             return genericMethod;
