@@ -56,7 +56,18 @@ namespace Renrenex.Shared
         [NotMapped]
         public string ConversationId
         {
-            get { return $"renrenex-form-{Id}".GetHashCode().ToString(); }
+            get { return StableHash($"renrenex-form-{Id}").ToString(); }
+        }
+
+        private static int StableHash(string value)
+        {
+            unchecked
+            {
+                int hash = (int)2166136261;
+                foreach (char c in value)
+                    hash = (hash ^ c) * 16777619;
+                return hash;
+            }
         }
 
         [ITFilterable]
@@ -165,7 +176,7 @@ namespace Renrenex.Shared
         [AutoUpdate]
         public DateTime? ApprovedOn
         {
-            get { return GetProperty<DateTime>(); }
+            get { return GetProperty<DateTime?>(); }
             set { SetProperty(value); }
         }
 
