@@ -133,7 +133,8 @@ namespace Renrenex.Shared
 
                     foreach (var l_Value in l_Properties)
                     {
-                        object l_Detail = l_Type.GetProperty(l_Value).GetValue(l_Property);
+                        var l_PropertyInfo = l_Type.GetProperties().FirstOrDefault(p => p.Name == l_Value && p.GetIndexParameters().Length == 0);
+                        object l_Detail = l_PropertyInfo != null ? l_PropertyInfo.GetValue(l_Property) : null;
 
                         if (l_Detail != null)
                         {
