@@ -9,7 +9,7 @@ namespace Renrenex.Shared
 
         public static async Task<SemaphoreSlim> WaitMyTurn(int queueNumber, int concurrentThreads = 1,  int millisecondTimeout = 10000)
         {
-            await m_NextInLine.WaitAsync(1000);
+            await m_NextInLine.WaitAsync();
 
             if(m_Queue.TryGetValue(queueNumber, out var l_Return) == false)
             {
@@ -28,7 +28,7 @@ namespace Renrenex.Shared
 
         public static async Task<SemaphoreSlim> WaitMyTurn(Guid queueNumber, int concurrentThreads = 1, int millisecondTimeout = 10000)
         {
-            await m_NextInLine.WaitAsync(1000);
+            await m_NextInLine.WaitAsync();
 
             if (m_GuidQueue.TryGetValue(queueNumber, out var l_Return) == false)
             {
@@ -52,11 +52,14 @@ namespace Renrenex.Shared
             int millisecondTimeout = 10000
         )
         {
+            await m_NextInLine.WaitAsync(cancellationToken);
 
             if (m_GuidQueue.TryGetValue(queueNumber, out var l_Return) == false)
             {
                 m_GuidQueue.Add(queueNumber, l_Return = new SemaphoreSlim(concurrentThreads, concurrentThreads));
             }
+
+            m_NextInLine.Release();
 
             if (await l_Return.WaitAsync(millisecondTimeout, cancellationToken) == false)
             {
