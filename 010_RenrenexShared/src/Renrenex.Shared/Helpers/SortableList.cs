@@ -65,6 +65,9 @@ namespace Renrenex.Shared
                 }
             }
 
+            if (Count == 0)
+                Add(source);
+
             source.SortOrder = destination;
         }
     }
