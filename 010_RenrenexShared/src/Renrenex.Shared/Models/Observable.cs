@@ -183,7 +183,7 @@ namespace Renrenex.Shared
             }
             else
             {
-                return equalTo.Equals(GetPropertiesHashCode());
+                return (equalTo as Observable)?.Equals(GetPropertiesHashCode()) == true;
             }
         }
 
@@ -212,7 +212,7 @@ namespace Renrenex.Shared
                 UpdatePending?.Invoke(this, null);
                 if (m_UpdatePending == true)
                 {
-                    m_UpdateRcptTimer.Change(50, -1);
+                    m_UpdateRcptTimer?.Change(50, -1);
                 }
                 else
                 {
@@ -226,6 +226,8 @@ namespace Renrenex.Shared
             m_MonitorAutoUpdate = false;
             m_UpdateRcptTimer.Dispose();
             m_UpdateRcptTimer = null;
+            m_UpdateTimerRunning = false;
+            m_UpdatePending = false;
         }
     }
 }
