@@ -106,10 +106,10 @@ namespace Renrenex.Components
             get => m_Value;
             set
             {
-                if (!ReadOnly && m_Value != value)
+                if (m_Value != value)
                 {
                     m_Value = value;
-                    if (m_Timer.Enabled == false && m_HasFocus)
+                    if (!ReadOnly && m_Timer.Enabled == false && m_HasFocus)
                     {
                         if (m_Searching)
                         {
@@ -681,7 +681,7 @@ namespace Renrenex.Components
                     await Task.Yield();
                 }
                 int l_Index = ActiveItem == null ? -1 : Array.FindIndex(m_SearchResults, fun => fun.Equal(ActiveItem.Item));
-                l_Index = Math.Clamp(l_Index + (args.Key == "ArrowDown" ? 1 : -1), 0, m_SearchResults.Length - 1);
+                l_Index = Math.Min(Math.Max(l_Index + (args.Key == "ArrowDown" ? 1 : -1), 0), m_SearchResults.Length - 1);
                 if (l_Index >= 0)
                 {
                     ActiveItem = m_DropDownItems.FirstOrDefault(fun => fun.Item.Equal(m_SearchResults[l_Index]));
@@ -714,7 +714,7 @@ namespace Renrenex.Components
             else
             {
 				builder.OpenElement(1, "label");
-				builder.AddContent(2, DisplayMember.GetValue(client).ToString());
+				builder.AddContent(2, (DisplayMember != null ? DisplayMember.GetValue(client) : client)?.ToString());
 				builder.CloseElement();
 			}
 		};
