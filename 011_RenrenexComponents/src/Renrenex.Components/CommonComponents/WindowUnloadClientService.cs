@@ -20,7 +20,14 @@ namespace Renrenex.Components
 
         private async void LoadJS(IJSRuntime jsRuntime)
         {
-            await jsRuntime.InvokeAsync<IJSObjectReference>("import", "./_content/Renrenex.Components/UnloadEvent.js");
+            try
+            {
+                await jsRuntime.InvokeAsync<IJSObjectReference>("import", "./_content/Renrenex.Components/UnloadEvent.js");
+            }
+            catch (Exception)
+            {
+                // JS interop unavailable or module import failed; unload notifications are not wired.
+            }
         }
     }
 }
