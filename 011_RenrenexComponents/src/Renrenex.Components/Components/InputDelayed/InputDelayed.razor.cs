@@ -317,7 +317,7 @@ namespace Renrenex.Components
                     {
                         if (b.PropertyName == PropertyName)
                         {
-                            m_Value = (string?)m_Property!.GetValue(Model);
+                            m_Value = m_Property!.GetValue(Model)?.ToString();
                             ValueChanged.InvokeAsync(m_Value);
                             
                             if (m_SearchTimer != null)
