@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
@@ -28,10 +29,10 @@ public class InputNumberFormatted<T> : InputNumber<T>
     protected override void OnParametersSet()
     {
         // Only overwrite the string value if it does not already represent the binding value
-        if (!Equals(CurrentValue, lastParsedValue))
+        if (stringValue == null || !Equals(CurrentValue, lastParsedValue))
         {
             lastParsedValue = CurrentValue;
-            stringValue = double.TryParse(CurrentValueAsString, out double parsed) ? parsed.ToString("F2") : CurrentValueAsString;
+            stringValue = double.TryParse(CurrentValueAsString, NumberStyles.Float, CultureInfo.InvariantCulture, out double parsed) ? parsed.ToString("F2", CultureInfo.InvariantCulture) : CurrentValueAsString;
         }
     }
 
@@ -43,7 +44,7 @@ public class InputNumberFormatted<T> : InputNumber<T>
 
     private void OnBlur(FocusEventArgs e)
     {
-        if (!EditContext.GetValidationMessages(FieldIdentifier).Any() && double.TryParse(this.CurrentValueAsString, out double dVal))
-            stringValue = dVal.ToString("F2");
+        if (!EditContext.GetValidationMessages(FieldIdentifier).Any() && double.TryParse(this.CurrentValueAsString, NumberStyles.Float, CultureInfo.InvariantCulture, out double dVal))
+            stringValue = dVal.ToString("F2", CultureInfo.InvariantCulture);
     }
 }
