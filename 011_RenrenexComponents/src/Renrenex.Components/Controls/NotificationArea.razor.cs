@@ -6,7 +6,7 @@ using Microsoft.AspNetCore.Components;
 namespace Renrenex.Components;
 
 [Authorize("authenticated")]
-public partial class NotificationArea : ComponentBase
+public partial class NotificationArea : ComponentBase, IDisposable
 {
     [Inject] private NotificationClientService NotificationSrv { get; set; }
 
@@ -20,14 +20,18 @@ public partial class NotificationArea : ComponentBase
         {
             // --- Create the timer to poll for notifications ---
             m_PollNotificationTimer = new System.Timers.Timer { AutoReset = false, Enabled = false, Interval = 250 };
-            m_PollNotificationTimer.Elapsed += (object? _, System.Timers.ElapsedEventArgs args) => InvokeAsync(() => PollNotification_Elapsed(this, null) );
+            m_PollNotificationTimer.Elapsed += PollTimer_Elapsed;
             
             // --- Create the event arg for notification service ---
-            NotificationSrv.NotificationAdded += (object _, EventArgs args) => m_PollNotificationTimer.Start();
+            NotificationSrv.NotificationAdded += NotificationSrv_NotificationAdded;
         }
 
         base.OnAfterRender(firstRender);
     }
+
+    private void PollTimer_Elapsed(object? _, System.Timers.ElapsedEventArgs args) => InvokeAsync(() => PollNotification_Elapsed(this, null));
+
+    private void NotificationSrv_NotificationAdded(object _, EventArgs args) => m_PollNotificationTimer.Start();
 
 
     private void PollNotification_Elapsed(object sender, System.Timers.ElapsedEventArgs args)
@@ -54,8 +58,8 @@ public partial class NotificationArea : ComponentBase
 
 	public void Dispose()
 	{
-        NotificationSrv.NotificationAdded -= (object _, EventArgs args) => m_PollNotificationTimer.Start();
-        m_PollNotificationTimer.Elapsed -= PollNotification_Elapsed;
+        NotificationSrv.NotificationAdded -= NotificationSrv_NotificationAdded;
+        m_PollNotificationTimer.Elapsed -= PollTimer_Elapsed;
         m_PollNotificationTimer.Dispose();
         m_PollNotificationTimer = null;
     }
