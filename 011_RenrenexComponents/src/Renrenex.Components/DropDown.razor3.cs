@@ -124,7 +124,7 @@ namespace Renrenex.Components
                     l_Y_Offset += l_Control_Bottom - l_Control_Top;
                 }
             }
-            m_DropDownTransform = $"transform: translate3d({l_X_Offset}px,{l_Y_Offset}px,0px);";
+            m_DropDownTransform = FormattableString.Invariant($"transform: translate3d({l_X_Offset}px,{l_Y_Offset}px,0px);");
         }
     }
 }
