@@ -38,7 +38,8 @@ namespace Renrenex.Components
                 {
                     m_Value = value;
                     ValueChanged.InvokeAsync(m_Value);
-                    ValueDirect = value ?? new DateTime();
+                    m_ValueDirect = value ?? new DateTime();
+                    ValueDirectChanged.InvokeAsync(m_ValueDirect);
                 }
             }
         }
@@ -56,7 +57,7 @@ namespace Renrenex.Components
                 if (m_ValueDirect != value)
                 {
                     m_ValueDirect = value;
-                    ValueChanged.InvokeAsync(Value = value);
+                    Value = value;
                 }
             }
         }
@@ -83,6 +84,7 @@ namespace Renrenex.Components
                 __builder2.AddComponentParameter(8, "Value", Value);
                 __builder2.AddComponentParameter(9, "ValueChanged", EventCallback.Factory.Create<DateTime?>(this, (DateTime? __value) => { Value = __value; }));
                 __builder2.AddComponentParameter(10, "ValueExpression", (Expression<Func<DateTime?>>)(() => Value));
+                __builder2.AddComponentParameter(11, "Type", IncludeTime ? InputDateType.DateTimeLocal : InputDateType.Date);
                 __builder2.SetKey(Key);
                 __builder2.CloseComponent();
             }));
