@@ -292,10 +292,13 @@ public partial class InputDropDownV2<TItem> : ComponentBase, IDisposable
                     m_SetFocusTimer.Stop();
                     m_SetFocusTimer = null;
 
-                    ShowResults = true;
-                    await m_Container.FocusAsync();
-                    await m_Input.FocusAsync();
-                    ShowResults = false;
+                    await InvokeAsync(async () =>
+                    {
+                        ShowResults = true;
+                        await m_Container.FocusAsync();
+                        await m_Input.FocusAsync();
+                        ShowResults = false;
+                    });
                 };
                 m_SetFocusTimer.Start();
             }
@@ -339,6 +342,8 @@ public partial class InputDropDownV2<TItem> : ComponentBase, IDisposable
 
     private async void OnSearchTimerElapsed(object sender, ElapsedEventArgs args)
     {
+        await InvokeAsync(async () =>
+        {
         bool l_HadPreviousResults = m_SearchResults != null && m_SearchResults.Length > 0;
 
         if (m_LastSearchValue == Value && m_LastSearchValue != null && m_SearchResults.Length == 0)
@@ -437,6 +442,7 @@ public partial class InputDropDownV2<TItem> : ComponentBase, IDisposable
             }
         }
         StateHasChanged();
+        });
     }
 
     private async void OnIntersectObserve(double ratio, double left, double top, double right, double bottom)
@@ -486,14 +492,19 @@ public partial class InputDropDownV2<TItem> : ComponentBase, IDisposable
         m_Searching = true;
         StateHasChanged();
 
-        m_SearchResults = await SearchItems(Value);
-
-        if (m_SearchAgain)
+        try
         {
-            m_Timer.Start();
-            m_SearchAgain = false;
+            m_SearchResults = await SearchItems(Value);
         }
-        m_Searching = false;
+        finally
+        {
+            if (m_SearchAgain)
+            {
+                m_Timer.Start();
+                m_SearchAgain = false;
+            }
+            m_Searching = false;
+        }
         StateHasChanged();
     }
     #endregion
