@@ -1,3 +1,4 @@
+using System.Globalization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
@@ -138,7 +139,7 @@ public partial class ViewPort : ComponentBase
 		double l_WidthFactor;
 		if (m_ImageWidth < m_WrapperWidth)
 		{
-			l_WidthFactor = m_ImageWidth / m_WrapperWidth;
+			l_WidthFactor = m_WrapperWidth / m_ImageWidth;
 		}
 		else
 		{
@@ -148,7 +149,7 @@ public partial class ViewPort : ComponentBase
 		double l_HeightFactor;
 		if (m_ImageHeight < m_WrapperHeight)
 		{
-			l_HeightFactor = m_ImageHeight / m_WrapperHeight;
+			l_HeightFactor = m_WrapperHeight / m_ImageHeight;
 		}
 		else
 		{
@@ -161,7 +162,7 @@ public partial class ViewPort : ComponentBase
 	private async Task<(double L_ImageWidth, double L_ImageHeight)> GetElementSize(ElementReference element)
 	{
 		string[] l_ContentSize = (await JSRuntime.InvokeAsync<string>("getComputedSize", element)).Split(',');
-		return (double.Parse(l_ContentSize[0].Replace("px", "")), double.Parse(l_ContentSize[1].Replace("px", "")));
+		return (double.Parse(l_ContentSize[0].Replace("px", ""), CultureInfo.InvariantCulture), double.Parse(l_ContentSize[1].Replace("px", ""), CultureInfo.InvariantCulture));
 	}
 
 	private async Task TranslateImage()
