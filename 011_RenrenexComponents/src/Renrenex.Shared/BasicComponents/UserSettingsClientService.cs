@@ -76,9 +76,9 @@ namespace Renrenex.Components
             try
             {
                 if (string.IsNullOrEmpty(additional))
-                    l_UserSetting = await (await m_HttpClient.GetAsync($"api/usersettings/get/{key}")).Content.ReadAsStringAsync();
+                    l_UserSetting = await (await m_HttpClient.GetAsync($"api/usersettings/get/{key}")).EnsureSuccessStatusCode().Content.ReadAsStringAsync();
                 else
-                    l_UserSetting = await (await m_HttpClient.GetAsync($"api/usersettings/get/{key}/{additional}")).Content.ReadAsStringAsync();
+                    l_UserSetting = await (await m_HttpClient.GetAsync($"api/usersettings/get/{key}/{additional}")).EnsureSuccessStatusCode().Content.ReadAsStringAsync();
 
             }
             catch (Exception)
