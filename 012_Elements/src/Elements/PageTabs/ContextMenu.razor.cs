@@ -25,7 +25,10 @@ public partial class ContextMenu : ComponentBase
     {
         Context = pageTab;
         if (m_ShowMenu)
+        {
+            this.StateHasChanged();
             return;
+        }
         await this.ClickedOutsideSrv.StartMonitoring("contextmenu-dropdown", elementId =>
         {
             if (elementId == "contextmenu-dropdown")
