@@ -128,7 +128,7 @@ namespace Renrenex.Components.PageTabs
                 if (m_IconPath != value)
                 {
                     m_IconPath = value;
-                    m_IconFullName = m_IconPath?.Substring(m_IconPath.LastIndexOf("/"));
+                    IconFullName = m_IconPath?.Substring(m_IconPath.LastIndexOf("/") + 1);
                 }
             }
         }
