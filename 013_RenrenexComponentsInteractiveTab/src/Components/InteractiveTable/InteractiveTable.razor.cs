@@ -205,7 +205,7 @@ namespace Renrenex.Components.InteractiveTable.Client
             {
                 m_ItemsExhausted = false;
                 var l_Results = await Engine!.PageValues(page: 0);
-                Items = l_Results!.ToList();
+                Items = l_Results?.ToList() ?? new();
 
                 if (Items == null || Items.Count != 50)
                 {
@@ -217,6 +217,12 @@ namespace Renrenex.Components.InteractiveTable.Client
             catch (Exception ex)
             {
                 Logger.LogError(ex, "failed to page results");
+                m_PagingValues = m_LoadingValues = false;
+                if (!m_Disposed)
+                {
+                    m_ShouldRender = true;
+                    StateHasChanged();
+                }
                 return;
             }
 
@@ -267,6 +273,10 @@ namespace Renrenex.Components.InteractiveTable.Client
                 await ItemsChanged.InvokeAsync();
             }
             catch (NullReferenceException) { }
+            catch (Exception ex)
+            {
+                Logger.LogError(ex, "failed to page results");
+            }
 
             m_PagingValues = false;
             m_ShouldRender = true;
@@ -310,20 +320,27 @@ namespace Renrenex.Components.InteractiveTable.Client
             m_ShouldRender = true;
             StateHasChanged();
 
-            var l_Bytes = await Engine!.DownloadResults();
-
-            var l_DownloadName = $"{typeof(TItem).Name}_Results-{DateTime.Now.ToString("MM_dd_yyyy-hh_mm_ss") + ".csv"}";
-            var l_DownloadContentType = "application/octet-stream";
-
-            if (l_Bytes == null || l_Bytes.Length == 0)
+            try
             {
-                m_LoadingValues = false;
-                m_ShouldRender = true;
-                StateHasChanged();
-                return;
-            }
+                var l_Bytes = await Engine!.DownloadResults();
 
-            await InteractiveTableSrv.Download(l_DownloadName, l_DownloadContentType, l_Bytes);
+                var l_DownloadName = $"{typeof(TItem).Name}_Results-{DateTime.Now.ToString("MM_dd_yyyy-hh_mm_ss") + ".csv"}";
+                var l_DownloadContentType = "application/octet-stream";
+
+                if (l_Bytes == null || l_Bytes.Length == 0)
+                {
+                    m_LoadingValues = false;
+                    m_ShouldRender = true;
+                    StateHasChanged();
+                    return;
+                }
+
+                await InteractiveTableSrv.Download(l_DownloadName, l_DownloadContentType, l_Bytes);
+            }
+            catch (Exception ex)
+            {
+                Logger.LogError(ex, "failed to download results");
+            }
 
             m_LoadingValues = false;
             m_ShouldRender = true;
@@ -371,7 +388,11 @@ namespace Renrenex.Components.InteractiveTable.Client
 
         async void IDisposable.Dispose()
         {
-            await InteractiveTableSrv.UnobserveTable(m_Id!);
+            try
+            {
+                await InteractiveTableSrv.UnobserveTable(m_Id!);
+            }
+            catch (JSDisconnectedException) { }
             m_Disposed = true;
             m_RefreshTimer!.Elapsed -= OnRefreshTimerElapsed;
             m_RefreshTimer.Dispose();
