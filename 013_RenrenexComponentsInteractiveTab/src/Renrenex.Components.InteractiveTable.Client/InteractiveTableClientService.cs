@@ -166,6 +166,7 @@ namespace Renrenex.Components.InteractiveTable.Client
             }
             catch (OperationCanceledException l_Exception)
             {
+                m_Values_Page--;
                 Console.WriteLine(l_Exception.Message);
             }
             catch (Exception l_Exception)
