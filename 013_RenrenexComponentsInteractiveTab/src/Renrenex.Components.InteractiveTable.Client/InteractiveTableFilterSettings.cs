@@ -192,7 +192,7 @@ namespace Renrenex.Components.InteractiveTable.Client
                     if (m_DistinctValues.Length == 0)
                         m_DistinctValues = l_CheckedValues;
 
-                    m_DistinctValues = m_DistinctValues.Union(l_NewValues).ToArray();
+                    m_DistinctValues = m_DistinctValues.Union(l_NewValues.Where(fun => !m_DistinctValues.Any(cv => cv.Value?.ToLower() == fun.Value?.ToLower()))).ToArray();
                 }
             }
             else
@@ -283,7 +283,15 @@ namespace Renrenex.Components.InteractiveTable.Client
 
             await m_FilterInput.PropertyUpdated();
 
+            Filter.Filter = Search;
+
+            foreach (var value in Filter.Values.ToArray())
+                Filter.RemoveValue(value);
+
             m_HasChanged = false;
+
+            Engine.Filter.NotifyFilterChanged();
+            FilterApplied.InvokeAsync();
 
             LoadDistinct();
         }
