@@ -84,6 +84,7 @@ namespace Renrenex.Components.InteractiveTable.Client
         /// <returns></returns>
         public async Task UnobserveTable(string elementId)
         {
+            m_RegisteredElements.Remove(elementId.GetHashCode());
             try
             {
                 if (m_IsObserving)
