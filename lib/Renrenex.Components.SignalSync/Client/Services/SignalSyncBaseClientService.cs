@@ -70,6 +70,8 @@ namespace Renrenex.Components.SignalSync.Client.Services
         {
             try
             {
+                if (m_Connecting.IsCompleted && m_Connection.State == HubConnectionState.Disconnected)
+                    m_Connecting = Connect();
                 await m_Connecting;
                 return await m_Connection.InvokeAsync<TR>(c_CallMethod, m_ServiceName, method, args);
             }
