@@ -113,7 +113,7 @@ namespace Renrenex.Components.Help.Client.Shared
 
             if (firstRender)
             {
-                NavManager.LocationChanged += (a, b) => StateHasChanged();
+                NavManager.LocationChanged += OnLocationChanged;
                 HelpSrv.DocumentUpdated += OnDocumentChanged;
 
                 m_Top10Documents = await HelpSrv.PageDocuments(0, 10);
@@ -150,8 +150,10 @@ namespace Renrenex.Components.Help.Client.Shared
         {
             StateHasChanged();
         }
+        private void OnLocationChanged(object? sender, LocationChangedEventArgs args) => StateHasChanged();
         public void Dispose()
         {
+            NavManager.LocationChanged -= OnLocationChanged;
             HelpSrv.DocumentUpdated -= OnDocumentChanged;
         }
     }
