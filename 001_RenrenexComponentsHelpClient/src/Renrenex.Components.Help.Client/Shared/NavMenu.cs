@@ -133,7 +133,7 @@ namespace Renrenex.Components.Help.Client.Shared
                         {
                             if (!m_Top10Documents.Any(fun => fun.Id == DocumentId))
                             {
-                                m_PreviousDocuments.Add(await HelpSrv.GetDocument(DocumentId));
+                                if (await HelpSrv.GetDocument(DocumentId) is HelpDocument l_Document) m_PreviousDocuments.Add(l_Document);
                                 StateChanged = true;
                             }
                         }
