@@ -97,21 +97,23 @@ namespace Renrenex.Components.ImageViewer
 
             if (firstRender)
             {
-                BrowserResizeClientService.OnResize += async (a, b) =>
-                {
-                    try
-                    {
-                        var (width, height) = await GetElementSize(m_ImageWrapper);
-                        m_WrapperWidth = width;
-                        m_WrapperHeight = height;
-
-                        TranslateImage();
-                    }
-                    catch { };
-                };
+                BrowserResizeClientService.OnResize += OnBrowserResize;
 
                 LoadData();
             }
+        }
+
+        private async void OnBrowserResize(object a, EventArgs b)
+        {
+            try
+            {
+                var (width, height) = await GetElementSize(m_ImageWrapper);
+                m_WrapperWidth = width;
+                m_WrapperHeight = height;
+
+                TranslateImage();
+            }
+            catch { };
         }
 
         private async void LoadData()
@@ -308,6 +310,7 @@ namespace Renrenex.Components.ImageViewer
 
         public void Dispose()
         {
+            BrowserResizeClientService.OnResize -= OnBrowserResize;
             if (m_IsPanoImage)
             {
                 m_IsPanoImage = false;
