@@ -5,6 +5,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using System;
+using System.Globalization;
 using System.Threading.Tasks;
 
 namespace Renrenex.Components.ImageViewer
@@ -116,7 +117,7 @@ namespace Renrenex.Components.ImageViewer
                 double l_Width = m_ImageSize.Width * (l_Size.Width / m_ImageSize.Width);
                 double l_Height = m_ImageSize.Height * (l_Size.Width / m_ImageSize.Width);
                 
-                await JSRuntime.InvokeVoidAsync("translateImage", m_Image, l_Width + "px", l_Height + "px", 0 + "px", 0 + "px", 0 + "px", 0 + "px");
+                await JSRuntime.InvokeVoidAsync("translateImage", m_Image, l_Width.ToString(CultureInfo.InvariantCulture) + "px", l_Height.ToString(CultureInfo.InvariantCulture) + "px", 0 + "px", 0 + "px", 0 + "px", 0 + "px");
             }
         }
 
