@@ -38,7 +38,7 @@ namespace Renrenex.Components.ImageViewer
             builder.OpenElement(2, "canvas");
             builder.AddAttribute(3, "class", "pdfviewer-page");
             builder.AddAttribute(4, "id", Id);
-            builder.AddAttribute(5, "style", $"zoom: {m_Scale}; min-height: {Height}px;");
+            builder.AddAttribute(5, "style", FormattableString.Invariant($"zoom: {m_Scale}; min-height: {Height}px;"));
             builder.CloseElement();
             builder.CloseElement();
         }
