@@ -304,7 +304,7 @@ namespace Renrenex.Components.ImageViewer
             else if (actualTopOffset > 0) { m_CurrentOffsetY -= actualTopOffset; }
             else if (actualBottomOffset - m_WrapperHeight < 0) { m_CurrentOffsetY -= (actualBottomOffset - m_WrapperHeight); }
 
-            m_Translation_Style = $"width: {width}px; height: {height}px; left: {initOffsetX}px; top: {initOffsetY}px; transform: translate({m_CurrentOffsetX}px, {m_CurrentOffsetY}px)";
+            m_Translation_Style = FormattableString.Invariant($"width: {width}px; height: {height}px; left: {initOffsetX}px; top: {initOffsetY}px; transform: translate({m_CurrentOffsetX}px, {m_CurrentOffsetY}px)");
             StateHasChanged();
         }
 
