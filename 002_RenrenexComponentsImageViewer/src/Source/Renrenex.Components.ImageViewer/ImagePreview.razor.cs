@@ -28,7 +28,7 @@ namespace Renrenex.Components.ImageViewer {
                 __builder.AddAttribute(6, "id", $"image-preview-" + File.Name.GetHashCode().ToString());
                 __builder.AddAttribute(7, "class", "lazy-img");
                 __builder.AddAttribute(8, "src", m_ImageSrc);
-                __builder.AddAttribute(9, "style", $"width: {WidthREM}rem; height: {WidthREM / 1.333333}rem");
+                __builder.AddAttribute(9, "style", FormattableString.Invariant($"width: {WidthREM}rem; height: {WidthREM / 1.333333}rem"));
                 __builder.AddAttribute(10, "loading", "lazy");
 
                 __builder.AddAttribute(11, "onerror", 
