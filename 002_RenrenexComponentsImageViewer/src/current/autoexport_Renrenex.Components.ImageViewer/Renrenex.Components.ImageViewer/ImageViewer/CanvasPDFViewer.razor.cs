@@ -223,7 +223,7 @@ namespace Renrenex.Components.ImageViewer
                 builder.OpenElement(58, "div");
                 builder.AddAttribute(59, "class", "progress-bar progress-bar bg-info");
                 builder.AddAttribute(60, "role", "progressbar");
-                builder.AddAttribute(61, "style", $"width: {LoadedPercent}%;");
+                builder.AddAttribute(61, "style", FormattableString.Invariant($"width: {LoadedPercent}%;"));
                 builder.AddAttribute(62, "aria-valuenow", LoadedPercent);
                 builder.AddAttribute(63, "aria-valuemin", "0");
                 builder.AddAttribute(64, "aria-valuemax", "100");
