@@ -126,7 +126,7 @@ namespace Renrenex.Components.ImageViewer
             try
             {
                 var l_Size = (await JSRuntime.InvokeAsync<string>("getComputedSize", element)).Split(',');
-                return (double.Parse(l_Size[0].Replace("px", "")), double.Parse(l_Size[1].Replace("px", "")));
+                return (double.Parse(l_Size[0].Replace("px", ""), CultureInfo.InvariantCulture), double.Parse(l_Size[1].Replace("px", ""), CultureInfo.InvariantCulture));
             }
             catch
             {
