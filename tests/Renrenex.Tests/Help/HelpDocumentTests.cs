@@ -101,6 +101,15 @@ public class HelpDocumentTests : IClassFixture<SignalSyncTests.Server>
     }
 
     [Fact]
+    public async Task UnknownDocument_GivesNoSections_AndLeavesTheNextCallsFree()
+    {
+        using HelpDocumentClientService l_Client = await Connected();
+
+        Assert.Null(await l_Client.GetSections(Guid.NewGuid()));
+        Assert.NotEmpty(await l_Client.GetSections(c_ScanMaps));
+    }
+
+    [Fact]
     public async Task SectionCreatedUpdatedMovedDeleted_ReachTheOtherClient()
     {
         using HelpDocumentClientService l_Editor = await Connected();
