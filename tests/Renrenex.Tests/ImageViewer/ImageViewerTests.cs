@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Net.Http.Headers;
 using Bunit;
 using Microsoft.AspNetCore.Hosting;
@@ -85,6 +86,27 @@ public class ImageViewerTests : IClassFixture<WebApplicationFactory<Program>>
 
         l_Viewer.WaitForAssertion(() => Assert.Equal(isPanorama, l_Viewer.FindAll("#img-dragger").Count == 0));
         Assert.Equal(isPanorama ? 1 : 0, l_Module.Invocations.Count(fun => fun.Identifier == "loadImage" && (string)fun.Arguments[0] == "/productionfs/photo.jpg"));
+    }
+
+    [Fact]
+    public void ImageViewer_ReadsFractionalSizes_InACommaDecimalCulture()
+    {
+        using var l_Context = SignedIn();
+        l_Context.JSInterop.Setup<string>("getComputedSize", fun => true).SetResult("2048px,1024.5px");
+        var l_Module = l_Context.JSInterop.SetupModule("./_content/Renrenex.Components.ImageViewer/EquirectangularViewer.js");
+        var l_Culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            var l_Viewer = l_Context.Render<ImageViewer<StorageDocument>>(fun => fun.Add(p => p.FilePath, "/productionfs/photo.jpg"));
+            l_Viewer.Find("img.imageviewer-image").TriggerEvent("onload", new ProgressEventArgs());
+
+            l_Viewer.WaitForAssertion(() => Assert.Empty(l_Viewer.FindAll("#img-dragger")));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = l_Culture;
+        }
     }
 
     [Fact]
