@@ -177,6 +177,8 @@ namespace Renrenex.Components.Associates
                     {
                         m_Last_AssociateUserName = AssociateUserName;
                         Associate = await AssociateSrv.GetAssociateByUserName(AssociateUserName);
+                        if (Associate == null)
+                            Associate = new Shared.Associate() { Email = "donotuse@company.example", FirstName = "none", LastName = "associate", Fullname = "unknown", UserID = AssociateUserName, WDNumber = AssociateUserName };
                     }
                     catch { }
                     StateHasChanged();
