@@ -185,11 +185,14 @@ public class AssociatesTests : IClassFixture<WebApplicationFactory<Program>>
 
         var l_Groups = await l_Service.GetGroupMembership("alex.sample@company.example");
         var l_Presence = await l_Service.GetPresence();
-        await l_Service.SendEmail("weekly report", "<p>attached</p>", ["alex.sample@company.example"]);
+        await l_Service.SendEmail("weekly report", "<p>attached</p>", ["alex.sample@company.example"], ["blair.demo@company.example"]);
 
         Assert.Equal("group-sv", Assert.Single(l_Groups).Id);
         Assert.Equal(AssociateClientService.CurrentAssociate.UserID, l_Presence.Id);
         var l_SentMail = m_Factory.Services.GetRequiredService<Renrenex.Server.Routes.AssociateDirectory>().SentMail;
         Assert.Contains(l_SentMail, fun => (string)fun["message"]["subject"] == "weekly report" && (string)fun["from"] == "dana.example@company.example");
+        var l_Mail = l_SentMail.Single(fun => (string)fun["message"]["subject"] == "weekly report")["message"];
+        Assert.Equal("alex.sample@company.example", (string)l_Mail["toRecipients"][0]["emailAddress"]["address"]);
+        Assert.Equal("blair.demo@company.example", (string)l_Mail["ccRecipients"]?[0]["emailAddress"]["address"]);
     }
 }
