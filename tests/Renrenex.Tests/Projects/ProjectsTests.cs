@@ -243,4 +243,15 @@ public class ProjectsTests : IClassFixture<WebApplicationFactory<Program>>
         l_Page.WaitForAssertion(() => Assert.Equal("02 Laser scanning", l_Page.Find("#value-task").TextContent), c_Wait);
         l_Page.WaitForAssertion(() => Assert.Contains("ABC Stores : ABC Neighborhood", l_Page.Find(".project-plate-container").TextContent), c_Wait);
     }
+
+    [Fact]
+    public void ProjectSelector_Disabled_DisablesItsInputAndSearchButton()
+    {
+        using var l_Hub = Hub();
+
+        var l_Selector = l_Hub.Render<ProjectSelector>(fun => fun.Add(selector => selector.Disabled, true));
+
+        Assert.True(l_Selector.Find("input").HasAttribute("disabled"));
+        Assert.True(l_Selector.Find("button[title=search]").HasAttribute("disabled"));
+    }
 }
