@@ -99,7 +99,7 @@ namespace Renrenex.Components.ScanMapViewer.Client.Services
                 return;
 
             Scanner l_Scanner = Scanners.FirstOrDefault(fun => fun.Id == e.Scanner.Id);
-            if (e.Index == (l_Scanner.NextIndex - 1))
+            if (l_Scanner != null && e.Index == (l_Scanner.NextIndex - 1))
                 l_Scanner.NextIndex--;
 
             var l_JSModule = await moduleTask.Value;
@@ -459,7 +459,7 @@ namespace Renrenex.Components.ScanMapViewer.Client.Services
                     if (l_IsDeleted)
                     {
                         Scanner l_Scanner = Scanners.FirstOrDefault(fun => fun.Id == scanner.Scanner.Id);
-                        if (scanner.Index == (l_Scanner.NextIndex - 1))
+                        if (l_Scanner != null && scanner.Index == (l_Scanner.NextIndex - 1))
                             l_Scanner.NextIndex--;
                     }
                 }
