@@ -273,8 +273,8 @@ namespace Renrenex.Components.Dashboards
                 try
                 {
                     string[] l_DashboardLocation = (await jsRuntime.InvokeAsync<string>("getElementTopLeft", "dashboard-background")).Split(',');
-                    m_DashboardArea_Left = double.Parse(l_DashboardLocation[0]);
-                    m_DashboardArea_Top = double.Parse(l_DashboardLocation[1]);
+                    m_DashboardArea_Left = double.Parse(l_DashboardLocation[0], System.Globalization.CultureInfo.InvariantCulture);
+                    m_DashboardArea_Top = double.Parse(l_DashboardLocation[1], System.Globalization.CultureInfo.InvariantCulture);
                 }
                 catch { }
             }
