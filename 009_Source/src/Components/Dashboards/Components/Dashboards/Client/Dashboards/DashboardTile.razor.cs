@@ -543,14 +543,14 @@ namespace Renrenex.Components.Dashboards
                     builder.OpenElement(1, "div");
                     builder.AddAttribute(2, "id", $"dashboard-tile-sizing-shadow-{((IDbDocument)Tile).Id}");
                     builder.AddAttribute(3, "class", "dashboard-tile-sizing-shadow" + (m_IsEditing ? " is-editing" : "") + " " + (AllowTileDrop ? "" : "invalid-drop"));
-                    builder.AddAttribute(4, "style", $"top: {ShadowTop}rem; left: {ShadowLeft}rem; height: {ShadowHeight}rem; width: {ShadowWidth}rem;");
+                    builder.AddAttribute(4, "style", FormattableString.Invariant($"top: {ShadowTop}rem; left: {ShadowLeft}rem; height: {ShadowHeight}rem; width: {ShadowWidth}rem;"));
                     builder.CloseElement();
                 }
 
                 builder.OpenElement(5, "div");
                 builder.AddAttribute(6, "id", $"dashboard-tile-{((IDbDocument)Tile).Id}");
                 builder.AddAttribute(7, "class", "dashboard-tile noselect " + (m_IsEditing ? " is-editing" : "") + " " + Tile.AdditonalClasses);
-                builder.AddAttribute(8, "style", $"top: {Top + m_AdditionY_Position + Tile.PushTop}rem; left: {Left + m_AdditionX_Position + Tile.PushLeft}rem; height: {Height + m_AdditionY_Size}rem; width: {Width + m_AdditionX_Size}rem;");
+                builder.AddAttribute(8, "style", FormattableString.Invariant($"top: {Top + m_AdditionY_Position + Tile.PushTop}rem; left: {Left + m_AdditionX_Position + Tile.PushLeft}rem; height: {Height + m_AdditionY_Size}rem; width: {Width + m_AdditionX_Size}rem;"));
 
                 builder.OpenElement(9, "div");
                 builder.AddAttribute(10, "class", "dashboard-tile-header");
@@ -577,7 +577,7 @@ namespace Renrenex.Components.Dashboards
                 builder.AddAttribute(26, "tabindex", "0");
                 builder.AddAttribute(27, "id", $"dashboard-tile-mover-{((IDbDocument)Tile).Id}");
                 builder.AddAttribute(28, "class", "dashboard-tile-mover" + (m_IsEditing ? " is-editing" : "") + " " + (AllowTileDrop ? "" : "invalid-drop") + " " + (m_IsDragging && m_IsPointerDown ? " is-dragging" : ""));
-                builder.AddAttribute(29, "style", $"top: {Top + m_AdditionY_Position + Tile.PushTop}rem; left: {Left + m_AdditionX_Position + Tile.PushLeft}rem; height: {Height + m_AdditionY_Size}rem; width: {Width + m_AdditionX_Size}rem;");
+                builder.AddAttribute(29, "style", FormattableString.Invariant($"top: {Top + m_AdditionY_Position + Tile.PushTop}rem; left: {Left + m_AdditionX_Position + Tile.PushLeft}rem; height: {Height + m_AdditionY_Size}rem; width: {Width + m_AdditionX_Size}rem;"));
                 builder.AddAttribute(30, "onpointerdown", EventCallback.Factory.Create<PointerEventArgs>(this, OnMovePointerDown));
                 builder.AddAttribute(31, "onpointerup", EventCallback.Factory.Create<PointerEventArgs>(this, OnMovePointerUp));
                 builder.AddAttribute(32, "onpointermove", EventCallback.Factory.Create<PointerEventArgs>(this, OnMovePointerMove));
