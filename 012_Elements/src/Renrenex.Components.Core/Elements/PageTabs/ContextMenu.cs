@@ -17,7 +17,7 @@ public partial class ContextMenu
         builder.OpenElement(5, "div");
         builder.AddAttribute(6, "id", "contextmenu-dropdown");
         builder.AddAttribute(7, "class", "contextmenu dropdown bg-white");
-        builder.AddAttribute(8, "style", "left: " + m_PositionX.ToString() + "px; top: " + m_PositionY.ToString() + "px;");
+        builder.AddAttribute(8, "style", "left: " + m_PositionX.ToString(System.Globalization.CultureInfo.InvariantCulture) + "px; top: " + m_PositionY.ToString(System.Globalization.CultureInfo.InvariantCulture) + "px;");
 
         if (Context != null)
         {
