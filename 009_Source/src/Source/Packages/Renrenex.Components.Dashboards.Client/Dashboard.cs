@@ -236,7 +236,11 @@ namespace Renrenex.Components.Dashboards
                     Dashboards.Add(ActiveDashboard = await m_DashboardService.Get(l_Dashboard.Id, true));
                 }
                 else
+                {
+                    ActiveDashboard = l_Dashboard;
+                    StateHasChanged?.Invoke(this, null);
                     return;
+                }
             }
             else
             {
