@@ -4,6 +4,7 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Renrenex.Components.Dashboards.Shared;
+using Renrenex.Shared.Helpers;
 
 namespace Renrenex.Components.Dashboards
 {
@@ -36,7 +37,7 @@ namespace Renrenex.Components.Dashboards
             if (string.IsNullOrWhiteSpace(Tile.TileType)) return;
 
             var l_Split = Tile.TileType.Split(';');
-            var l_Type = Type.GetType(l_Split[1]);
+            var l_Type = Type.GetType(l_Split[1]) ?? l_Split[1].ToType();
 
             if (l_Type != null && ((m_TileType == null) || (m_TileType != null && m_TileType != l_Type)))
             {
