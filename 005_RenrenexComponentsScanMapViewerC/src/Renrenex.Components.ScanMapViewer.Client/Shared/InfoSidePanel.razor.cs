@@ -8,7 +8,7 @@ using SolleNex.AccuView.Shared.Shared.Graphics;
 namespace Renrenex.Components.ScanMapViewer.Client.Shared;
 
 [Authorize(Policy = "authenticated")]
-public partial class InfoSidePanel : ComponentBase
+public partial class InfoSidePanel : ComponentBase, IDisposable
 {
 
     [Inject]
@@ -22,6 +22,8 @@ public partial class InfoSidePanel : ComponentBase
         ScanMapViewerSrv.PropertyChanged += OnPropertyChanged;
         base.OnInitialized();
     }
+
+    public void Dispose() => ScanMapViewerSrv.PropertyChanged -= OnPropertyChanged;
 
     private bool m_IsExpanded = false;
     private static bool m_AutoHide = true;
