@@ -6,7 +6,7 @@ using Microsoft.JSInterop;
 namespace Renrenex.Components.ScanMapViewer.Client.Shared;
 
 [Authorize("authenticated")]
-public partial class InfoScanMap : ComponentBase
+public partial class InfoScanMap : ComponentBase, IDisposable
 {
     private DialogBox m_PrintingDialog;
     private System.Threading.Timer m_SaveTimer;
@@ -26,6 +26,8 @@ public partial class InfoScanMap : ComponentBase
 
         base.OnInitialized();
     }
+
+    public void Dispose() => ScanMapViewerSrv.PropertyChanged -= OnScanMapPropertyChanged;
 
     private float OverallScale
     {
