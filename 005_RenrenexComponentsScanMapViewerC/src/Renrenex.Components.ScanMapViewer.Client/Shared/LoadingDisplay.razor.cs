@@ -6,7 +6,7 @@ using Microsoft.AspNetCore.Components;
 namespace Renrenex.Components.ScanMapViewer.Client.Shared;
 
 [Authorize(Policy = "authenticated")]
-public partial class LoadingDisplay : ComponentBase
+public partial class LoadingDisplay : ComponentBase, IDisposable
 {
 
     [Inject]
@@ -21,6 +21,8 @@ public partial class LoadingDisplay : ComponentBase
 
         base.OnAfterRender(firstRender);
     }
+
+    public void Dispose() => ScanMapViewerSrv.PropertyChanged -= OnPropertyChanged;
 
     private void OnPropertyChanged(object sender, PropertyChangedEventArgs args)
     {
