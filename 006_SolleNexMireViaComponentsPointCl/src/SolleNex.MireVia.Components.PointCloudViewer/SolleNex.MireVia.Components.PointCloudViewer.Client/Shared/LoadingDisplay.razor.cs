@@ -5,7 +5,7 @@ using Microsoft.JSInterop;
 
 namespace Renrenex.Components.PointCloudViewer.Client.Shared
 {
-    public partial class LoadingDisplay
+    public partial class LoadingDisplay : IDisposable
     {
         [Inject]private PointCloudViewerClientService PointCloudViewerSrv { get; set; }
 
@@ -18,6 +18,8 @@ namespace Renrenex.Components.PointCloudViewer.Client.Shared
 
             base.OnAfterRender(firstRender);
         }
+
+        public void Dispose() => PointCloudViewerSrv.PropertyChanged -= OnPropertyChanged;
 
         private void OnPropertyChanged(object sender, PropertyChangedEventArgs args)
         {
