@@ -5,7 +5,7 @@ using Renrenex.Components.PointCloudViewer.Client.Services;
 
 namespace Renrenex.Components.PointCloudViewer.Client.Shared.ToolBars
 {
-    public partial class SystemSettings : ComponentBase
+    public partial class SystemSettings : ComponentBase, IDisposable
     {
         protected override void OnAfterRender(bool firstRender)
         {
@@ -16,6 +16,8 @@ namespace Renrenex.Components.PointCloudViewer.Client.Shared.ToolBars
 
             base.OnAfterRender(firstRender);
         }
+
+        public void Dispose() => PointCloudViewerSrv.PropertyChanged -= OnPropertyChanged;
 
         void OnPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs args)
         {
