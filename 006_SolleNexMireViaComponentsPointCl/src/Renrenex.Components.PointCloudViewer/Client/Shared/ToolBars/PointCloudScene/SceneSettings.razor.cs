@@ -6,7 +6,7 @@ using Renrenex.Components.PointCloudViewer.Client.Services;
 
 namespace Renrenex.Components.PointCloudViewer.Client.Shared.ToolBars
 {
-    public partial class SceneSettings : ComponentBase
+    public partial class SceneSettings : ComponentBase, IDisposable
     {
         [Parameter]
         public double PointSize {
@@ -57,6 +57,8 @@ namespace Renrenex.Components.PointCloudViewer.Client.Shared.ToolBars
 
             base.OnAfterRender(firstRender);
         }
+
+        public void Dispose() => PointCloudViewerSrv.PropertyChanged -= OnPropertyChanged;
 
         void OnPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs args)
         {
