@@ -1,5 +1,5 @@
 namespace Renrenex.Components.PointCloudViewer.Client.Shared.ToolBars {
-    public class Measurements : Microsoft.AspNetCore.Components.ComponentBase {
+    public class Measurements : Microsoft.AspNetCore.Components.ComponentBase, System.IDisposable {
         private DropDown m_DropDown;
         private bool m_Shown;
 
@@ -180,6 +180,8 @@ namespace Renrenex.Components.PointCloudViewer.Client.Shared.ToolBars {
             if (firstRender) this.PointCloudViewerSrv.PropertyChanged += (OnPropertyChanged);
             base.OnAfterRender(firstRender);
         }
+
+        public void Dispose() => this.PointCloudViewerSrv.PropertyChanged -= (OnPropertyChanged);
 
         public void OnPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs args) {
             if (args.PropertyName != "FPS") this.StateHasChanged();
