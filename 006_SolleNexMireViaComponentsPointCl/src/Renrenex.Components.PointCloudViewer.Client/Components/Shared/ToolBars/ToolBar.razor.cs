@@ -1,5 +1,5 @@
 namespace Renrenex.Components.PointCloudViewer.Client.Shared.ToolBars {
-    public class ToolBar : Microsoft.AspNetCore.Components.ComponentBase {
+    public class ToolBar : Microsoft.AspNetCore.Components.ComponentBase, System.IDisposable {
         [Microsoft.AspNetCore.Components.Parameter] public Microsoft.AspNetCore.Components.EventCallback EnterFullScreen { get; set; }
         [Microsoft.AspNetCore.Components.Parameter] public Microsoft.AspNetCore.Components.EventCallback ExitFullScreen { get; set; }
 
@@ -49,6 +49,8 @@ namespace Renrenex.Components.PointCloudViewer.Client.Shared.ToolBars {
             if (firstRender) this.PointCloudViewerSrv.PropertyChanged += (OnPropertyChanged);
             base.OnAfterRender(firstRender);
         }
+
+        public void Dispose() => this.PointCloudViewerSrv.PropertyChanged -= (OnPropertyChanged);
 
         private void OnPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs args) {
             if (args.PropertyName == "CurrentView") this.StateHasChanged();
