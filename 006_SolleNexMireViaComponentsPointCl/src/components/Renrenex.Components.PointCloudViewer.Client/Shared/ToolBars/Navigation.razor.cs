@@ -7,7 +7,7 @@ using Renrenex.Components.PointCloudViewer.Client.Services;
 namespace Renrenex.Components.PointCloudViewer.Client.Shared.ToolBars
 {
     public class Navigation
-        : ComponentBase
+        : ComponentBase, IDisposable
     {
         #region Properties...
 
@@ -197,6 +197,8 @@ namespace Renrenex.Components.PointCloudViewer.Client.Shared.ToolBars
 
             base.OnAfterRender(firstRender);
         }
+
+        public void Dispose() => PointCloudViewerSrv.PropertyChanged -= OnPropertyChanged;
         #endregion
 
 
