@@ -410,7 +410,7 @@ public class Question : DbDocument, IQuestion, ISortable, IDraggable
 	[NotMapped, JsonIgnore]
 	public bool IsHighlighted { get => GetProperty<bool>(); set => SetProperty(value, "IsHighlighted", true); }
 	[NotMapped, JsonIgnore]
-	public bool? IsExpanded { get => GetProperty<bool>(); set => SetProperty(value, "IsExpanded", true); }
+	public bool? IsExpanded { get => GetProperty<bool?>(); set => SetProperty(value, "IsExpanded", true); }
 	public SortableList<QuestionChoice> Choices { get; set; } = new();
 	public SortableList<Question> Questions { get; set; } = new();
 	[JsonIgnore]
