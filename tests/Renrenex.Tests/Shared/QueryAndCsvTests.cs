@@ -21,6 +21,14 @@ public class QueryAndCsvTests
     }
 
     [Fact]
+    public void GroupBy_KeysANonStringPropertyByItsText()
+    {
+        var l_Projects = new[] { new Project { IsBillable = true }, new Project { IsBillable = false }, new Project { IsBillable = true } }.AsQueryable();
+
+        Assert.Equal(["True", "False"], l_Projects.GroupBy("IsBillable").Select(fun => fun.Key));
+    }
+
+    [Fact]
     public void ToCSV_WritesHeaderAndQuotedRows()
     {
         var l_Lines = new[] { new Address { Address1 = "1 \"Main\" St", City = null } }.ToCSV().Split(Environment.NewLine);
