@@ -54,6 +54,19 @@ public class InteractiveTableTests : IClassFixture<WebApplicationFactory<Program
     }
 
     [Fact]
+    public async Task PageValues_ANextPageCallCancellingTheFirst_SkipsNoRows()
+    {
+        using var l_Hub = new HubServices(m_Factory);
+        var l_Service = new ProjectTableService(l_Hub.Services.GetRequiredService<HttpClient>());
+        var l_Query = new InteractiveTableQuery { SortClauses = [new InteractiveSortClause(true, "ProjectNumber")] };
+
+        var l_First = l_Service.PageValues(l_Query, 0, 2);
+        var l_Next = await l_Service.PageValues(l_Query, null, 2);
+
+        Assert.Equal(Projects().Select(fun => fun.ProjectNumber).Order().Take(2), (await l_First).Concat(l_Next).Select(fun => fun.ProjectNumber).Take(2));
+    }
+
+    [Fact]
     public async Task Engine_RestoresFiltersAndSortSavedUnderTheTableId()
     {
         using var l_Hub = new HubServices(m_Factory);
