@@ -288,9 +288,12 @@ namespace Renrenex.Components
                     {
                         m_SetFocusTimer.Stop();
                         m_SetFocusTimer = null;                        
-                        ShowResults = true;
-                        await FocusAsync();
-                        ShowResults = false;
+                        await InvokeAsync(async () =>
+                        {
+                            ShowResults = true;
+                            await FocusAsync();
+                            ShowResults = false;
+                        });
                     };
                     m_SetFocusTimer.Start();
                 }
@@ -338,6 +341,8 @@ namespace Renrenex.Components
 
 		private async void OnSearchTimerElapsed(Object sender, System.Timers.ElapsedEventArgs args)
         {
+            await InvokeAsync(async () =>
+            {
             bool l_HadPreviousResults = m_SearchResults != null && m_SearchResults.Length > 0;
             if ((m_LastSearchValue == Value && m_LastSearchValue != null && m_SearchResults?.Length == 0))
             {
@@ -434,6 +439,7 @@ namespace Renrenex.Components
 				}
 			}                        
             StateHasChanged();
+            });
 		}
 
         public async void Search()
@@ -455,13 +461,19 @@ namespace Renrenex.Components
             }
             m_Searching = true;
             StateHasChanged();
-            m_SearchResults = await this.SearchItems(this.Value);
-            if (m_SearchAgain)
+            try
             {
-                m_Timer.Start();
-                m_SearchAgain = false;
+                m_SearchResults = await this.SearchItems(this.Value);
             }
-            m_Searching = false;
+            finally
+            {
+                if (m_SearchAgain)
+                {
+                    m_Timer.Start();
+                    m_SearchAgain = false;
+                }
+                m_Searching = false;
+            }
             StateHasChanged();
 		}
 
