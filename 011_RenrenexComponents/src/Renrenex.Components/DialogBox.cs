@@ -203,7 +203,7 @@ public class DialogBox : ComponentBase, IDisposable
 
         builder.OpenElement(14, "div");
         builder.AddAttribute(15, "class", "modal-dialog modal-dialog-centered " + AdditionalDialogClasses);
-        builder.AddAttribute(16, "style", $"left: {m_OffsetX}px; top: {m_OffsetY}px;");
+        builder.AddAttribute(16, "style", FormattableString.Invariant($"left: {m_OffsetX}px; top: {m_OffsetY}px;"));
 
         builder.OpenElement(17, "div");
         builder.AddAttribute(18, "class", "modal-content " + (YesOkButtonDisabled ? "border-primary" : "border-success") + " " + AdditionalContentClasses);
