@@ -32,7 +32,7 @@ namespace Renrenex.Components
         {
             await Initialize();
 
-            await JSRuntime.InvokeVoidAsync("translateViewPort", element, scale, $"{left}px", $"{top}px", $"{offsetX}px", $"{offsetY}px");
+            await JSRuntime.InvokeVoidAsync("translateViewPort", element, scale, FormattableString.Invariant($"{left}px"), FormattableString.Invariant($"{top}px"), FormattableString.Invariant($"{offsetX}px"), FormattableString.Invariant($"{offsetY}px"));
         }
 
         public async Task ClearTranslation(ElementReference element)
