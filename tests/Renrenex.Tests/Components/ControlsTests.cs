@@ -59,6 +59,19 @@ public class ControlsTests : ComponentsTestContext
     }
 
     [Fact]
+    public void InputDropDown_ArrowKeyBeforeAnyResult_ShowsNoResults()
+    {
+        var l_Input = Render<InputDropDown<Office>>(fun => fun
+            .Add(p => p.SearchItems, text => Task.FromResult(new Office[0]))
+            .Add(p => p.DisplayMember, typeof(Office).GetProperty(nameof(Office.Name))));
+
+        l_Input.Find("input").KeyDown(Key.Down);
+
+        l_Input.WaitForAssertion(() => Assert.Equal("<no results found>", l_Input.Find(".dropdown label").TextContent));
+        Assert.Empty(l_Input.FindAll(".dropdown-item.is-highlighted"));
+    }
+
+    [Fact]
     public async Task InputDelayed_WritesTheModelAfterTheDelay_AndFlagsAViolation()
     {
         var l_Person = new Person();
