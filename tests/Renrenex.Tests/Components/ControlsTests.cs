@@ -72,6 +72,21 @@ public class ControlsTests : ComponentsTestContext
     }
 
     [Fact]
+    public void InputDateTime_ClearingTheDate_GivesNoDate()
+    {
+        var l_Dates = new List<DateTime?>();
+        var l_Input = Render<InputDateTime>(fun => fun
+            .Add(p => p.Value, new DateTime(2024, 5, 1))
+            .Add(p => p.ValueChanged, (DateTime? date) => l_Dates.Add(date)));
+
+        l_Input.Find("input").Change("");
+
+        Assert.Equal([null], l_Dates);
+        Assert.Null(l_Input.Instance.Value);
+        Assert.Equal("", l_Input.Find("input").GetAttribute("value"));
+    }
+
+    [Fact]
     public async Task InputDelayed_WritesTheModelAfterTheDelay_AndFlagsAViolation()
     {
         var l_Person = new Person();
