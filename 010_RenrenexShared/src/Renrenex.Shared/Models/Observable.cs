@@ -147,11 +147,11 @@ namespace Renrenex.Shared
                 return;
             }
 
-            var l_Letter = GetType().GetProperty(propertyName);
+            var l_PropertyInfo = GetType().GetProperty(propertyName);
 
-            if (l_Letter != null)
+            if (l_PropertyInfo != null)
             {
-                var l_AutoUpdate = l_Letter.GetCustomAttribute(typeof(AutoUpdateAttribute)) as AutoUpdateAttribute;
+                var l_AutoUpdate = l_PropertyInfo.GetCustomAttribute(typeof(AutoUpdateAttribute)) as AutoUpdateAttribute;
                 if (l_AutoUpdate != null)
                 {
                     if (m_UpdateTimerRunning == true)
