@@ -51,9 +51,9 @@ namespace Renrenex.Shared
 
             for (int index = 0; index < this.Count; index++)
             {
-                var l_Letter = this[index];
+                var l_Item = this[index];
 
-                if (l_Letter.SortOrder > destination)
+                if (l_Item.SortOrder > destination)
                 {
                     Insert(index, source);
                     break;
