@@ -376,7 +376,7 @@ namespace Renrenex.Components.PointCloudViewer.Client.Services
                 LoadingModel = true;
                 ModelLoaded = false;
 
-                var l_SupportsWebGL2 = await l_JSModule.InvokeAsync<bool>("CheckForMobileDevice", m_CancellationTokenSource.Token);
+                var l_IsMobileDevice = await l_JSModule.InvokeAsync<bool>("CheckForMobileDevice", m_CancellationTokenSource.Token);
 
                 var l_HttpClient = new HttpClient();
                 l_HttpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", m_BearerToken);
