@@ -67,8 +67,7 @@ public class DashboardClientService : InteractiveTableClientService<Shared.Dashb
     {
         try
         {
-            var l_Tiles = await m_HttpClient.GetFromJsonAsync<Shared.Dashboard>($"api/dashboard/{dashboardId}/{includeTiles}", m_Options);
-            var l_Return = l_Tiles;
+            var l_Return = await m_HttpClient.GetFromJsonAsync<Shared.Dashboard>($"api/dashboard/{dashboardId}/{includeTiles}", m_Options);
 
             l_Return.Tiles.ToList().ForEach(x => x.Dashboard = l_Return);
 
