@@ -100,14 +100,14 @@ namespace Renrenex.Shared
 
         public static Byte[] ToCSVDownload<T>(this IEnumerable<T> source)
         {
-            var l_Bytes = ToCSV(source);
+            var l_Csv = ToCSV(source);
 
-            if(l_Bytes == null || l_Bytes.Length == 0)
+            if(l_Csv == null || l_Csv.Length == 0)
             {
                 return new byte[1];
             }
 
-            return Encoding.UTF8.GetBytes(l_Bytes);
+            return Encoding.UTF8.GetBytes(l_Csv);
         }
 
         public static string ToCSV<T> (this IEnumerable<T> source)
