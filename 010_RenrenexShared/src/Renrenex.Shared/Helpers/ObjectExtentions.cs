@@ -112,29 +112,29 @@ namespace Renrenex.Shared
 
         public static string ToCSV<T> (this IEnumerable<T> source)
         {
-            var l_Return = source.FirstOrDefault();
-            if (l_Return != null)
+            var l_First = source.FirstOrDefault();
+            if (l_First != null)
             {
                 var l_StringBuilder = new StringBuilder();
 
                 var l_Properties = new List<string>();
 
-                foreach (var l_Property in l_Return.GetType().GetProperties())
+                foreach (var l_Property in l_First.GetType().GetProperties())
                 {
                     l_Properties.Add(l_Property.Name);
                 }
                 l_StringBuilder.AppendLine(String.Join(",", l_Properties.ToArray()));
 
-                foreach (var l_Property in source)
+                foreach (var l_Item in source)
                 {
                     var l_Data = new List<string>();
 
-                    Type l_Type = l_Property.GetType();
+                    Type l_Type = l_Item.GetType();
 
                     foreach (var l_Value in l_Properties)
                     {
                         var l_PropertyInfo = l_Type.GetProperties().FirstOrDefault(p => p.Name == l_Value && p.GetIndexParameters().Length == 0);
-                        object l_Detail = l_PropertyInfo != null ? l_PropertyInfo.GetValue(l_Property) : null;
+                        object l_Detail = l_PropertyInfo != null ? l_PropertyInfo.GetValue(l_Item) : null;
 
                         if (l_Detail != null)
                         {
@@ -149,9 +149,9 @@ namespace Renrenex.Shared
                     l_StringBuilder.AppendLine(String.Join(",", l_Data.ToArray()));
                 }
 
-                string l_Return2 = l_StringBuilder.ToString();
+                string l_Return = l_StringBuilder.ToString();
                 l_StringBuilder = null;
-                return l_Return2;
+                return l_Return;
             }
 
             return null;
