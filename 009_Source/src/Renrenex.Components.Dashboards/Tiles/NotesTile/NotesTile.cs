@@ -3,7 +3,7 @@ using Renrenex.Components.Dashboards.Shared;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using System.Timers;
-using TinyEditor = TinyMCE.Blazor.Editor;
+using TinyMCE.Blazor;
 
 namespace Renrenex.Components.Dashboards.Tiles
 {
@@ -38,7 +38,7 @@ namespace Renrenex.Components.Dashboards.Tiles
                 Microsoft.AspNetCore.Components.Web.WebRenderTreeBuilderExtensions.AddEventStopPropagationAttribute(__builder, 4, "onmouseout", true);
                 __builder.OpenElement(5, "div");
                 __builder.AddAttribute(6, "class", "w-100 h-100 pe-2 overflow-auto input-delayed-richtext");
-                __builder.OpenComponent<TinyEditor>(7);
+                __builder.OpenComponent<Editor>(7);
                 __builder.AddComponentParameter(8, "Id", Id);
                 __builder.AddComponentParameter(9, "ClassName", "input-delayed-richtext");
                 __builder.AddComponentParameter(10, "Conf", m_EditorConf);

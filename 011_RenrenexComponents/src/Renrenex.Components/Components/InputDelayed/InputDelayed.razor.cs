@@ -15,7 +15,7 @@ using Renrenex.Shared;
 using Microsoft.AspNetCore.Components.Web;
 
 using Timer = System.Timers.Timer;
-using TinyEditor = TinyMCE.Blazor.Editor;
+using TinyMCE.Blazor;
 
 namespace Renrenex.Components
 {
@@ -585,7 +585,7 @@ namespace Renrenex.Components
 
         private Timer? m_SearchTimer;
         private ElementReference m_Input;
-        private TinyEditor m_RichInput = null!;
+        private Editor m_RichInput = null!;
         private string m_RandomAutoComplete = System.IO.Path.GetRandomFileName().Replace(".", "");
 
         [Parameter]
@@ -739,7 +739,7 @@ namespace Renrenex.Components
             builder.AddAttribute(3, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OnReadingClicked));
             AddStopPropagation(builder, 4);
 
-            builder.OpenComponent<TinyEditor>(7);
+            builder.OpenComponent<Editor>(7);
             builder.AddComponentParameter(8, "Id", Id);
             builder.AddComponentParameter(9, "ClassName", "input-delayed-richtext");
             builder.AddComponentParameter(10, "Conf", m_EditorConf);
@@ -748,7 +748,7 @@ namespace Renrenex.Components
             builder.AddComponentParameter(13, "Disable", IsReadOnly);
             builder.AddComponentParameter(14, "Value", Value);
             builder.AddComponentParameter(15, "ValueChanged", EventCallback.Factory.Create<string>(this, (string value) => Value = value));
-            builder.AddComponentReferenceCapture(16, component => m_RichInput = (TinyEditor)component);
+            builder.AddComponentReferenceCapture(16, component => m_RichInput = (Editor)component);
             builder.CloseComponent();
 
             builder.CloseElement();
