@@ -10,7 +10,6 @@ using Microsoft.JSInterop;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.CompilerServices;
 using Renrenex.Components.Icons;
-using RazorComponents = Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers;
 
 namespace Renrenex.Components.Help.Client.Shared.HelpDocs
 {
@@ -39,8 +38,8 @@ namespace Renrenex.Components.Help.Client.Shared.HelpDocs
             __builder.AddAttribute(4, "class", "navigation-panel");
             __builder.AddAttribute(5, "b-dzawihbnk6");
             __builder.OpenComponent<DocumentNavMenu>(6);
-            __builder.AddComponentParameter(7, "DocumentId", RazorComponents.TypeCheck<System.Guid>(DocumentId));
-            __builder.AddComponentParameter(8, "IsEditing", RazorComponents.TypeCheck<Boolean>(m_IsEditing));
+            __builder.AddComponentParameter(7, "DocumentId", RuntimeHelpers.TypeCheck<System.Guid>(DocumentId));
+            __builder.AddComponentParameter(8, "IsEditing", RuntimeHelpers.TypeCheck<Boolean>(m_IsEditing));
             __builder.CloseComponent();
             __builder.CloseElement();
             __builder.AddMarkupContent(9, "\r\n    ");
@@ -51,7 +50,7 @@ namespace Renrenex.Components.Help.Client.Shared.HelpDocs
             __builder.AddAttribute(14, "class", "document-panel-header");
             __builder.AddAttribute(15, "b-dzawihbnk6");
             __builder.OpenComponent<AuthorizeView>(16);
-            __builder.AddComponentParameter(17, "Policy", RazorComponents.TypeCheck<System.String>("helpdoc.writer"));
+            __builder.AddComponentParameter(17, "Policy", RuntimeHelpers.TypeCheck<System.String>("helpdoc.writer"));
             __builder.AddAttribute(18, "ChildContent", (RenderFragment<AuthenticationState>)((context) => (__builder2) => {
                 __builder2.OpenElement(19, "button");
                 __builder2.AddAttribute(20, "class", "btn btn-dark py-1 my-1 ms-1");
@@ -126,8 +125,8 @@ namespace Renrenex.Components.Help.Client.Shared.HelpDocs
             __builder.AddAttribute(60, "style", "zoom: " + (m_IsEditing ? 1.0 : m_Zoom).ToString(System.Globalization.CultureInfo.InvariantCulture) + ";");
             __builder.AddAttribute(61, "b-dzawihbnk6");
             __builder.OpenComponent<DocumentBody>(62);
-            __builder.AddComponentParameter(63, "DocumentId", RazorComponents.TypeCheck<System.Guid>(DocumentId));
-            __builder.AddComponentParameter(64, "IsEditing", RazorComponents.TypeCheck<Boolean>(m_IsEditing));
+            __builder.AddComponentParameter(63, "DocumentId", RuntimeHelpers.TypeCheck<System.Guid>(DocumentId));
+            __builder.AddComponentParameter(64, "IsEditing", RuntimeHelpers.TypeCheck<Boolean>(m_IsEditing));
             __builder.CloseComponent();
             __builder.CloseElement();
             __builder.CloseElement();
@@ -135,13 +134,13 @@ namespace Renrenex.Components.Help.Client.Shared.HelpDocs
             if (m_IsEditing)
             {
                 __builder.OpenComponent<AuthorizeView>(65);
-                __builder.AddComponentParameter(66, "Policy", RazorComponents.TypeCheck<System.String>("helpdoc.writer"));
+                __builder.AddComponentParameter(66, "Policy", RuntimeHelpers.TypeCheck<System.String>("helpdoc.writer"));
                 __builder.AddAttribute(67, "ChildContent", (RenderFragment<AuthenticationState>)((context) => (__builder2) => {
                     __builder2.OpenElement(68, "div");
                     __builder2.AddAttribute(69, "class", "media-panel");
                     __builder2.AddAttribute(70, "b-dzawihbnk6");
                     __builder2.OpenComponent<MediaPane>(71);
-                    __builder2.AddComponentParameter(72, "DocumentId", RazorComponents.TypeCheck<System.Guid>(DocumentId));
+                    __builder2.AddComponentParameter(72, "DocumentId", RuntimeHelpers.TypeCheck<System.Guid>(DocumentId));
                     __builder2.CloseComponent();
                     __builder2.CloseElement();
                 }));
@@ -152,9 +151,9 @@ namespace Renrenex.Components.Help.Client.Shared.HelpDocs
             __builder.OpenComponent<PrintContainer>(74);
             __builder.AddAttribute(75, "ChildContent", (RenderFragment)((__builder2) => {
                 __builder2.OpenComponent<DocumentBody>(76);
-                __builder2.AddComponentParameter(77, "DocumentId", RazorComponents.TypeCheck<System.Guid>(DocumentId));
-                __builder2.AddComponentParameter(78, "IsEditing", RazorComponents.TypeCheck<Boolean>(false));
-                __builder2.AddComponentParameter(79, "IsPrinting", RazorComponents.TypeCheck<Boolean>(true));
+                __builder2.AddComponentParameter(77, "DocumentId", RuntimeHelpers.TypeCheck<System.Guid>(DocumentId));
+                __builder2.AddComponentParameter(78, "IsEditing", RuntimeHelpers.TypeCheck<Boolean>(false));
+                __builder2.AddComponentParameter(79, "IsPrinting", RuntimeHelpers.TypeCheck<Boolean>(true));
                 __builder2.CloseComponent();
             }));
             __builder.CloseComponent();

@@ -6,7 +6,6 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.CompilerServices;
-using RazorComponents = Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers;
 
 namespace Renrenex.Components.Help.Client.Shared.HelpDocs
 {
@@ -40,8 +39,8 @@ namespace Renrenex.Components.Help.Client.Shared.HelpDocs
                 __builder.OpenComponent<VerticalNavigationMenu>(3);
                 __builder.AddAttribute(4, "ChildContent", (RenderFragment)((__builder2) => {
                     __builder2.OpenComponent<SectionNavItem>(5);
-                    __builder2.AddComponentParameter(6, "Document", RazorComponents.TypeCheck<Renrenex.Components.Help.Shared.HelpDocument>(m_HelpDoc));
-                    __builder2.AddComponentParameter(7, "IsEditing", RazorComponents.TypeCheck<System.Boolean>(IsEditing));
+                    __builder2.AddComponentParameter(6, "Document", RuntimeHelpers.TypeCheck<Renrenex.Components.Help.Shared.HelpDocument>(m_HelpDoc));
+                    __builder2.AddComponentParameter(7, "IsEditing", RuntimeHelpers.TypeCheck<System.Boolean>(IsEditing));
                     __builder2.CloseComponent();
                 }));
                 __builder.CloseComponent();

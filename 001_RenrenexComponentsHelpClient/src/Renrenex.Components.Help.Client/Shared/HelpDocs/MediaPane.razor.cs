@@ -8,7 +8,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
-using RazorComponents = Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers;
+using Microsoft.AspNetCore.Components.CompilerServices;
 
 namespace Renrenex.Components.Help.Client.Shared.HelpDocs
 {
@@ -38,7 +38,7 @@ namespace Renrenex.Components.Help.Client.Shared.HelpDocs
         protected override void BuildRenderTree(RenderTreeBuilder __builder)
         {
             __builder.OpenComponent<MediaAddDialogBox>(0);
-            __builder.AddComponentParameter(1, "DocumentId", RazorComponents.TypeCheck<System.Guid>(DocumentId));
+            __builder.AddComponentParameter(1, "DocumentId", RuntimeHelpers.TypeCheck<System.Guid>(DocumentId));
             __builder.AddComponentReferenceCapture(2, (__value) => { m_MediaAddDialogBox = (MediaAddDialogBox)__value; });
             __builder.CloseComponent();
             __builder.AddMarkupContent(3, "\r\n\r\n");
@@ -117,10 +117,10 @@ namespace Renrenex.Components.Help.Client.Shared.HelpDocs
                     __builder.AddEventStopPropagationAttribute(53, "onclick", true);
                     __builder.AddAttribute(54, "b-5xzzzuvkhv");
                     __builder.OpenComponent<DropDown>(55);
-                    __builder.AddComponentParameter(56, "CloseOnClick", RazorComponents.TypeCheck<System.Boolean>(true));
-                    __builder.AddComponentParameter(57, "MoveToEndOfDOM", RazorComponents.TypeCheck<System.Boolean>(true));
+                    __builder.AddComponentParameter(56, "CloseOnClick", RuntimeHelpers.TypeCheck<System.Boolean>(true));
+                    __builder.AddComponentParameter(57, "MoveToEndOfDOM", RuntimeHelpers.TypeCheck<System.Boolean>(true));
                     __builder.AddComponentParameter(58, "AdditionalClasses", "h-100 w-100");
-                    __builder.AddComponentParameter(59, "Position", RazorComponents.TypeCheck<DropDown.DropDownPosition>(DropDown.DropDownPosition.Bottom | DropDown.DropDownPosition.Right));
+                    __builder.AddComponentParameter(59, "Position", RuntimeHelpers.TypeCheck<DropDown.DropDownPosition>(DropDown.DropDownPosition.Bottom | DropDown.DropDownPosition.Right));
                     __builder.AddAttribute(60, "ControlBody", (RenderFragment)((__builder2) => {
                         __builder2.OpenElement(61, "div");
                         __builder2.AddAttribute(62, "class", "m-auto");
