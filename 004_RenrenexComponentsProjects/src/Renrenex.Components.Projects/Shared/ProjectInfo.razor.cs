@@ -3,15 +3,13 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Logging;
 
-using ProjectNs = Renrenex.Shared.Project;
-
 namespace Renrenex.Components.Projects.Shared
 {
 	[Authorize(Policy="authenticated")]
 	public partial class ProjectInfo
 	{
 		[Parameter]
-		public ProjectNs Project { get; set; }
+		public Project Project { get; set; }
 		[Parameter]
 		public bool IncludeLinkIcon { get; set; }
 		[Parameter]
