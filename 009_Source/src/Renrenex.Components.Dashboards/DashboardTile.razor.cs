@@ -239,14 +239,14 @@ namespace Renrenex.Components.Dashboards
             {
                 if (element.Equals(m_Resizer))
                 {
-                    Tile.Width = (int)RemToTiles(Width + m_AdditionX_Size + c_TileFullSize_Rem) - 1;
-                    Tile.Height = (int)RemToTiles(Height + m_AdditionY_Size + c_TileFullSize_Rem) - 1;
+                    Tile.Width = RemToTiles(Width + m_AdditionX_Size + c_TileFullSize_Rem) - 1;
+                    Tile.Height = RemToTiles(Height + m_AdditionY_Size + c_TileFullSize_Rem) - 1;
                     
                 }
                 else
                 {
-                    Tile.Left = (int)RemToTiles(Left + m_AdditionX_Position + c_TileHalfSize_Rem);
-                    Tile.Top = (int)RemToTiles(Top + m_AdditionY_Position + c_TileHalfSize_Rem);
+                    Tile.Left = RemToTiles(Left + m_AdditionX_Position + c_TileHalfSize_Rem);
+                    Tile.Top = RemToTiles(Top + m_AdditionY_Position + c_TileHalfSize_Rem);
                 }
                 await OnDragFinished.InvokeAsync(Tile);
             }
@@ -286,12 +286,12 @@ namespace Renrenex.Components.Dashboards
                     if (element.Equals(m_Resizer))
                     {
                         m_AdditionY_Size += l_DiffX;
-                        ShadowHeight = TilesToRem((int)RemToTiles(Height + m_AdditionY_Size + c_TileFullSize_Rem))  - (c_TileMargin_Rem * 2);
+                        ShadowHeight = TilesToRem(RemToTiles(Height + m_AdditionY_Size + c_TileFullSize_Rem))  - (c_TileMargin_Rem * 2);
                     }
                     else
                     {
                         m_AdditionY_Position += l_DiffX;
-                        ShadowTop = TilesToRem((int)RemToTiles(Top + m_AdditionY_Position + c_TileHalfSize_Rem)) + c_TileMargin_Rem;
+                        ShadowTop = TilesToRem(RemToTiles(Top + m_AdditionY_Position + c_TileHalfSize_Rem)) + c_TileMargin_Rem;
                     }
                     
                     m_LastY = clientY;
@@ -302,12 +302,12 @@ namespace Renrenex.Components.Dashboards
                     if (element.Equals(m_Resizer))
                     {
                         m_AdditionX_Size += l_DiffX;
-                        ShadowWidth = TilesToRem((int)RemToTiles(Width + m_AdditionX_Size + c_TileFullSize_Rem)) - (c_TileMargin_Rem * 2);
+                        ShadowWidth = TilesToRem(RemToTiles(Width + m_AdditionX_Size + c_TileFullSize_Rem)) - (c_TileMargin_Rem * 2);
                     }
                     else
                     {
                         m_AdditionX_Position += l_DiffX;
-                        ShadowLeft = TilesToRem((int)RemToTiles(Left + m_AdditionX_Position + c_TileHalfSize_Rem)) + c_TileMargin_Rem;
+                        ShadowLeft = TilesToRem(RemToTiles(Left + m_AdditionX_Position + c_TileHalfSize_Rem)) + c_TileMargin_Rem;
                     }
                     m_LastX = clientX;
                 }
@@ -336,12 +336,12 @@ namespace Renrenex.Components.Dashboards
                     if (m_Mover.Equals(m_Resizer))
                     {
                         m_AdditionY_Size += l_DiffX;
-                        ShadowHeight = TilesToRem((int)RemToTiles(Height + m_AdditionY_Size + c_TileFullSize_Rem)) - (c_TileMargin_Rem * 2);
+                        ShadowHeight = TilesToRem(RemToTiles(Height + m_AdditionY_Size + c_TileFullSize_Rem)) - (c_TileMargin_Rem * 2);
                     }
                     else
                     {
                         m_AdditionY_Position += l_DiffX;
-                        ShadowTop = TilesToRem((int)RemToTiles(Top + m_AdditionY_Position + c_TileHalfSize_Rem)) + c_TileMargin_Rem;
+                        ShadowTop = TilesToRem(RemToTiles(Top + m_AdditionY_Position + c_TileHalfSize_Rem)) + c_TileMargin_Rem;
                     }
 
                     m_LastY = args.ClientY;
@@ -352,12 +352,12 @@ namespace Renrenex.Components.Dashboards
                     if (m_Mover.Equals(m_Resizer))
                     {
                         m_AdditionX_Size += l_DiffX;
-                        ShadowWidth = TilesToRem((int)RemToTiles(Width + m_AdditionX_Size + c_TileFullSize_Rem)) - (c_TileMargin_Rem * 2);
+                        ShadowWidth = TilesToRem(RemToTiles(Width + m_AdditionX_Size + c_TileFullSize_Rem)) - (c_TileMargin_Rem * 2);
                     }
                     else
                     {
                         m_AdditionX_Position += l_DiffX;
-                        ShadowLeft = TilesToRem((int)RemToTiles(Left + m_AdditionX_Position + c_TileHalfSize_Rem)) + c_TileMargin_Rem;
+                        ShadowLeft = TilesToRem(RemToTiles(Left + m_AdditionX_Position + c_TileHalfSize_Rem)) + c_TileMargin_Rem;
                     }
                     m_LastX = args.ClientX;
                 }
