@@ -76,21 +76,21 @@ namespace Renrenex.Components.Help.Client.Shared.HelpDocs
                     if (l_Media.FileExtension.Contains("video/"))
                     {
                         __builder.OpenElement(28, "video");
-                        __builder.AddAttribute(29, "src", (String)((($"{HelpGlobals.RootFolderName}fs/documents/{DocumentId}/{l_Media.FileName}"))));
+                        __builder.AddAttribute(29, "src", $"{HelpGlobals.RootFolderName}fs/documents/{DocumentId}/{l_Media.FileName}");
                         __builder.AddAttribute(30, "b-5xzzzuvkhv");
                         __builder.CloseElement();
                     }
                     else if (l_Media.FileExtension.Contains("image/"))
                     {
                         __builder.OpenElement(31, "img");
-                        __builder.AddAttribute(32, "src", (String)((($"{HelpGlobals.RootFolderName}fs/documents/{DocumentId}/{l_Media.FileName}"))));
+                        __builder.AddAttribute(32, "src", $"{HelpGlobals.RootFolderName}fs/documents/{DocumentId}/{l_Media.FileName}");
                         __builder.AddAttribute(33, "b-5xzzzuvkhv");
                         __builder.CloseElement();
                     }
                     else
                     {
                         __builder.OpenElement(34, "audio");
-                        __builder.AddAttribute(35, "src", (String)((($"{HelpGlobals.RootFolderName}fs/documents/{DocumentId}/{l_Media.FileName}"))));
+                        __builder.AddAttribute(35, "src", $"{HelpGlobals.RootFolderName}fs/documents/{DocumentId}/{l_Media.FileName}");
                         __builder.AddAttribute(36, "b-5xzzzuvkhv");
                         __builder.CloseElement();
                     }
