@@ -20,7 +20,7 @@ namespace Renrenex.Components.PointCloudViewer.Client.Shared.ToolBars
         protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
         {
             __builder.OpenComponent<global::Renrenex.Components.DropDown>(0);
-            __builder.AddComponentParameter(1, "AdditionalClasses", (object)(string)("hub-icon-xlarge"));
+            __builder.AddComponentParameter(1, "AdditionalClasses", (object)("hub-icon-xlarge"));
             __builder.AddComponentParameter(2, "CloseOnClickOutside", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(true));
             __builder.AddComponentParameter(3, "CloseOnClick", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(true));
             __builder.AddComponentParameter(4, "ShowOnHover", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(false));
