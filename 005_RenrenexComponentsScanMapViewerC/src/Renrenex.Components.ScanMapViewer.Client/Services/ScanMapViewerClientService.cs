@@ -351,10 +351,10 @@ namespace Renrenex.Components.ScanMapViewer.Client.Services
             try
             {
                 m_CancellationTokenSource = new CancellationTokenSource();
-                var jstask = await moduleTask.Value;
+                var l_JSModule = await moduleTask.Value;
 
                 m_LoadedContainerId = containereId;
-                await jstask.InvokeVoidAsync("load", m_CancellationTokenSource.Token, containereId);
+                await l_JSModule.InvokeVoidAsync("load", m_CancellationTokenSource.Token, containereId);
             }
             catch (OperationCanceledException)
             {
