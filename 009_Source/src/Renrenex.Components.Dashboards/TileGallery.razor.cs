@@ -8,6 +8,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using Renrenex.Components.Dashboards.Shared;
+using Renrenex.Shared.Helpers;
 
 namespace Renrenex.Components.Dashboards
 {
@@ -119,7 +120,7 @@ namespace Renrenex.Components.Dashboards
                 foreach (var l_Type in l_TileGalleryItems)
                 {
                     var l_Attributes = l_Type.GetCustomAttributes(true).First(fun => fun.GetType() == typeof(TileGalleryItemAttribute)) as TileGalleryItemAttribute;
-                    var l_IconType = l_Type.Assembly.GetType(l_Type.FullName + "_GalleryIcon") ?? Type.GetType(l_Type.FullName + "_GalleryIcon");
+                    var l_IconType = (l_Type.FullName + "_GalleryIcon").ToType();
                     if (l_IconType == null) l_IconType = typeof(GalleryIcon);
 
                     m_GalleryItems.Add(new()
