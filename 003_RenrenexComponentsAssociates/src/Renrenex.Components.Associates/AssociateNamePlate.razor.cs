@@ -148,6 +148,16 @@ namespace Renrenex.Components.Associates
             }
         }
 
+        private static Shared.Associate UnknownAssociate(string id) => new Shared.Associate()
+        {
+            Email = "donotuse@company.example",
+            FirstName = "none",
+            LastName = "associate",
+            Fullname = "unknown",
+            UserID = id,
+            WDNumber = id
+        };
+
         protected override async Task OnAfterRenderAsync(bool firstRender)
         {
             if ((firstRender && !IsBlankLoadingPlate) || m_Last_AssociateUserName != AssociateUserName)
@@ -158,15 +168,7 @@ namespace Renrenex.Components.Associates
                     {
                         Associate = await AssociateSrv.GetAssociate(UserID);
                         if (Associate == null)
-                            Associate = new Shared.Associate()
-                            {
-                                Email = "donotuse@company.example",
-                                FirstName = "none",
-                                LastName = "associate",
-                                Fullname = "unknown",
-                                UserID = UserID,
-                                WDNumber = UserID
-                            };
+                            Associate = UnknownAssociate(UserID);
                     }
                     catch { }
                     StateHasChanged();
@@ -178,7 +180,7 @@ namespace Renrenex.Components.Associates
                         m_Last_AssociateUserName = AssociateUserName;
                         Associate = await AssociateSrv.GetAssociateByUserName(AssociateUserName);
                         if (Associate == null)
-                            Associate = new Shared.Associate() { Email = "donotuse@company.example", FirstName = "none", LastName = "associate", Fullname = "unknown", UserID = AssociateUserName, WDNumber = AssociateUserName };
+                            Associate = UnknownAssociate(AssociateUserName);
                     }
                     catch { }
                     StateHasChanged();
