@@ -152,23 +152,16 @@ public class DashboardTests
     {
         using var l_Factory = new WebApplicationFactory<Program>();
         using var l_Hub = await Hub(l_Factory);
-        var l_Culture = System.Globalization.CultureInfo.CurrentCulture;
-        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
-        try
-        {
-            var l_Tile = l_Hub.Render<CascadingValue<DashboardViewModel>>(fun => fun
-                .Add(value => value.Value, l_Hub.Services.GetRequiredService<DashboardViewModel>())
-                .AddChildContent<Renrenex.Components.Dashboards.DashboardTile>(tile => tile.Add(value => value.Tile, new DashboardTile_Notes
-                {
-                    Name = "notes", Left = 1, Top = 1, Width = 4, Height = 4, TileType = typeof(DashboardTile_Notes).FullName + ";" + typeof(NotesTile).FullName
-                })));
+        using var l_Culture = new CommaDecimalCulture();
 
-            Assert.StartsWith("top: 0.125rem; left: 0.125rem;", l_Tile.Find(".dashboard-tile").GetAttribute("style"));
-        }
-        finally
-        {
-            System.Globalization.CultureInfo.CurrentCulture = l_Culture;
-        }
+        var l_Tile = l_Hub.Render<CascadingValue<DashboardViewModel>>(fun => fun
+            .Add(value => value.Value, l_Hub.Services.GetRequiredService<DashboardViewModel>())
+            .AddChildContent<Renrenex.Components.Dashboards.DashboardTile>(tile => tile.Add(value => value.Tile, new DashboardTile_Notes
+            {
+                Name = "notes", Left = 1, Top = 1, Width = 4, Height = 4, TileType = typeof(DashboardTile_Notes).FullName + ";" + typeof(NotesTile).FullName
+            })));
+
+        Assert.StartsWith("top: 0.125rem; left: 0.125rem;", l_Tile.Find(".dashboard-tile").GetAttribute("style"));
     }
 
     #endregion

@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.Net.Http.Headers;
 using Bunit;
 using Microsoft.AspNetCore.Hosting;
@@ -93,20 +92,13 @@ public class ImageViewerTests : IClassFixture<WebApplicationFactory<Program>>
     {
         using var l_Context = SignedIn();
         l_Context.JSInterop.Setup<string>("getComputedSize", fun => true).SetResult("2048px,1024.5px");
-        var l_Module = l_Context.JSInterop.SetupModule("./_content/Renrenex.Components.ImageViewer/EquirectangularViewer.js");
-        var l_Culture = CultureInfo.CurrentCulture;
-        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-        try
-        {
-            var l_Viewer = l_Context.Render<ImageViewer<StorageDocument>>(fun => fun.Add(p => p.FilePath, "/productionfs/photo.jpg"));
-            l_Viewer.Find("img.imageviewer-image").TriggerEvent("onload", new ProgressEventArgs());
+        l_Context.JSInterop.SetupModule("./_content/Renrenex.Components.ImageViewer/EquirectangularViewer.js");
+        using var l_Culture = new CommaDecimalCulture();
 
-            l_Viewer.WaitForAssertion(() => Assert.Empty(l_Viewer.FindAll("#img-dragger")));
-        }
-        finally
-        {
-            CultureInfo.CurrentCulture = l_Culture;
-        }
+        var l_Viewer = l_Context.Render<ImageViewer<StorageDocument>>(fun => fun.Add(p => p.FilePath, "/productionfs/photo.jpg"));
+        l_Viewer.Find("img.imageviewer-image").TriggerEvent("onload", new ProgressEventArgs());
+
+        l_Viewer.WaitForAssertion(() => Assert.Empty(l_Viewer.FindAll("#img-dragger")));
     }
 
     [Fact]

@@ -115,21 +115,14 @@ public class ScanMapTests : IClassFixture<SignalSyncTests.Server>
     [Fact]
     public void PrintedGraphic_UnderACommaCulture_IsPlacedWithDecimalPoints()
     {
-        var l_Culture = System.Globalization.CultureInfo.CurrentCulture;
-        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
-        try
-        {
-            using var l_Browser = new BunitContext();
-            var l_Printed = l_Browser.Render<Microsoft.AspNetCore.Components.CascadingValue<SitePlan>>(fun => fun
-                .Add(value => value.Value, new SitePlan { IconScale = 2 })
-                .AddChildContent<Renrenex.Components.ScanMapViewer.Client.Shared.Print.Graphics.GraphicBase>(graphic => graphic
-                    .Add(value => value.Graphic, new IconTagGraphic { Location = new Vector2(101, 51), Transparency = 0.5f })));
+        using var l_Culture = new CommaDecimalCulture();
+        using var l_Browser = new BunitContext();
 
-            Assert.Equal("top: 25.5px; left: 50.5px; zoom: 2; opacity: 0.5; position: absolute;", l_Printed.Find("div").GetAttribute("style"));
-        }
-        finally
-        {
-            System.Globalization.CultureInfo.CurrentCulture = l_Culture;
-        }
+        var l_Printed = l_Browser.Render<Microsoft.AspNetCore.Components.CascadingValue<SitePlan>>(fun => fun
+            .Add(value => value.Value, new SitePlan { IconScale = 2 })
+            .AddChildContent<Renrenex.Components.ScanMapViewer.Client.Shared.Print.Graphics.GraphicBase>(graphic => graphic
+                .Add(value => value.Graphic, new IconTagGraphic { Location = new Vector2(101, 51), Transparency = 0.5f })));
+
+        Assert.Equal("top: 25.5px; left: 50.5px; zoom: 2; opacity: 0.5; position: absolute;", l_Printed.Find("div").GetAttribute("style"));
     }
 }
