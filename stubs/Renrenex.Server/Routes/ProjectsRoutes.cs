@@ -21,7 +21,11 @@ public static class ProjectsRoutes
 
         l_Api.MapGet("project/getprojectnumbers", (RenrenexDbContext db) => db.Projects.Where(fun => fun.Status == "A").OrderBy(fun => fun.ProjectNumber)
             .Select(fun => new ProjectCondensed { ProjectNumber = fun.ProjectNumber, Name = fun.Name, Status = fun.Status, ClientCode = fun.ClientCode, ConceptCode = fun.ConceptCode }).ToArray());
-        l_Api.MapGet("project/isprojectvalid/{projectNumber}", (string projectNumber, RenrenexDbContext db) => db.Projects.Any(fun => fun.ProjectNumber == projectNumber.ToUpper()));
+        l_Api.MapGet("project/isprojectvalid/{projectNumber}/{includeDormant:bool}", (string projectNumber, bool includeDormant, RenrenexDbContext db) =>
+            db.Projects.Any(fun => fun.ProjectNumber == projectNumber.ToUpper() && (includeDormant || fun.Status == "A")));
+        l_Api.MapGet("project/isprojectvalid/{projectNumber}/{taskCode}/{includeDormant:bool}", (string projectNumber, string taskCode, bool includeDormant, RenrenexDbContext db) =>
+            db.Projects.Any(fun => fun.ProjectNumber == projectNumber.ToUpper() && (includeDormant || fun.Status == "A"))
+            && db.ProjectTasks.Any(fun => fun.ProjectNumber == projectNumber.ToUpper() && fun.Number == taskCode));
         l_Api.MapGet("project/searchcondensed/{includeDormant:bool}", (bool includeDormant, RenrenexDbContext db) => Search(db, "", includeDormant));
         l_Api.MapGet("project/searchcondensed/{search}/{includeDormant:bool}", (string search, bool includeDormant, RenrenexDbContext db) => Search(db, search, includeDormant));
         l_Api.MapGet("project/clientconcept/{clientCode}/{conceptCode}", (string clientCode, string conceptCode, RenrenexDbContext db) =>

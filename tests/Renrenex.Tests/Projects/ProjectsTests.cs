@@ -56,6 +56,9 @@ public class ProjectsTests : IClassFixture<WebApplicationFactory<Program>>
         Assert.Equal(["12"], (await l_Hub.Services.GetRequiredService<ConceptClientService>().GetConcepts("abc")).Select(fun => fun.Code));
         Assert.Equal("ABC Neighborhood #42 survey", (await l_Projects.GetProjectAsync(c_Project)).Name);
         Assert.True(await l_Projects.IsProjectValid(c_Project));
+        Assert.False(await l_Projects.IsProjectValid("BLU010001", "", false));
+        Assert.True(await l_Projects.IsProjectValid(c_Project, "02"));
+        Assert.False(await l_Projects.IsProjectValid(c_Project, "07"));
         Assert.Equal([c_Project], (await l_Projects.SearchCondensed("ABC12")).Select(fun => fun.ProjectNumber));
         Assert.Equal(["Site survey", "Laser scanning"], (await l_Projects.GetTasks(c_Project)).Select(fun => fun.Name));
     }

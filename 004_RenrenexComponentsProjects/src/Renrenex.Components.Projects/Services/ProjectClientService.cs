@@ -58,9 +58,9 @@ public class ProjectClientService : InteractiveTableClientService<Project> {
 		bool l_Valid = false;
 
 		if (String.IsNullOrEmpty(taskCode)) {
-			l_Valid = await m_HttpClient.GetFromJsonAsync<bool>($"api/project/isprojectvalid/{projectNumber}");
+			l_Valid = await m_HttpClient.GetFromJsonAsync<bool>($"api/project/isprojectvalid/{projectNumber}/{includeDormant}");
 		} else {
-			l_Valid = await m_HttpClient.GetFromJsonAsync<bool>($"api/project/isprojectvalid/{projectNumber}");
+			l_Valid = await m_HttpClient.GetFromJsonAsync<bool>($"api/project/isprojectvalid/{projectNumber}/{taskCode}/{includeDormant}");
 		}
 
 		return l_Valid;
