@@ -185,7 +185,11 @@ public class ProjectSelector : ComponentBase
         if (!string.IsNullOrWhiteSpace(search))
         {
             if (await ProjectSrv.IsProjectValid(search, "", IncludeDormant))
-                SelectedProject = await ProjectSrv.GetProjectAsync(search);
+            {
+                var l_Args = new DelayedInputValidationArgs(search);
+                await OnValidate.InvokeAsync(l_Args);
+                SelectedProject = l_Args.IsValid ? await ProjectSrv.GetProjectAsync(search) : null;
+            }
 
             lastSearchResults = await ProjectSrv.Search(search, IncludeDormant);
         }

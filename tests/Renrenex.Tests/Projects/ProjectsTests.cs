@@ -257,4 +257,21 @@ public class ProjectsTests : IClassFixture<WebApplicationFactory<Program>>
         Assert.True(l_Selector.Find("input").HasAttribute("disabled"));
         Assert.True(l_Selector.Find("button[title=search]").HasAttribute("disabled"));
     }
+
+    [Fact]
+    public void ProjectSelector_AProjectTheParentRejects_IsNotSelected()
+    {
+        using var l_Hub = Hub();
+        var l_Validated = new List<string>();
+        var l_Selected = new List<Project>();
+
+        var l_Selector = l_Hub.Render<ProjectSelector>(fun => fun
+            .Add(selector => selector.OnValidate, (DelayedInputValidationArgs args) => { l_Validated.Add(args.Value); args.IsValid = false; })
+            .Add(selector => selector.SelectedProjectChanged, (Project project) => l_Selected.Add(project)));
+        l_Selector.Find("input").Input(c_Project);
+        l_Selector.Find("button[title=search]").Click();
+
+        l_Selector.WaitForAssertion(() => Assert.Equal([c_Project], l_Validated), c_Wait);
+        Assert.DoesNotContain(l_Selected, fun => fun != null);
+    }
 }
