@@ -96,7 +96,7 @@ namespace Renrenex.Components.Associates
 				if (Search != null && !string.IsNullOrWhiteSpace(Search.Filter) && Search.Property == "WDNumber")
 					WDNumberFilter = Search.Filter.Replace("wda", "", StringComparison.CurrentCultureIgnoreCase);
 
-				var queryoptions = m_GraphClient.Me.People.Request().Top(limit);
+				var queryoptions = m_GraphClient.Me.People.Request(string.IsNullOrEmpty(WDNumberFilter) ? null : new[] { new QueryOption("$search", $"\"WDA{WDNumberFilter}\"") }).Top(limit);
 				var userListPage = await queryoptions.GetAsync();
 
 				m_PageIterator = PageIterator<Person>.CreatePageIterator(m_GraphClient, userListPage, (user) =>

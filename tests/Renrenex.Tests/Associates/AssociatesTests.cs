@@ -140,6 +140,10 @@ public class AssociatesTests : IClassFixture<WebApplicationFactory<Program>>
         Assert.Equal([2, 2, 2], l_Pages.Select(fun => fun.Length));
         Assert.Equal(6, l_Pages.SelectMany(fun => fun).Select(fun => fun.Email).Distinct().Count());
         Assert.DoesNotContain(l_Pages.SelectMany(fun => fun), fun => fun.Email == "dana.example@company.example");
+
+        l_People.FlushPaged();
+        var l_ByNumber = await l_People.PageValues(new InteractiveTableQuery { WhereClauses = [new InteractiveWhereClause("WDNumber", "1004")] }, 0, 2);
+        Assert.Equal("casey.test@company.example", Assert.Single(l_ByNumber).Email);
     }
 
     [Fact]
