@@ -15,6 +15,8 @@ public class ControlsTests : ComponentsTestContext
         [Required(ErrorMessage = "{property} is required")]
         [StringLength(5, ErrorMessage = "{property} is too long")]
         public string Name { get; set; } = "Dana";
+
+        public int? Age { get; set; }
     }
 
     [Fact]
@@ -108,6 +110,12 @@ public class ControlsTests : ComponentsTestContext
 
         l_Input.Find("input").Input("");
         l_Input.WaitForAssertion(() => Assert.Contains("Name is required", l_Input.FindAll(".invalid-feedback").Select(fun => fun.TextContent)));
+
+        var l_Age = Render<InputDelayed>(fun => fun.Add(p => p.Model, l_Person).Add(p => p.PropertyName, nameof(Person.Age)).Add(p => p.Delay, 50));
+        l_Age.Find("input").Input("42");
+        for (int l_Wait = 0; l_Wait < 100 && l_Person.Age == null; l_Wait++)
+            await Task.Delay(20);
+        Assert.Equal(42, l_Person.Age);
     }
 
     [Fact]

@@ -417,7 +417,7 @@ namespace Renrenex.Components
                 {
                     try
                     {
-                        m_Property.SetValue(Model, Value);
+                        m_Property.SetValue(Model, m_Property.PropertyType == typeof(string) ? Value : System.ComponentModel.TypeDescriptor.GetConverter(m_Property.PropertyType).ConvertFromString(Value!));
                     }
                     catch { /* nop */ }
                 }
