@@ -22,10 +22,9 @@ public static class ProjectsRoutes
         l_Api.MapGet("project/getprojectnumbers", (RenrenexDbContext db) => db.Projects.Where(fun => fun.Status == "A").OrderBy(fun => fun.ProjectNumber)
             .Select(fun => new ProjectCondensed { ProjectNumber = fun.ProjectNumber, Name = fun.Name, Status = fun.Status, ClientCode = fun.ClientCode, ConceptCode = fun.ConceptCode }).ToArray());
         l_Api.MapGet("project/isprojectvalid/{projectNumber}/{includeDormant:bool}", (string projectNumber, bool includeDormant, RenrenexDbContext db) =>
-            db.Projects.Any(fun => fun.ProjectNumber == projectNumber.ToUpper() && (includeDormant || fun.Status == "A")));
+            IsProjectValid(db, projectNumber, includeDormant));
         l_Api.MapGet("project/isprojectvalid/{projectNumber}/{taskCode}/{includeDormant:bool}", (string projectNumber, string taskCode, bool includeDormant, RenrenexDbContext db) =>
-            db.Projects.Any(fun => fun.ProjectNumber == projectNumber.ToUpper() && (includeDormant || fun.Status == "A"))
-            && db.ProjectTasks.Any(fun => fun.ProjectNumber == projectNumber.ToUpper() && fun.Number == taskCode));
+            IsProjectValid(db, projectNumber, includeDormant) && db.ProjectTasks.Any(fun => fun.ProjectNumber == projectNumber.ToUpper() && fun.Number == taskCode));
         l_Api.MapGet("project/searchcondensed/{includeDormant:bool}", (bool includeDormant, RenrenexDbContext db) => Search(db, "", includeDormant));
         l_Api.MapGet("project/searchcondensed/{search}/{includeDormant:bool}", (string search, bool includeDormant, RenrenexDbContext db) => Search(db, search, includeDormant));
         l_Api.MapGet("project/clientconcept/{clientCode}/{conceptCode}", (string clientCode, string conceptCode, RenrenexDbContext db) =>
@@ -120,6 +119,9 @@ public static class ProjectsRoutes
     }
 
     #region Helpers
+    private static bool IsProjectValid(RenrenexDbContext db, string projectNumber, bool includeDormant) =>
+        db.Projects.Any(fun => fun.ProjectNumber == projectNumber.ToUpper() && (includeDormant || fun.Status == "A"));
+
     private static Project[] Search(RenrenexDbContext db, string search, bool includeDormant) =>
         db.Projects.Where(fun => (includeDormant || fun.Status == "A") && fun.ProjectNumber.StartsWith(search.ToUpper())).OrderBy(fun => fun.ProjectNumber).ToArray();
 
